@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+public class NotSupportedException : Exception
+{
+    public NotSupportedException() { }
+
+}

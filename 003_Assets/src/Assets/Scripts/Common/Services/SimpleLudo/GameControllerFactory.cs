@@ -1,0 +1,5 @@
+using Zenject;
+
+public class GameControllerFactory : Factory<GameMode, PlayerSetupType, IGameController>
+{
+}

@@ -1,0 +1,7 @@
+public class SROptions
+{
+    public SROptions()
+    {
+
+    }
+}

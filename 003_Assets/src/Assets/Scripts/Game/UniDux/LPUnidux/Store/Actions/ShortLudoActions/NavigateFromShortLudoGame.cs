@@ -1,0 +1,30 @@
+using UnityEngine;
+using System.Collections.Generic;
+using LPUnidux;
+using Assets.Scripts.Lib;
+using MoreMountains.NiceVibrations;
+
+public static class NavigateFromShortLudoGame
+{
+    public static void NavigateToGameSummary(Dictionary<string, object> summaryData)
+    {
+        if(LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER)
+        {
+            Router.NavigateTo("/" + RematchSceneInteractor.REMATCH_SCENE, summaryData);
+        }
+        else
+        {
+            Router.NavigateTo("./game-summary", summaryData);
+        }    
+    }
+
+    public static void NavigateToModeSelection()
+    {
+        Router.NavigateTo("/new-choice-selection", new Dictionary<string, object>());
+    }
+
+    public static void NavigateToLobby()
+    {
+        Router.NavigateTo("/new-choice-selection", new Dictionary<string, object>());
+    }
+}

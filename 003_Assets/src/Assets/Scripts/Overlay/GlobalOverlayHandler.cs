@@ -1,0 +1,13 @@
+using LPUnidux.LPStore.State;
+
+public static class GlobalOverlayHandler
+{
+    public static bool IsAnyOverlayActive()
+    {
+       if (RuleState.Show||(HeaderDisplayState.InGameAreYouSurePanelDisplay==PanelDisplayState.Show)||(HeaderDisplayState.PopUpTintPanelDisplay==PanelDisplayState.Show) ||(DisconnectionGenericOverlayState.show==true)||(LoadingSceneTint.show==true))
+       {
+           return true;
+       }
+        return false;
+    }
+}

@@ -1,0 +1,65 @@
+namespace EE {
+    using UnityEngine;
+
+    [RequireComponent(typeof(Animator))]
+    public class PopupTransitionAnim : MonoBehaviour {
+        private Animator animator;
+        public bool isbouncy = true;
+
+        void Awake() {
+            animator = GetComponent<Animator>();
+            if (animator == null) {
+                string errorMessage = string.Format("{0} has no Animator component attached. ExperienceEngineGenericUIAnim requires an Animator component", gameObject.name);
+                Debug.LogError("[ERROR] [EE] :: " + errorMessage);
+            }
+        }
+        void OnEnable() {
+            if (!isbouncy) {
+                if (animator != null) {
+                    animator.SetTrigger("ZoomIn");
+                }
+            }
+            if (isbouncy) {
+                if (animator != null) {
+                    animator.SetTrigger("BounceIn");
+                }
+            }
+        }
+        public void UIExitTransition() {
+            if (!isbouncy) {
+                if (animator != null) {
+                    animator.SetTrigger("ZoomOut");
+                    Debug.Log("UIExit called");
+                }
+            }
+            if (isbouncy) {
+                if (animator != null) {
+                    animator.SetTrigger("BounceOut");
+                    Debug.Log("UIExit called");
+                }
+            }
+        }
+        public void DisableParent() {
+            if (LPUnidux.LPStore.State.ChoicePopup.VsComputerChoicePopupStatus == ChoicePopupState.VsComputerPopupState.Shown) {
+                ChoicePopup.ShowVsComputer(false);
+            }
+            if (LPUnidux.LPStore.State.ChoicePopup.LocalChoicePopupStatus == ChoicePopupState.LocalPopupState.Shown) {
+                ChoicePopup.ShowLocal(false);
+            }
+            if (LPUnidux.LPStore.State.ChoicePopup.OnlineChoicePopupStatus == ChoicePopupState.OnlinePopupState.Shown) {
+                ChoicePopup.ShowOnline(false);
+            }
+            if (LPUnidux.LPStore.State.ChoicePopup.PrivateChoicePopupStatus == ChoicePopupState.PrivatePopupState.Shown) {
+                NewModeScreenPopup.ShowPrivate(false);
+                NewModeScreenPopup.ShowPrivateEnterCode(false);
+                NewJoinButtonStatusActions.DispatchUnclickedJoinButtonStatus();
+            }
+            if (LPUnidux.LPStore.State.HeaderDisplayState.InGameAreYouSurePanelDisplay ==InGameHeaderDisplayState.InGameAreYouSurePanelDisplayState.Shown  ) {
+                InGameHeaderDisplayActions.DispatchHideInGameAreYouSureAction();
+            }
+            if (LPUnidux.LPStore.State.RuleState.Show) {
+                RuleScreenDisplayActions.DispatchHideRuleSceneAction();
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using LPUnidux;
+using Unidux;
+
+public static class PopUpTintPanelDisplay
+{
+    public class Action
+    {
+        public HeadersDisplayState.DisplayStatus Status = HeadersDisplayState.DisplayStatus.INACTIVE;
+    }
+
+    public class Reducer : ReducerBase<LPUIState, Action>
+    {
+        public override LPUIState Reduce(LPUIState state, Action action)
+        {
+            state.HeaderDisplayState.PopUpTintPanelDisplay = action.Status;
+            state.HeaderDisplayState.SetStateChanged(true);
+            return state;
+        }
+
+    }
+}

@@ -1,0 +1,16 @@
+using LPUnidux;
+
+public static class InGameSessionIdTextActions
+{
+
+    public static void SetSessionIdText(string id)
+    {
+        var action = new QATestingSessionId.Action
+        {
+            SessionId = id
+        };
+
+        LPUnidux.LPStore.Dispatch(action);
+    }
+
+}

@@ -1,0 +1,5 @@
+using Zenject;
+
+public class ShortLudoGameServiceFactory: Factory<PlayerSetupType, IShortLudoGameService>
+{
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using LPUnidux;
+
+public static class NavigateFromInGameHeader
+{
+
+    public static void NavigateToLobby()
+    {
+        LPUnidux.Router.NavigateTo("/new-choice-selection", new Dictionary<string, object>());
+    }
+}

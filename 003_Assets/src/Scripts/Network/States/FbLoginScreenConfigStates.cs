@@ -1,0 +1,32 @@
+using TeldaLio;
+using System;
+using UniRx;
+using UnityEngine;
+using Unity.SceneManagement;
+using LPUnidux;
+using Unidux;
+using Zenject;
+
+public static class ShowFbLoginScreen
+{
+
+    public class Action
+
+    {
+        public bool show = true;
+    }
+
+    public class Reducer : ReducerBase<LPUIState, ShowFbLoginScreen.Action>
+
+    {
+
+        public override LPUIState Reduce(LPUIState state, Action action)
+
+        {
+            state.fbLoginSate.show = action.show;
+            state.fbLoginSate.SetStateChanged(true);
+
+            return state;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+
+using LPUnidux;
+using TeldaLio;
+using MMStore;
+
+public static class GameDisplayActions
+{
+    public static void DispatchHideClassicGameSceneAction()
+    {
+
+        ToggleClassicGameDisplay.Action action = new ToggleClassicGameDisplay.Action();
+        action.Status = false;
+        if (LPStore.IsValid())
+        {
+            LPStore.Dispatch(action);
+        }
+        else
+        {
+            LudoLogger.LogNullException("GameDisplayActions","DispatchHideClassicGameSceneAction","LPUnidux.LPStore");
+        }
+    }
+    
+    public static void DispatchShowClassicGameSceneAction()
+    {
+        ToggleClassicGameDisplay.Action action = new ToggleClassicGameDisplay.Action();
+        action.Status = true;
+        LPStore.Dispatch(action);
+    }
+}

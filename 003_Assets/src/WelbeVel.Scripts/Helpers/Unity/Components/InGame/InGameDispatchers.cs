@@ -1,0 +1,14 @@
+using LPUnidux;
+
+public static class LanguageUpdateActionDispatchers
+{
+    public static void SetNewLanguage(string languageKey)
+    {
+        var action = new LanguageSelectReducer.Action
+        {
+            Language = languageKey
+        };
+
+        LPUnidux.LPStore.Dispatch(action);
+    }
+}

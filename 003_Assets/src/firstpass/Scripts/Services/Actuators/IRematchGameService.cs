@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IRematchGameService {
+    void SetDelegate (IRematchCommonGameServiceDelegate d);
+    void SendRematchRequest (int myPlayerID, PlayerIDMapping playerIDMapping);
+    void Register ();
+    void CleanUpRematch ();
+
+    void CloseConnection ();
+}

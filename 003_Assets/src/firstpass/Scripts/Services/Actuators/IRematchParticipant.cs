@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IRematchParticipant<T> {
+    void UpdateState (int id, T t);
+}
