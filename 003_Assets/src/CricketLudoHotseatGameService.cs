@@ -265,7 +265,7 @@ public class CricketLudoHotseatGameService : ICricketLudoGameService
         return players;
     }
 
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         CricketLudoOfflineGameServiceUtils.GetBotSelectedMove(playerID,
                                                              moves,

@@ -7,7 +7,7 @@ using UnityEngine;
 using TeldaLio;
 using Zenject;
 using static WebsocketMessageDispatcher;
-using LPUnidux;
+using static LPUnidux;
 using LPUnidux.LPStore;
 
 public class SimpleLudoOnlineGameService : ISimpleLudoGameService
@@ -705,7 +705,7 @@ public class SimpleLudoOnlineGameService : ISimpleLudoGameService
         );
     }
 
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         SimpleLudoOnlineGameServiceUtils.GetBotSelectedMove(
             playerID,

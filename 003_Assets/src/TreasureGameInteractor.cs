@@ -1,7 +1,7 @@
 using System;
 using Zenject;
 using UnityEngine;
-using LPUnidux;
+using static LPUnidux;
 using System.Collections;
 using TeldaLio;
 using System.Collections.Generic;

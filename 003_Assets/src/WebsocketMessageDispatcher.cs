@@ -1,5 +1,5 @@
 using BestHTTP.JSON;
-using LPUnidux;
+using static LPUnidux;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TeldaLio;
-using LPUnidux;
+using static LPUnidux;
 using Unidux;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -4,7 +4,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using LPUnidux;
+using static LPUnidux;
 using TMPro;
 using EE;
 

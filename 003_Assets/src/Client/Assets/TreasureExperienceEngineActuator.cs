@@ -9,7 +9,7 @@ using LudoPlayer.Extra;
 using LudoPlayer.Screens;
 using LudoPlayer.Screens.ChatPannel;
 using LPLibrary;
-using LPUnidux;
+using static LPUnidux;
 using Service;
 using UniRx;
 using UniRx.Diagnostics;

@@ -5,7 +5,7 @@ using Zenject;
 using EE;
 using UniRx;
 using MMCore;
-using LPUnidux;
+using static LPUnidux;
 using LPUnidux.LPStore;
 using UnityEngine;
 using TeldaLio;
@@ -410,7 +410,7 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
         }
     }
 
-    public void GameTie(int playerIDToEndTurn, List<int> winnerPlayerIDs, List<int> loserPlayerIDs, bool TieViaAllOut, Dictionary<int, UniRx.Tuple<int, int>> player_score_wicket)
+    public void GameTie(int playerIDToEndTurn, List<int> winnerPlayerIDs, List<int> loserPlayerIDs, bool TieViaAllOut, Dictionary<int, Tuple<int, int>> player_score_wicket)
     {
         for (int i = 0; i < player_score_wicket.Count; i++)
         {
@@ -455,7 +455,7 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
         }
     }
 
-    public void SetCurrentMoves(int playerID, List<UniRx.Tuple<int, List<int>>> pegMoves, bool sameOffsetForUnlockedPegs, bool allPegsLocked, float timeLeft, bool enableAutoTimeoutMoves)
+    public void SetCurrentMoves(int playerID, List<Tuple<int, List<int>>> pegMoves, bool sameOffsetForUnlockedPegs, bool allPegsLocked, float timeLeft, bool enableAutoTimeoutMoves)
     {
        
         List<int> pegNumbers = pegMoves.Select(pm => pm.Item1).ToList();
@@ -480,7 +480,7 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
         });
     }
 
-    public void MovePeg(int playerID, int pegNumber, int steps, List<int> diceHistory, List<UniRx.Tuple<int, int>> cutPegs, List<UniRx.Tuple<int, List<int>>> cutPegUpdatedWicketScore, bool rollDiceAgain, bool rollFreeHit, bool isRunout, List<int> winnersSoFar, int score, List<int> scoreHistory, int wicketsFallen, bool wonAlready, bool enteredSafeCell, bool leftSafeCell, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
+    public void MovePeg(int playerID, int pegNumber, int steps, List<int> diceHistory, List<Tuple<int, int>> cutPegs, List<Tuple<int, List<int>>> cutPegUpdatedWicketScore, bool rollDiceAgain, bool rollFreeHit, bool isRunout, List<int> winnersSoFar, int score, List<int> scoreHistory, int wicketsFallen, bool wonAlready, bool enteredSafeCell, bool leftSafeCell, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
     {
         Debug.Log(string.Concat(new object[]
         {
@@ -494,7 +494,7 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
         if (cutPegs.Count > 0)
         {
             int idx = 0;
-            cutPegs.ForEach(delegate (UniRx.Tuple<int, int> t)
+            cutPegs.ForEach(delegate (Tuple<int, int> t)
             {
                 Debug.Log(string.Concat(new object[]
                 {
@@ -516,7 +516,7 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
         _Actuator.MovePeg(playerID, pegNumber, steps, isRunout, rollFreeHit, enteredSafeCell, leftSafeCell, delegate
         {
             Subject<Unit> subject = new Subject<Unit>();
-            List<UniRx.IObservable<Unit>> source = this.PreparePegCutters(playerID, pegNumber, winnersSoFar, cutPegs, cutPegUpdatedWicketScore, subject);
+            List<IObservable<Unit>> source = this.PreparePegCutters(playerID, pegNumber, winnersSoFar, cutPegs, cutPegUpdatedWicketScore, subject);
             Observable.DoOnCompleted<Unit>(Observable.WhenAll(source), delegate
             {
                 this.UpdateScore(playerID, score, wicketsFallen, winnersSoFar, scoreHistory, false);
@@ -557,9 +557,9 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
             subject.OnCompleted();
         });
     }
-    List<UniRx.IObservable<Unit>> PreparePegCutters(int otherPlayerID, int otherPegNumber, List<int> winnersSoFar, List<UniRx.Tuple<int, int>> cutPegs, List<UniRx.Tuple<int, List<int>>> cutPegUpdatedWicketScore, UniRx.IObservable<Unit> trigger)
+    List<IObservable<Unit>> PreparePegCutters(int otherPlayerID, int otherPegNumber, List<int> winnersSoFar, List<Tuple<int, int>> cutPegs, List<Tuple<int, List<int>>> cutPegUpdatedWicketScore, IObservable<Unit> trigger)
     {
-        var observableLIst = new List<UniRx.IObservable<Unit>>();
+        var observableLIst = new List<IObservable<Unit>>();
 
         for (int i = 0; i < cutPegs.Count; i++)
         {
@@ -623,7 +623,7 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
         });
     }
     
-    public void ApplyBotMove(int playerId, UniRx.Tuple<int, List<int>> moves)
+    public void ApplyBotMove(int playerId, Tuple<int, List<int>> moves)
     {
         if (playerId == 0)
         {
@@ -707,7 +707,7 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
         _Service.StartPrivateGame();
     }
 
-    public void GameWon(int playerID, Dictionary<int, UniRx.Tuple<int,int>> scoreMap)
+    public void GameWon(int playerID, Dictionary<int, Tuple<int,int>> scoreMap)
     {
         if (playerID == 0)
         {

@@ -6,7 +6,7 @@ using UnityEngine;
 using MMStore;
 using TeldaLio;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 using System.Linq;
 using TMPro;
 using SkySdk;

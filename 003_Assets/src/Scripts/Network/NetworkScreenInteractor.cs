@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using Unity.SceneManagement;
-using LPUnidux;
+using static LPUnidux;
 using Unidux;
 using Zenject;
 

@@ -1,4 +1,4 @@
-using LPUnidux;
+using static LPUnidux;
 using Unidux;
 using UnityEngine;
 

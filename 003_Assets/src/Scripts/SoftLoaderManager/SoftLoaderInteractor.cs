@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LPUnidux;
+using static LPUnidux;
 using TeldaLio;
 using UniRx;
 using UnityEngine;

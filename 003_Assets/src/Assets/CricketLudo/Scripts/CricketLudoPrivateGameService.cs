@@ -351,7 +351,7 @@ public class CricketLudoPrivateGameService : ICricketLudoGameService
         throw new NotSupportedException();
     }
 
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         CricketLudoOnlineGameServiceUtils.GetBotSelectedMove(playerID, moves, _PlayerIDMapping, _Dispatcher);
     }

@@ -3,7 +3,7 @@ using LPUnidux.LPStore.State;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 using Zenject;
 
 public class HeaderPresenter : MonoBehaviour, IDisposable

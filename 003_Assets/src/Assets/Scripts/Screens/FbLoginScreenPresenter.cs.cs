@@ -2,7 +2,7 @@ using UnityEngine;
 using Zenject;
 using UniRx;
 using TeldaLio;
-using LPUnidux;
+using static LPUnidux;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using LPUnidux;
+using static LPUnidux;
 
 public static class PresenterUtils {
 	public static void ResetGame () {

@@ -1,5 +1,5 @@
 using EE;
-using LPUnidux;
+using static LPUnidux;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -44,7 +44,7 @@ public static class ShortLudoOnlineGameServiceUtils {
         _Delegate.GameWon(playerID);
     }
 
-    private static void SetCurrentMovesImpl(int playerID, List<UniRx.Tuple<int, List<int>>> moves, bool sameOffsetForPegs, bool allPegsLocked, bool cantEnterHomeStretch, float getTimeLeft, IShortLudoGameServiceDelegate _Delegate)
+    private static void SetCurrentMovesImpl(int playerID, List<Tuple<int, List<int>>> moves, bool sameOffsetForPegs, bool allPegsLocked, bool cantEnterHomeStretch, float getTimeLeft, IShortLudoGameServiceDelegate _Delegate)
     {
         if(LPUnidux.LPStore.State.GameResumeAndAutoPlayState.IsAutoPlayOn)
         {
@@ -71,7 +71,7 @@ public static class ShortLudoOnlineGameServiceUtils {
         ResetRollStartTime();
     }
 
-    private static void MovePegImpl(int playerID, int pegNumber, int move, List<int> diceHistory, List<UniRx.Tuple<int, int>> cutPegs, bool rollAgain, bool enteredHomeOffset, bool enteredSafeCell,
+    private static void MovePegImpl(int playerID, int pegNumber, int move, List<int> diceHistory, List<Tuple<int, int>> cutPegs, bool rollAgain, bool enteredHomeOffset, bool enteredSafeCell,
     bool leftSafeCell, IShortLudoGameServiceDelegate _Delegate, Action ResetRollStartTime, bool otherPlayer) {
 
         if (!otherPlayer )
@@ -94,7 +94,7 @@ public static class ShortLudoOnlineGameServiceUtils {
         ResetRollStartTime();
     }
 
-    private static void ApplyBotMoveImpl(int playerID, UniRx.Tuple<int, List<int>> moves, IShortLudoGameServiceDelegate _Delegate) {
+    private static void ApplyBotMoveImpl(int playerID, Tuple<int, List<int>> moves, IShortLudoGameServiceDelegate _Delegate) {
         _Delegate.ApplyBotMove(playerID, moves);
     }
 
@@ -145,7 +145,7 @@ public static class ShortLudoOnlineGameServiceUtils {
             cantEnterHomeStretch = Convert.ToBoolean(payload[C.KEY_CANT_ENTER_HOME_STRETCH_ONLINE]);
         }
 
-        List<UniRx.Tuple<int, List<int>>> moves = new List<UniRx.Tuple<int, List<int>>>();
+        List<Tuple<int, List<int>>> moves = new List<Tuple<int, List<int>>>();
 
         var pegMoves = new Dictionary<int, List<int>>();
         var pegMovesPayload = payload[C.KEY_PEG_MOVES] as List<object>;
@@ -163,10 +163,10 @@ public static class ShortLudoOnlineGameServiceUtils {
 
         for (int i = 0; i < 4; i++) {
             if (pegMoves.ContainsKey(i)) {
-                moves.Add(new UniRx.Tuple<int, List<int>>(i, pegMoves[i]));
+                moves.Add(new Tuple<int, List<int>>(i, pegMoves[i]));
             }
             else {
-                moves.Add(new UniRx.Tuple<int, List<int>>(i, new List<int>()));
+                moves.Add(new Tuple<int, List<int>>(i, new List<int>()));
             }
         }
 
@@ -204,14 +204,14 @@ public static class ShortLudoOnlineGameServiceUtils {
         bool enteredSafeCell = Convert.ToBoolean(payload[C.KEY_ENTERED_SAFE_CELL]);
         bool leftSafeCell = Convert.ToBoolean(payload[C.KEY_LEFT_SAFE_CELL]);
 
-        List<UniRx.Tuple<int, int>> cutPegs = new List<UniRx.Tuple<int, int>>();
+        List<Tuple<int, int>> cutPegs = new List<Tuple<int, int>>();
         var cutPegsPayload = payload[C.KEY_CUT_PEGS] as List<object>;
         foreach (var data in cutPegsPayload) {
             var cutPeg = data as Dictionary<string, object>;
             int pegId = Convert.ToInt32(cutPeg[C.KEY_PEG_NUMBER]);
             int cutPlayerId = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(cutPeg[C.KEY_TO_SERVER_PLAYER_ID]));
 
-            cutPegs.Add(new UniRx.Tuple<int, int>(cutPlayerId, pegId));
+            cutPegs.Add(new Tuple<int, int>(cutPlayerId, pegId));
         }
 
         MovePegImpl(clientPlayerID, pegNumber, move, diceHistory, cutPegs, rollAgain, enteredHomeOffset, enteredSafeCell, leftSafeCell,
@@ -231,7 +231,7 @@ public static class ShortLudoOnlineGameServiceUtils {
         int serverPlayerID = Convert.ToInt32(payload[C.KEY_SERVER_PLAYER_ID]);
         int clientPlayerID = _PlayerIDMapping.GetClientFromServerPlayerID(serverPlayerID);
 
-        ApplyBotMoveImpl(clientPlayerID, new UniRx.Tuple<int, List<int>>(pegNumber, moves), _Delegate);
+        ApplyBotMoveImpl(clientPlayerID, new Tuple<int, List<int>>(pegNumber, moves), _Delegate);
     }
 
     public static void GameWon(Dictionary<string, object> payload, PlayerIDMapping _PlayerIDMapping, IShortLudoGameServiceDelegate _Delegate, WebsocketMessageDispatcher _Dispatcher) {
@@ -317,7 +317,7 @@ public static class ShortLudoOnlineGameServiceUtils {
         }
     }
 
-    public static void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves, PlayerIDMapping _PlayerIDMapping, WebsocketMessageDispatcher _Dispatcher) {
+    public static void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves, PlayerIDMapping _PlayerIDMapping, WebsocketMessageDispatcher _Dispatcher) {
         var movesPayload = new List<Dictionary<string, object>>();
         foreach (var move in moves) {
             var movePayload = new Dictionary<string, object>();

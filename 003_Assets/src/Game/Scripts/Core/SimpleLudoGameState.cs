@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using BestHTTP.JSON;
 using System.IO;
-using LPUnidux;
+using static LPUnidux;
 
 public class SimpleLudoGameState : ScriptableObject
 {

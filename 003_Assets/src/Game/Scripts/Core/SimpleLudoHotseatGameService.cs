@@ -108,7 +108,7 @@ public class SimpleLudoHotseatGameService : ISimpleLudoGameService
 			()=>{
 				ResetRollStartTime();
 			},
-			(bool enableBotMove, List<UniRx.Tuple<int, List<int>>> moves, bool cantEnterHomeStretch)=>{
+			(bool enableBotMove, List<Tuple<int, List<int>>> moves, bool cantEnterHomeStretch)=>{
 				var serverTimeLeft = (float)(this._TotalTime - (DateTime.Now - this._DiceRollStartTime).TotalSeconds);
 				Debug.Log("time left    " + serverTimeLeft);
 				var allPegsLockedSameOffset = SimpleLudoOfflineGameServiceUtils.IsSameOffsetForUnlockedPegs(playerID, this._GameState);
@@ -159,7 +159,7 @@ public class SimpleLudoHotseatGameService : ISimpleLudoGameService
 		MiviVo.Error("Invalid request to invoke replace player in hot seat mode");
 		LudoLogger.ImplementationMissingException("SimpleLudoHotseatGameService", "ReplacePlayerReplacePlayer");
 	}
-	public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+	public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
 	{
 		SimpleLudoOfflineGameServiceUtils.GetBotSelectedMove(playerID, moves, this._GameState, this._Delegate);
 	}

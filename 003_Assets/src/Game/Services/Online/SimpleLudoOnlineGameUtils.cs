@@ -60,7 +60,7 @@ public static class SimpleLudoOnlineGameServiceUtils
         _Delegate.GameWon(playerID);
     }
     //**IMPL**
-    static void SetCurrentMovesImpl(int playerID, List<UniRx.Tuple<int, List<int>>> moves,
+    static void SetCurrentMovesImpl(int playerID, List<Tuple<int, List<int>>> moves,
     bool sameOffsetForPegs, bool allPegsLocked, bool cantEnterHomeStretch, float getTimeLeft, ISimpleLudoGameServiceDelegate _Delegate)
     {
         if (LPUnidux.LPStore.State.GameResumeAndAutoPlayState.IsAutoPlayOn)
@@ -98,7 +98,7 @@ public static class SimpleLudoOnlineGameServiceUtils
 
     //**IMPL**
     static void MovePegImpl(int playerID, int pegNumber, int move, List<int> diceHistory,
-      List<UniRx.Tuple<int, int>> cutPegs, bool rollAgain, bool enteredHomeOffset,
+      List<Tuple<int, int>> cutPegs, bool rollAgain, bool enteredHomeOffset,
       bool enteredSafeCell, bool leftSafeCell, ISimpleLudoGameServiceDelegate _Delegate, Action ResetRollStartTime, bool otherPlayer)
     {
 
@@ -126,7 +126,7 @@ public static class SimpleLudoOnlineGameServiceUtils
     }
 
     //**IMPL**
-    static void ApplyBotMoveImpl(int playerID, UniRx.Tuple<int, List<int>> moves, ISimpleLudoGameServiceDelegate _Delegate)
+    static void ApplyBotMoveImpl(int playerID, Tuple<int, List<int>> moves, ISimpleLudoGameServiceDelegate _Delegate)
     {
         _Delegate.ApplyBotMove(playerID, moves);
     }
@@ -185,7 +185,7 @@ public static class SimpleLudoOnlineGameServiceUtils
         {
             cantEnterHomeStretch = Convert.ToBoolean(payload[C.KEY_CANT_ENTER_HOME_STRETCH_ONLINE]);
         }
-        List<UniRx.Tuple<int, List<int>>> moves = new List<UniRx.Tuple<int, List<int>>>();
+        List<Tuple<int, List<int>>> moves = new List<Tuple<int, List<int>>>();
         //check if all 4 pegs are here.
         //create a temp dict.
         Dictionary<int, List<int>> movesTemp = new Dictionary<int, List<int>>();
@@ -207,11 +207,11 @@ public static class SimpleLudoOnlineGameServiceUtils
             //create a Tuple.
             if (movesTemp.ContainsKey(i))
             {
-                moves.Add(new UniRx.Tuple<int, List<int>>(i, movesTemp[i]));
+                moves.Add(new Tuple<int, List<int>>(i, movesTemp[i]));
             }
             else
             {
-                moves.Add(new UniRx.Tuple<int, List<int>>(i, new List<int>()));
+                moves.Add(new Tuple<int, List<int>>(i, new List<int>()));
             }
         }
         if (clientPlayerID == _myPlayerID)
@@ -251,7 +251,7 @@ public static class SimpleLudoOnlineGameServiceUtils
         bool enteredSafeCell = Convert.ToBoolean(payload[C.KEY_ENTERED_SAFE_CELL]);
         bool leftSafeCell = Convert.ToBoolean(payload[C.KEY_LEFT_SAFE_CELL]);
 
-        List<UniRx.Tuple<int, int>> cutPegs = new List<UniRx.Tuple<int, int>>();
+        List<Tuple<int, int>> cutPegs = new List<Tuple<int, int>>();
         List<object> objCutPegs = payload[C.KEY_CUT_PEGS] as List<object>;
         List<int> diceHistory = new List<int>();
         foreach (object diceRoll in payload[C.KEY_DICE_HISTORY] as List<object>)
@@ -263,7 +263,7 @@ public static class SimpleLudoOnlineGameServiceUtils
             Dictionary<string, object> cutPegData = objCutPeg as Dictionary<string, object>;
             int cutPegNumber = Convert.ToInt32(cutPegData[C.KEY_PEG_NUMBER]);
             int cutClientPlayerID = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(cutPegData[C.KEY_TO_SERVER_PLAYER_ID]));
-            cutPegs.Add(new UniRx.Tuple<int, int>(cutClientPlayerID, cutPegNumber));
+            cutPegs.Add(new Tuple<int, int>(cutClientPlayerID, cutPegNumber));
         }
        
         MovePegImpl(clientPlayerID, pegNumber, move, diceHistory,
@@ -287,7 +287,7 @@ public static class SimpleLudoOnlineGameServiceUtils
         }
         int clientPlayerID = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(payload[C.KEY_SERVER_PLAYER_ID]));
 
-        ApplyBotMoveImpl(clientPlayerID, new UniRx.Tuple<int, List<int>>(pegNumber, movesInt), _Delegate);
+        ApplyBotMoveImpl(clientPlayerID, new Tuple<int, List<int>>(pegNumber, movesInt), _Delegate);
     }
 
     //**QUE**
@@ -388,13 +388,13 @@ public static class SimpleLudoOnlineGameServiceUtils
 
     //**REQ**
     public static void GetBotSelectedMove(
-     int playerID, List<UniRx.Tuple<int, List<int>>> moves, PlayerIDMapping _PlayerIDMapping,
+     int playerID, List<Tuple<int, List<int>>> moves, PlayerIDMapping _PlayerIDMapping,
        WebsocketMessageDispatcher _Dispatcher)
     {
 
         List<Dictionary<string, object>> pegMoves = new List<Dictionary<string, object>>();
 
-        foreach (UniRx.Tuple<int, List<int>> move in moves)
+        foreach (Tuple<int, List<int>> move in moves)
         {
             Dictionary<string, object> innerMove = new Dictionary<string, object>();
             innerMove[C.KEY_PEG_NUMBER] = move.Item1;

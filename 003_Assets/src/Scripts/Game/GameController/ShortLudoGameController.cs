@@ -4,7 +4,7 @@ using System;
 using System.Linq;
 using UniRx;
 using UnityEngine;
-using LPUnidux;
+using static LPUnidux;
 using UnityEngine.SceneManagement;
 using MoreMountains.NiceVibrations;
 using static TeldaLio.PersistentDB;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using BestHTTP.JSON;
-using LPUnidux;
+using static LPUnidux;
 using EE;
 using TeldaLio;
 using ModestTree;

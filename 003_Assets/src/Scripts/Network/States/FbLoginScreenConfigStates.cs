@@ -3,7 +3,7 @@ using System;
 using UniRx;
 using UnityEngine;
 using Unity.SceneManagement;
-using LPUnidux;
+using static LPUnidux;
 using Unidux;
 using Zenject;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using LPUnidux;
+using static LPUnidux;
 using TeldaLio;
 using System;
 using System.Collections.Generic;

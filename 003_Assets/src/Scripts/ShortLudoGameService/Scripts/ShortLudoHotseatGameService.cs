@@ -143,7 +143,7 @@ public class ShortLudoHotseatGameService : IShortLudoGameService
             "ReplacePlayerReplacePlayer");
     }
 
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         ShortLudoOfflineGameServiceUtils.GetBotSelectedMove(playerID, moves, _GameState, _Delegate);
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using CodeStage.AntiCheat.ObscuredTypes;
-using LPUnidux;
+using static LPUnidux;
 using UnityEngine.SceneManagement;
 using Zenject;
 using Unidux;

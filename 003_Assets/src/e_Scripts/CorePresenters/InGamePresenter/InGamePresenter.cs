@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using EE;
 using TeldaLio;
-using LPUnidux;
+using static LPUnidux;
 using LPUnidux.Actions;
 using TMPro;
 using UniRx;

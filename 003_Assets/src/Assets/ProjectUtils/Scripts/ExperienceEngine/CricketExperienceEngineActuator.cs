@@ -867,7 +867,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
         });
     }
 
-    public void ShowGameWon(int playerID, Dictionary<int, UniRx.Tuple<int, int>> scoreMap)
+    public void ShowGameWon(int playerID, Dictionary<int, Tuple<int, int>> scoreMap)
     {
         _experienceEngine.ShowGameSummary(playerID, () =>
         {

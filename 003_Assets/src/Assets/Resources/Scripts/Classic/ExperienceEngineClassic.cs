@@ -1,4 +1,4 @@
-using LPUnidux;
+using static LPUnidux;
 using System;
 using System.Collections;
 using System.Collections.Generic;

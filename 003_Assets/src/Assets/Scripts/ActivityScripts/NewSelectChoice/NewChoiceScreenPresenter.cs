@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Analytics;
 using TeldaLio;
-using LPUnidux;
+using static LPUnidux;
 using UniRx;
 using Zenject;
 using TMPro;

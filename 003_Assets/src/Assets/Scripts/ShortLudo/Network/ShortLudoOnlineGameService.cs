@@ -8,7 +8,7 @@ using UniRx;
 using EE;
 using TeldaLio;
 using TeldaLio.Extensions;
-using LPUnidux;
+using static LPUnidux;
 using C = ShortLudoOnlineGameServiceConfig;
 using AnalyticsConstant = AnalyticsConstants;
 
@@ -576,7 +576,7 @@ public class ShortLudoOnlineGameService : IShortLudoGameService
         ShortLudoOnlineGameServiceUtils.ApplyMove(playerID, pegNumber, move, _myPlayerID, _PlayerIDMapping, _Dispatcher);
     }
     
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         ShortLudoOnlineGameServiceUtils.GetBotSelectedMove(playerID, moves, _PlayerIDMapping, _Dispatcher);
     }

@@ -131,7 +131,7 @@ public class MatchmakingTicker : MonoBehaviour {
     /// (time will be based on the matchmaking time duration of _flashDuration)
     /// </summary>
     /// <returns></returns>
-    private UniRx.IObservable<Unit> Flash()
+    private IObservable<Unit> Flash()
     {
         float t = 0;
         float animTime = 0;

@@ -3,7 +3,7 @@ using UnityEngine;
 using Zenject;
 using UnityEngine.UI;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 using System.Collections.Generic;
 using TeldaLio;
 using TMPro;

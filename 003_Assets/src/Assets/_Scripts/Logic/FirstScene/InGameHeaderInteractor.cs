@@ -1,5 +1,5 @@
 using System;
-using LPUnidux;
+using static LPUnidux;
 using UniRx;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using LPUnidux;
+using static LPUnidux;
 using TeldaLio;
 using UniRx;
 using UnityEngine;

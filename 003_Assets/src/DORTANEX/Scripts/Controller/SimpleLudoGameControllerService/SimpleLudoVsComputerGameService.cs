@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using Zenject;
-using LPUnidux;
+using static LPUnidux;
 using DORTANEX;
 
 public class SimpleLudoVsComputerGameService : ISimpleLudoGameService 
@@ -154,7 +154,7 @@ public class SimpleLudoVsComputerGameService : ISimpleLudoGameService
 		return (players);
 	}
 
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         SimpleLudoOfflineGameServiceUtils.GetBotSelectedMove(playerID, moves, _GameState, _Delegate);
     }

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using LPUnidux;
+using static LPUnidux;
 using UniRx;
 using Zenject;
 using LPUDomain;

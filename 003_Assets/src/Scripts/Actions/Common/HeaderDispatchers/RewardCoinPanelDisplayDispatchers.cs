@@ -1,4 +1,4 @@
-using LPUnidux;
+using static LPUnidux;
 using Unidux;
 
 public static class RewardCoinPanelDisplay

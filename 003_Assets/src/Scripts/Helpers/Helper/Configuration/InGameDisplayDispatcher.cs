@@ -1,4 +1,4 @@
-using LPUnidux;
+using static LPUnidux;
 using UnityEngine;
 
 public static class InGameHeaderDisplayActions

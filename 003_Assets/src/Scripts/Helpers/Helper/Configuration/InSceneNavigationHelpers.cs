@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LPUnidux;
+using static LPUnidux;
 
 public static class NavigateFromInGameHeader
 {

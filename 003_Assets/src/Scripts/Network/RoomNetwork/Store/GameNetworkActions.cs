@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using LPUnidux;
+using static LPUnidux;
 using TeldaLio;
 
 public static class GameNetworkActions

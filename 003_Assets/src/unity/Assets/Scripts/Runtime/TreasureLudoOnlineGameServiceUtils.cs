@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 
 public static class TreasureLudoOnlineGameServiceUtils
 {
@@ -71,7 +71,7 @@ public static class TreasureLudoOnlineGameServiceUtils
         _Delegate.GameWon(playerID, playerGemMap);
     }
 
-    static void SetCurrentMovesImpl(int playerID, List<UniRx.Tuple<int, List<int>>> moves, bool sameOffsetForPegs, bool allPegsLocked , float getTimeLeft, ITreasureLudoGameServiceDelegate _Delegate)
+    static void SetCurrentMovesImpl(int playerID, List<Tuple<int, List<int>>> moves, bool sameOffsetForPegs, bool allPegsLocked , float getTimeLeft, ITreasureLudoGameServiceDelegate _Delegate)
     {
         if(LPStore.State.GameResumeAndAutoPlayState.IsAutoPlayOn)
         {
@@ -101,7 +101,7 @@ public static class TreasureLudoOnlineGameServiceUtils
         ResetRollStartTime();
     }
 
-    static void MovePegImpl(int playerID, int pegNumber, int move, List<int> diceHistory, List<UniRx.Tuple<int, int>> cutPegs,
+    static void MovePegImpl(int playerID, int pegNumber, int move, List<int> diceHistory, List<Tuple<int, int>> cutPegs,
         bool rollAgain, bool isGemPosition, bool leftGemPosition, bool isChestPosition, int gems, List<int> winnersSoFar, bool enteredHomeOffset, bool enteredSafeCell, bool leftSafeCell, ITreasureLudoGameServiceDelegate _Delegate, Action ResetRollStartTime, bool otherPlayer)
     {
         if (!otherPlayer)
@@ -122,7 +122,7 @@ public static class TreasureLudoOnlineGameServiceUtils
         ResetRollStartTime();
     }
 
-    static void ApplyBotMoveImpl(int playerID, UniRx.Tuple<int, List<int>> moves, ITreasureLudoGameServiceDelegate _Delegate)
+    static void ApplyBotMoveImpl(int playerID, Tuple<int, List<int>> moves, ITreasureLudoGameServiceDelegate _Delegate)
     {
         _Delegate.ApplyBotMove(playerID, moves);
     }
@@ -189,7 +189,7 @@ public static class TreasureLudoOnlineGameServiceUtils
         var sameOffset = Convert.ToBoolean(payload[C.KEY_IS_SAME_OFFSET_FOR_PLAYER]);
         var allPegsLocked = Convert.ToBoolean(payload[C.KEY_ALL_PEGS_LOCKED]);
 
-        var movesList = new List<UniRx.Tuple<int, List<int>>>();
+        var movesList = new List<Tuple<int, List<int>>>();
         var movesMap = new Dictionary<int, List<int>>();
         var movesListJSON = payload[C.KEY_PEG_MOVES] as List<object>;
         foreach (var item in movesListJSON)
@@ -208,11 +208,11 @@ public static class TreasureLudoOnlineGameServiceUtils
         {
             if (movesMap.ContainsKey(pegNumber))
             {
-                movesList.Add(new UniRx.Tuple<int, List<int>>(pegNumber, movesMap[pegNumber]));
+                movesList.Add(new Tuple<int, List<int>>(pegNumber, movesMap[pegNumber]));
             }
             else
             {
-                movesList.Add(new UniRx.Tuple<int, List<int>>(pegNumber, new List<int>()));
+                movesList.Add(new Tuple<int, List<int>>(pegNumber, new List<int>()));
             }
         }
 
@@ -251,7 +251,7 @@ public static class TreasureLudoOnlineGameServiceUtils
         var leftSafeCell = Convert.ToBoolean(payload[C.KEY_LEFT_SAFE_CELL]);
 
 
-        List<UniRx.Tuple<int, int>> cutPegs = new List<UniRx.Tuple<int, int>>();
+        List<Tuple<int, int>> cutPegs = new List<Tuple<int, int>>();
         var cutPegsJSON = payload[C.KEY_CUT_PEGS] as List<object>;
         List<int> diceHistory = new List<int>();
         var diceHistoryJSON = payload[C.KEY_DICE_HISTORY] as List<object>;
@@ -264,7 +264,7 @@ public static class TreasureLudoOnlineGameServiceUtils
             var cutPegMap = item as Dictionary<string, object>;
             int cutPegNumber = Convert.ToInt32(cutPegMap[C.KEY_PEG_NUMBER]);
             int cutPlayerPosition = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(cutPegMap[C.KEY_TO_SERVER_PLAYER_ID]));
-            cutPegs.Add(new UniRx.Tuple<int, int>(cutPlayerPosition, cutPegNumber));
+            cutPegs.Add(new Tuple<int, int>(cutPlayerPosition, cutPegNumber));
         }
 
         var isGemPosition = Convert.ToBoolean(payload[C.KEY_IS_GEMSPOSITION]);
@@ -298,7 +298,7 @@ public static class TreasureLudoOnlineGameServiceUtils
         }
 
         var _playerID = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(payload[C.KEY_SERVER_PLAYER_ID]));
-        ApplyBotMoveImpl(_playerID, new UniRx.Tuple<int, List<int>>(pegNumber, moves), _Delegate);
+        ApplyBotMoveImpl(_playerID, new Tuple<int, List<int>>(pegNumber, moves), _Delegate);
     }
 
     public static void GameWon(Dictionary<string, object> payload, PlayerIDMapping _PlayerIDMapping, ITreasureLudoGameServiceDelegate _Delegate, WebsocketMessageDispatcher _Dispatcher)
@@ -386,7 +386,7 @@ public static class TreasureLudoOnlineGameServiceUtils
         }
     }
 
-    public static void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves, PlayerIDMapping _PlayerIDMapping, WebsocketMessageDispatcher _Dispatcher)
+    public static void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves, PlayerIDMapping _PlayerIDMapping, WebsocketMessageDispatcher _Dispatcher)
     {
         List<Dictionary<string, object>> moveList = new List<Dictionary<string, object>>();
         foreach (var item in moves)

@@ -6,7 +6,7 @@ using Zenject;
 using static ModesState;
 using UnityEngine.UI;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 
 public class NewModeScreenInteractor : MonoBehaviour, INavigable
 {

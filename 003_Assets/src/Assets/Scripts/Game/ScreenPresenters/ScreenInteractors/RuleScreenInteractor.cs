@@ -4,7 +4,7 @@ using TeldaLio;
 using System;
 using Zenject;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 
 public class RuleScreenInteractor : MonoBehaviour, INavigable {
 

@@ -1,5 +1,5 @@
 using Unidux;
-using LPUnidux;
+using static LPUnidux;
 
 public static class ToggleTreasureGameDisplay
 {

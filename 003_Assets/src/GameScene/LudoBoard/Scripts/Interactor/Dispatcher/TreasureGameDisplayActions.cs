@@ -1,4 +1,4 @@
-using LPUnidux;
+using static LPUnidux;
 
 public static class TreasureGameDisplayActions 
 {

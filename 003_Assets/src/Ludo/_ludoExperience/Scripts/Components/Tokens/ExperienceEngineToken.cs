@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LPUnidux;
+using static LPUnidux;
 using EE.AudioSystem;
 
 using forRebuild;

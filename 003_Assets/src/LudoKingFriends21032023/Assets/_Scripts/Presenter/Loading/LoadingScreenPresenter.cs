@@ -4,7 +4,7 @@ using Zenject;
 using UniRx;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using LPUnidux;
+using static LPUnidux;
 using TMPro;
 using CoreSDKANDROID;
 using MMAnalytics;

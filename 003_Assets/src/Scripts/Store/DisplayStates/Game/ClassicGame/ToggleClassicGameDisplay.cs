@@ -1,5 +1,5 @@
 using System;
-using LPUnidux;
+using static LPUnidux;
 using Unidux;
 
 public static class ToggleClassicGameDisplay

@@ -1,6 +1,6 @@
 using System;
 
-using LPUnidux;
+using static LPUnidux;
 
 public static class GameSoundActions
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
 using Gameplay;
-using LPUnidux;
+using static LPUnidux;
 using UnityEngine.Purchasing.Extension;
 using UniRx;
 using UnityEngine;
@@ -401,7 +401,7 @@ public class SimpleLudoPrivateGameService : ISimpleLudoGameService
           _Dispatcher
         );
     }
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         SimpleLudoOnlineGameServiceUtils.GetBotSelectedMove(
           playerID,

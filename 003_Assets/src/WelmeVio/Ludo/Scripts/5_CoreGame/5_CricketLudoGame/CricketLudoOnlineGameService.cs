@@ -5,7 +5,7 @@ using BestHTTP.JSON;
 using UnityEngine;
 using UniRx;
 using Zenject;
-using LPUnidux;
+using static LPUnidux;
 using TeldaLio;
 using TeldaLio.ModelGamePlay;
 using LPUnidux.LPStore.State;
@@ -570,7 +570,7 @@ public class CricketLudoOnlineGameService : ICricketLudoGameService
         throw new NotSupportedException();
     }
 
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         CricketLudoOnlineGameServiceUtils.GetBotSelectedMove(playerID, moves, _PlayerIDMapping, _Dispatcher);
     }

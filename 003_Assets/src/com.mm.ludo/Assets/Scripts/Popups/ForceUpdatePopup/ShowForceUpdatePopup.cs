@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LPUnidux;
+using static LPUnidux;
 using TeldaLio;
 using MMStore;
 using Unidux;

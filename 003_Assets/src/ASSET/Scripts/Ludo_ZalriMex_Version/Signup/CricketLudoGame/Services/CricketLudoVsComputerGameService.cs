@@ -93,7 +93,7 @@ public class CricketLudoVsComputerGameService : ICricketLudoGameService
     public void GetCurrentMoves(int playerID)
     {
         CricketLudoOfflineGameServiceUtils.GetCurrentMovesUtil(playerID, _TotalTime, _ManualDelay, _BotDelay, _DiceRollStartTime, EnableInteraction(playerID), _EnableAutoTimeoutMove, _GameState, _Delegate, () => { ResetRollStartTime(); },
-            (bool enableInteraction, List<UniRx.Tuple<int, List<int>>> moves) =>
+            (bool enableInteraction, List<Tuple<int, List<int>>> moves) =>
             {
                 if (enableInteraction)
                 {
@@ -154,7 +154,7 @@ public class CricketLudoVsComputerGameService : ICricketLudoGameService
         throw new NotImplementedException();
     }
 
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         CricketLudoOfflineGameServiceUtils.GetBotSelectedMove(playerID, moves, _SafeCellOffsets, _RunoutOffset, _FreeHitOffset, _GameState, _Delegate);
     }

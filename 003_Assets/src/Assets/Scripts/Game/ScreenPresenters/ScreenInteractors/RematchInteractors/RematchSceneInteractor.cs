@@ -5,7 +5,7 @@ using UnityEngine;
 using Zenject;
 using System.Linq;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 
 public class RematchSceneInteractor : MonoBehaviour, INavigable
 {
@@ -58,8 +58,8 @@ public class RematchSceneInteractor : MonoBehaviour, INavigable
         {
             object WinnerScore = context[GameSummaryUtils.SummaryStrings.KEY_PLAYER_SCORES];
 
-            Dictionary<int, UniRx.Tuple<int,int>> score = new Dictionary<int, UniRx.Tuple<int, int>>();
-            score = WinnerScore as Dictionary<int, UniRx.Tuple<int,int>>;
+            Dictionary<int, Tuple<int,int>> score = new Dictionary<int, Tuple<int, int>>();
+            score = WinnerScore as Dictionary<int, Tuple<int,int>>;
 
             selfUserInfo.score = score[0].Item1.ToString()+"/"+score[0].Item2.ToString();
             onlineUserInfo.score = score[1].Item1.ToString()+"/"+score[1].Item2.ToString();

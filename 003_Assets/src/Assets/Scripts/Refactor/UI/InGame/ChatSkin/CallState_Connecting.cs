@@ -1,6 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using LPUnidux;
+using static LPUnidux;
 public class CallState_Connecting : CallStatusControlFSM<CallStatus>.ICallStatusState<CallStatus>
 {
     CallStatusControl _control = null;

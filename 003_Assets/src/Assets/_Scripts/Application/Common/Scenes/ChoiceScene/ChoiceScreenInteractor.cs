@@ -4,7 +4,7 @@ using UniRx;
 using System.Collections.Generic;
 using TeldaLio;
 using Zenject;
-using LPUnidux;
+using static LPUnidux;
 
 
 public class ChoiceScreenInteractor : MonoBehaviour, INavigable {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UniRx;
 using System.Collections.Generic;
 using TeldaLio;
-using LPUnidux;
+using static LPUnidux;
 using Zenject;
 public class CricketGameInteractor : MonoBehaviour, INavigable
 {

@@ -1,7 +1,7 @@
 using System;
 using Unidux;
 using UnityEngine;
-using LPUnidux;
+using static LPUnidux;
 
 public static class ToggleTintOverlayStatusForLoadingScene
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EE;
-using LPUnidux;
+using static LPUnidux;
 using LudoGame;
 using UniRx;
 using UnityEngine;
@@ -92,7 +92,7 @@ public class ShortLudoVsComputerGameService : IShortLudoGameService
 		ShortLudoOfflineGameServiceUtils.GetCurrentMovesUtil(playerID, _TotalTime, _ManualDelay, _BotDelay, _DiceRollStartTime, EnableInteraction(playerID), _EnableAutoTimeoutMove, _GameState, _Delegate, delegate
 		{
 			ResetRollStartTime();
-		}, delegate(bool enableInteraction, List<UniRx.Tuple<int, List<int>>> moves, bool cantEnterHomeStretch)
+		}, delegate(bool enableInteraction, List<Tuple<int, List<int>>> moves, bool cantEnterHomeStretch)
 		{
 			if (enableInteraction)
 			{
@@ -161,7 +161,7 @@ public class ShortLudoVsComputerGameService : IShortLudoGameService
 		return array3;
 	}
 
-	public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+	public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
 	{
 		ShortLudoOfflineGameServiceUtils.GetBotSelectedMove(playerID, moves, _GameState, _Delegate);
 	}

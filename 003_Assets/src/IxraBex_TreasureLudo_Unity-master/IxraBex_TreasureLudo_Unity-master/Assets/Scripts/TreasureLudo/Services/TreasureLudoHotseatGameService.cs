@@ -136,7 +136,7 @@ public class TreasureLudoHotseatGameService : ITreasureLudoGameService
     {
     }
 
-    public void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves)
+    public void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves)
     {
         TreasureLudoOfflineGameServiceUtils.GetBotSelectedMove(playerID, moves, _ChestPositions, _GemPositions, _GameState, _Delegate);
     }

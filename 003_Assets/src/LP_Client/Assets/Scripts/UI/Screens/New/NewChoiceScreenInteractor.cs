@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Firebase.Analytics;
 using Braneno;
 using Braneno.Cricket;
-using LPUnidux;
+using static LPUnidux;
 using TeldaLio;
 using UniRx;
 using UnityEngine;

@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 using System.Collections.Generic;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 
 public class AudioChatController : MonoBehaviour
 {

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zenject;
 using Debug = UnityEngine.Debug;
-using LPUnidux;
+using static LPUnidux;
 using System.Runtime.CompilerServices;
 
 public class IntroScreenPresenter : MonoBehaviour, IDisposable

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System;
 using UnityEngine.SceneManagement;
 using Unidux;
-using LPUnidux;
+using static LPUnidux;
 
 public static class RematchActionDispatcher
 {

@@ -1,6 +1,6 @@
 using System;
 using Unidux;
-using LPUnidux;
+using static LPUnidux;
 
 public static class RuleScreenDisplayActions
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LPUnidux;
+using static LPUnidux;
 using Assets.Scripts.Lib;
 using MoreMountains.NiceVibrations;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UniRx;
-using LPUnidux;
+using static LPUnidux;
 
 public static class CricketLudoOnlineGameServiceUtils
 {
@@ -47,14 +47,14 @@ public static class CricketLudoOnlineGameServiceUtils
             _Delegate.SwitchPlayerTurn(toPlayerId, fromPlayerID, false, C.GamePlay._TIMER_TOTAL_TIME, C.GamePlay._MANUAL_DELAY, C.GamePlay._BOT_DELAY, C.GamePlay._ENABLE_AUTO_MOVE, C.GamePlay._SHOW_TIMER, C.GamePlay._TIMER_TOTAL_TIME);
     }
 
-    static void SetCurrentMovesImpl(int playerID, List<UniRx.Tuple<int, List<int>>> moves, bool sameOffsetForPegs, bool allPegsLocked, float getTimeLeft, ICricketLudoGameServiceDelegate _Delegate)
+    static void SetCurrentMovesImpl(int playerID, List<Tuple<int, List<int>>> moves, bool sameOffsetForPegs, bool allPegsLocked, float getTimeLeft, ICricketLudoGameServiceDelegate _Delegate)
     {
         if (LPStore.State.GameResumeAndAutoPlayState.IsAutoPlayOn)
             getTimeLeft = 1;
         _Delegate.SetCurrentMoves(playerID, moves, sameOffsetForPegs, allPegsLocked, getTimeLeft, true);
     }
 
-    static void MovePegImpl(int playerID, int pegNumber, int steps, List<int> diceHistory, List<UniRx.Tuple<int, int>> cutPegs, List<UniRx.Tuple<int, List<int>>> cutPegUpdatedWicketScore, bool rollDiceAgain, bool rollFreeHit, bool isRunout, List<int> winnersSoFar, int score, List<int> scoreHistory, int wicketsFallen, bool wonAlready, bool enteredSafeCell, bool leftSafeCell, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, ICricketLudoGameServiceDelegate _Delegate, Action resetTimer, bool otherPlayer)
+    static void MovePegImpl(int playerID, int pegNumber, int steps, List<int> diceHistory, List<Tuple<int, int>> cutPegs, List<Tuple<int, List<int>>> cutPegUpdatedWicketScore, bool rollDiceAgain, bool rollFreeHit, bool isRunout, List<int> winnersSoFar, int score, List<int> scoreHistory, int wicketsFallen, bool wonAlready, bool enteredSafeCell, bool leftSafeCell, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, ICricketLudoGameServiceDelegate _Delegate, Action resetTimer, bool otherPlayer)
     {
         if (!otherPlayer)
         {
@@ -84,12 +84,12 @@ public static class CricketLudoOnlineGameServiceUtils
         ResetRollTime();
     }
 
-    static void GameWonImpl(int playerID, Dictionary<int, UniRx.Tuple<int, int>> playerScoreWicketMap, ICricketLudoGameServiceDelegate _Delegate)
+    static void GameWonImpl(int playerID, Dictionary<int, Tuple<int, int>> playerScoreWicketMap, ICricketLudoGameServiceDelegate _Delegate)
     {
         _Delegate.GameWon(playerID, playerScoreWicketMap);
     }
 
-    static void HandleGameTieImpl(int playerIDToEndTurn, List<int> winnerPlayerIDs, List<int> loserPlayerIDs, ICricketLudoGameServiceDelegate _Delegate, Dictionary<int, UniRx.Tuple<int, int>> player_score_wicket, bool TieViaAllout)
+    static void HandleGameTieImpl(int playerIDToEndTurn, List<int> winnerPlayerIDs, List<int> loserPlayerIDs, ICricketLudoGameServiceDelegate _Delegate, Dictionary<int, Tuple<int, int>> player_score_wicket, bool TieViaAllout)
     {
         _Delegate.GameTie(playerIDToEndTurn, winnerPlayerIDs, loserPlayerIDs, TieViaAllout, player_score_wicket);
     }
@@ -99,7 +99,7 @@ public static class CricketLudoOnlineGameServiceUtils
         _Delegate.UpdateBallsLeft(ballsLeft);
     }
 
-    static void ApplyBotMoveImpl(int playerID, UniRx.Tuple<int, List<int>> moves, ICricketLudoGameServiceDelegate _Delegate)
+    static void ApplyBotMoveImpl(int playerID, Tuple<int, List<int>> moves, ICricketLudoGameServiceDelegate _Delegate)
     {
         _Delegate.ApplyBotMove(playerID, moves);
     }
@@ -220,7 +220,7 @@ public static class CricketLudoOnlineGameServiceUtils
         int playerID = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(payload[C.KEY_SERVER_PLAYER_ID]));
         bool sameOffsetForPegs = Convert.ToBoolean(payload[C.KEY_IS_SAME_OFFSET_FOR_PLAYER]);
         bool allPegsLocked = Convert.ToBoolean(payload[C.KEY_ALL_PEGS_LOCKED]);
-        List<UniRx.Tuple<int, List<int>>> moves = new List<UniRx.Tuple<int, List<int>>>();
+        List<Tuple<int, List<int>>> moves = new List<Tuple<int, List<int>>>();
         Dictionary<int, List<int>> _moves = new Dictionary<int, List<int>>();
         List<object> _Moves = payload[C.KEY_PEG_MOVES] as List<object>;
 
@@ -242,9 +242,9 @@ public static class CricketLudoOnlineGameServiceUtils
         for (int i = 0; i < 4; ++i)
         {
             if (_moves.ContainsKey(i))
-                moves.Add(new UniRx.Tuple<int, List<int>>(i, _moves[i]));
+                moves.Add(new Tuple<int, List<int>>(i, _moves[i]));
             else
-                moves.Add(new UniRx.Tuple<int, List<int>>(i, new List<int>()));
+                moves.Add(new Tuple<int, List<int>>(i, new List<int>()));
         }
 
         if (playerID == _myPlayerID)
@@ -284,8 +284,8 @@ public static class CricketLudoOnlineGameServiceUtils
             scoreHistory.Add(Convert.ToInt32(_score));
         }
 
-        List<UniRx.Tuple<int, int>> cutPegs = new List<UniRx.Tuple<int, int>>();
-        List<UniRx.Tuple<int, List<int>>> cutPegsUpdatedWicketScore = new List<UniRx.Tuple<int, List<int>>>();
+        List<Tuple<int, int>> cutPegs = new List<Tuple<int, int>>();
+        List<Tuple<int, List<int>>> cutPegsUpdatedWicketScore = new List<Tuple<int, List<int>>>();
         List<object> _cutPegs = payload[C.KEY_CUT_PEGS] as List<object>;
 
         foreach (object p in _cutPegs)
@@ -296,8 +296,8 @@ public static class CricketLudoOnlineGameServiceUtils
             int tempWickets = Convert.ToInt32(cutPeg[C.KEY_WICKETS]);
             int tempScore = Convert.ToInt32(cutPeg[C.KEY_SCORE]);
 
-            cutPegs.Add(new UniRx.Tuple<int, int>(cutPlayerID, cutPegNumber));
-            cutPegsUpdatedWicketScore.Add(new UniRx.Tuple<int, List<int>>(cutPlayerID, new List<int>() { tempWickets, tempScore }));
+            cutPegs.Add(new Tuple<int, int>(cutPlayerID, cutPegNumber));
+            cutPegsUpdatedWicketScore.Add(new Tuple<int, List<int>>(cutPlayerID, new List<int>() { tempWickets, tempScore }));
         }
 
         List<int> winnersSoFar = new List<int>();
@@ -339,7 +339,7 @@ public static class CricketLudoOnlineGameServiceUtils
     public static void GameWon(Dictionary<string, object> payload, PlayerIDMapping _PlayerIDMapping, ICricketLudoGameServiceDelegate _Delegate, WebsocketMessageDispatcher _Dispatcher)
     {
         int playerID = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(payload[C.KEY_SERVER_PLAYER_ID]));
-        Dictionary<int, UniRx.Tuple<int, int>> playerScoreWicketMap = new Dictionary<int, UniRx.Tuple<int, int>>();
+        Dictionary<int, Tuple<int, int>> playerScoreWicketMap = new Dictionary<int, Tuple<int, int>>();
         Dictionary<string, object> player_Score_Wickets = payload[C.KEY_PLAYER_SCORE_WICKETS] as Dictionary<string, object>;
 
         if (Convert.ToBoolean(payload[C.KEY_IS_WINNER]))
@@ -355,7 +355,7 @@ public static class CricketLudoOnlineGameServiceUtils
             Dictionary<string, object> tempDict = player_Score_Wickets[id] as Dictionary<string, object>;
             int score = Convert.ToInt32(tempDict[C.KEY_SCORE]);
             int wickets = Convert.ToInt32(tempDict[C.KEY_WICKETS]);
-            playerScoreWicketMap[_PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(id))] = new UniRx.Tuple<int, int>(score, wickets);
+            playerScoreWicketMap[_PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(id))] = new Tuple<int, int>(score, wickets);
         }
 
         GameWonImpl(playerID, playerScoreWicketMap, _Delegate);
@@ -364,7 +364,7 @@ public static class CricketLudoOnlineGameServiceUtils
     public static void HandleGameTie(Dictionary<string, object> payload, PlayerIDMapping _PlayerIDMapping, ICricketLudoGameServiceDelegate _Delegate)
     {
         List<int> winnerIDs = new List<int>();
-        Dictionary<int, UniRx.Tuple<int, int>> player_Score_Wickets = new Dictionary<int, UniRx.Tuple<int, int>>();
+        Dictionary<int, Tuple<int, int>> player_Score_Wickets = new Dictionary<int, Tuple<int, int>>();
 
         foreach (object id in payload[C.KEY_WINNER_SERVER_PLAYER_IDS] as List<object>)
         {
@@ -389,7 +389,7 @@ public static class CricketLudoOnlineGameServiceUtils
             int score = Convert.ToInt32(tempDict[C.KEY_SCORE]);
             int wickets = Convert.ToInt32(tempDict[C.KEY_WICKETS]);
 
-            player_Score_Wickets[_PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(id))] = new UniRx.Tuple<int, int>(score, wickets);
+            player_Score_Wickets[_PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(id))] = new Tuple<int, int>(score, wickets);
         }
 
         HandleGameTieImpl(playerIDToEndTurn, winnerIDs, loserIDs, _Delegate, player_Score_Wickets, Convert.ToBoolean(payload[C.KEY_TIE_AFTER_ALLOUT]));
@@ -415,7 +415,7 @@ public static class CricketLudoOnlineGameServiceUtils
         }
 
         int playerID = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(payload[C.KEY_SERVER_PLAYER_ID]));
-        ApplyBotMoveImpl(playerID, new UniRx.Tuple<int, List<int>>(pegNumber, offsets), _Delegate);
+        ApplyBotMoveImpl(playerID, new Tuple<int, List<int>>(pegNumber, offsets), _Delegate);
     }
 
     public static void OnReceivedEmoji(Dictionary<string, object> payload, PlayerIDMapping _PlayerIDMapping, ICricketLudoGameServiceDelegate _Delegate)
@@ -519,11 +519,11 @@ public static class CricketLudoOnlineGameServiceUtils
         _Dispatcher.SendGamePayload(C.TYPE_GAME_TIE, requestDict);
     }
 
-    public static void GetBotSelectedMove(int playerID, List<UniRx.Tuple<int, List<int>>> moves, PlayerIDMapping _PlayerIDMapping, WebsocketMessageDispatcher _Dispatcher)
+    public static void GetBotSelectedMove(int playerID, List<Tuple<int, List<int>>> moves, PlayerIDMapping _PlayerIDMapping, WebsocketMessageDispatcher _Dispatcher)
     {
         List<Dictionary<string, object>> pegMoves = new List<Dictionary<string, object>>();
 
-        foreach (UniRx.Tuple<int, List<int>> move in moves)
+        foreach (Tuple<int, List<int>> move in moves)
         {
             Dictionary<string, object> _move = new Dictionary<string, object>();
             _move[C.KEY_PEG_NUMBER] = move.Item1;

@@ -7,7 +7,7 @@ using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Android;
-using LPUnidux;
+using static LPUnidux;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Utf8Json;
