@@ -271,7 +271,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract || type == typeof(Component)) return null;
-                if (type == typeof(Transform)) return new GameObject(name).transform;
+                if (typeof(Transform).IsAssignableFrom(type)) return new GameObject(name).transform;
                 return new GameObject(name).AddComponent(type);
             }
             if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)

@@ -23,7 +23,7 @@ namespace UnityEngine
             this.name = name;
             scene = SceneManagement.SceneManager.SceneBeingBuilt;
             All.Add(this);
-            transform = (Transform)AddComponent(typeof(Transform));
+            transform = (Transform)AddComponent(typeof(RectTransform));
             foreach (Type t in components) AddComponent(t);
         }
 
