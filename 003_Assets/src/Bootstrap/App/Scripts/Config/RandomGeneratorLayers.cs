@@ -1,0 +1,7 @@
+/// <summary>
+/// The independent random streams of CustomRandomGenerator, one per layer.
+/// </summary>
+public enum RandomGeneratorLayers
+{
+    Gameplay
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public enum ShortLudoTurnPhase {
+	DICE_ROLL,
+	MOVE_PEG
+}
