@@ -28,7 +28,7 @@ namespace UnityEngine
         }
 
         public bool activeSelf { get { return active; } }
-        public bool activeInHierarchy { get { return !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+        public bool activeInHierarchy { get { return !destroyed && active && (transform == null || transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public bool isStatic { get; set; }
 
         public void SetActive(bool value)

@@ -9,7 +9,7 @@ namespace UnityEngine
     public class Object
     {
         static int nextId = 1;
-        readonly int instanceId = nextId++;
+        int instanceId = nextId++;
         internal bool destroyed;
 
         public string name { get; set; } = "";
@@ -35,6 +35,8 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Engine.Later(t, () => DestroyImmediate(obj));
         }
+        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
+        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
@@ -81,7 +83,7 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
-                Object copy = (Object)original.MemberwiseClone();
+                Object copy = original.ShallowCopy();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -105,7 +107,12 @@ namespace UnityEngine
                         f.SetValue(c, mapped);
         }
 
-        internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
+        internal Object ShallowCopy()
+        {
+            var copy = (Object)MemberwiseClone();
+            copy.instanceId = nextId++;
+            return copy;
+        }
     }
 
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }

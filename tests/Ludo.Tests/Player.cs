@@ -7,21 +7,20 @@ using Xunit;
 
 namespace Ludo.Tests
 {
-    /// <summary>A fresh player for each test: no objects, the clock at zero, its own data folder.</summary>
+    /// <summary>A fresh player for each test: no objects, the clock at zero. The data folder is one for the run, as the SDK's singletons keep it.</summary>
     public abstract class Player : IDisposable
     {
-        protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "ludo-test-" + Guid.NewGuid().ToString("N"));
+        public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "ludo-test-" + Guid.NewGuid().ToString("N"));
 
         protected Player()
         {
-            Engine.Reset();
             Application.DataFolder = DataFolder;
+            Engine.Reset();
         }
 
         public virtual void Dispose()
         {
             Engine.Reset();
-            try { Directory.Delete(DataFolder, true); } catch (IOException) { }
         }
     }
 }

@@ -76,7 +76,7 @@ public static class SimpleLudoOfflineGameServiceUtils
         int selectedMove = -1;
         var moveOptions = moves.Where((pm) => pm.Item2.Count > 0).Select((pm) => pm).ToList();
 
-        if (PersistentDB.getInstance().Get<int>(HardCodedExperiments.SMART_BOT) == 1)
+        if (PersistentDB.getInstance().Get<int>(HardCodedExperiments.SMART_BOT, 0) == 1)
         {
             selectedMove = GetBestTokenToMove(playerID, moveOptions, _GameState);
         }
@@ -201,7 +201,7 @@ public static class SimpleLudoOfflineGameServiceUtils
     public static int HandleBiasedDiceRoll(int playerID, SimpleLudoGameState _GameState)
     {
         int movingNumber = -1;
-        if (State.Mode.CurrentMode == ModesState.Modes.FULL)
+        if (State.Mode.CurrentMode == ModesState.Modes.CLASSIC)
         {
             int isFirstPlayOfGame = PlayerPrefs.GetInt(State.Mode.CurrentMode.ToString());
             if (isFirstPlayOfGame != 1)
@@ -210,7 +210,7 @@ public static class SimpleLudoOfflineGameServiceUtils
                 return 6;
             }
         }
-        int diceBiasFlag = PersistentDB.getInstance().Get<int>(HardCodedExperiments.DICE_BIAS);
+        int diceBiasFlag = PersistentDB.getInstance().Get<int>(HardCodedExperiments.DICE_BIAS, 0);
         int goodDice = UnityEngine.Random.Range(2, 6);
         int bad = UnityEngine.Random.Range(1, 3);
         int diceProbability = UnityEngine.Random.Range(1, 11);
@@ -420,7 +420,7 @@ public static class SimpleLudoOfflineGameServiceUtils
     public static void CreateGameUtil(PlayerProfile[] playerProfiles, PlayerSetupType pst, SimpleLudoGameState _GameState, ISimpleLudoGameServiceDelegate _Delegate, System.Action<bool, string> onCreate, bool fromFile)
     {
         AnalyticsState.getInstance().ResetGameplayData();
-        AnalyticsState.getInstance()._isSmartBot = PersistentDB.getInstance().Get<int>(HardCodedExperiments.SMART_BOT) == 1;
+        AnalyticsState.getInstance()._isSmartBot = PersistentDB.getInstance().Get<int>(HardCodedExperiments.SMART_BOT, 0) == 1;
 
         switch ((PlayerSetupType)pst)
         {

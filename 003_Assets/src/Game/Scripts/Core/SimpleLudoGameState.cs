@@ -273,6 +273,8 @@ public class SimpleLudoGameState : ScriptableObject
 
 	public const int PegCounts = 4;
 	public const int DoorStepCellOffset = 1;
+	public const int PLAYER_COUNT = 4;
+	public const int PLAYER_PEG_COUNT = PegCounts;
 
 	private int _CurrentTurnPlayerID = 0;
 	private SimpleLudoTurnPhase _CurrentTurnPhase;

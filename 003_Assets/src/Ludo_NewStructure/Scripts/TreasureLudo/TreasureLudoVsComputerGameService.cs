@@ -39,7 +39,7 @@ public class TreasureLudoVsComputerGameService : ITreasureLudoGameService {
 
     public void CreateGame(PlayerSetupType pst, Action<bool , string> onCreate ,string roomCode = "" , bool fromFile = false) {
         TreasureLudoOfflineGameServiceUtils.CreateGameUtil(GetPlayerProfiles(
-            pst.GetPlayerCountVsComputer()),
+            PlayerSetupTypeUtils.GetPlayerCountVsComputer(pst)),
             _GemPositions,
             _ChestPositions,
             pst,

@@ -7,7 +7,7 @@ using UnityEngine;
 using static LPUnidux;
 using UnityEngine.SceneManagement;
 using MoreMountains.NiceVibrations;
-using static TeldaLio.PersistentDB;
+using TeldaLio;
 using PP.Utils;
 
 /// <summary>
@@ -461,7 +461,7 @@ public class ShortLudoGameController : IGameController, IShortLudoGameServiceDel
         }
         else
         {
-            _Service.CreateGame(_PlayerSetupType, onPrepared, roomCode);
+            _Service.CreateGame(_PlayerSetupType, onPrepared, roomCode, false);
 
         }
 

@@ -9,8 +9,6 @@ using EE;
 using TeldaLio;
 using TeldaLio.Extensions;
 using static LPUnidux;
-using C = ShortLudoOnlineGameServiceConfig;
-using AnalyticsConstant = AnalyticsConstants;
 
 public class ShortLudoOnlineGameService : IShortLudoGameService
 {
@@ -118,7 +116,7 @@ public class ShortLudoOnlineGameService : IShortLudoGameService
         };
 
         Action matchMakingDoneOrWaitForOpponentAction = () => {
-            MatchMakingOnlineModeActions.DispatchMatchMakingInfo(true);
+            MatchMakingOnlineModeActions.DispatchMatchMakingInfo(true, null);
             if (!LPState.rematchState.isRematch) {
                 LoadingScreenOnlineModeActions.DispatchMatchMakingDone();
             }

@@ -475,8 +475,7 @@ public static class CricketLudoOfflineGameServiceUtils
         {
             if (!fromFile) {
                 _Delegate.StartGame(ballsForMatch, pst, playerProfiles, null,
-                    runoutOffset: runoutOffset, freeHitOffset: freeHitOffset, enableInteraction: false, _TotalTime: null,
-                    _ManualDelay: null, _BotDelay: null);
+                    runOutOffsets: runoutOffset, freeHitOffsets: freeHitOffset, isResumeGame: false);
             }
         }).Subscribe();
         _GameState.SetupPlayerID(0, CricketLudoPlayerPosition.BOTTOM_LEFT);
@@ -494,8 +493,7 @@ public static class CricketLudoOfflineGameServiceUtils
         {
             if (!fromFile) {
                 _Delegate.StartGame(ballsForMatch, pst, playerProfiles, null,
-                    runoutOffset: runoutOffset, freeHitOffset: freeHitOffset, enableInteraction: false, _TotalTime: null,
-                    _ManualDelay: null, _BotDelay: null);
+                    runOutOffsets: runoutOffset, freeHitOffsets: freeHitOffset, isResumeGame: false);
             }
         }).Subscribe();
         _GameState.SetupPlayerID(0, CricketLudoPlayerPosition.BOTTOM_LEFT);
@@ -514,8 +512,7 @@ public static class CricketLudoOfflineGameServiceUtils
         {
             if (!fromFile) {
                 _Delegate.StartGame(ballsForMatch, pst, playerProfiles, null,
-                    runoutOffset: runoutOffset, freeHitOffset: freeHitOffset, enableInteraction: false, _TotalTime: null,
-                    _ManualDelay: null, _BotDelay: null);
+                    runOutOffsets: runoutOffset, freeHitOffsets: freeHitOffset, isResumeGame: false);
             }
         }).Subscribe();
         _GameState.SetupPlayerID(0, CricketLudoPlayerPosition.BOTTOM_LEFT);

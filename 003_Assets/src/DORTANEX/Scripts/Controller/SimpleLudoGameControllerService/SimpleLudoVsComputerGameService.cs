@@ -5,6 +5,7 @@ using UnityEngine;
 using Zenject;
 using static LPUnidux;
 using DORTANEX;
+using EE;
 
 public class SimpleLudoVsComputerGameService : ISimpleLudoGameService 
 {

@@ -494,7 +494,7 @@ public class ExperienceEngineCricket : ExperienceEngine {
 
 		// Check for MHT
 		ExperienceEngineCell cell = GetCellFromRelativePos(playerId, thisToken.GetRelativePosition(), token);
-		HandleMultiTokenInCell(thisToken, cell);
+		HandleMultiTokenInCell(thisToken, cell, null);
 	}
 
 	void RemoveRunOutToken (int playerNumber, int token) {
@@ -515,7 +515,7 @@ public class ExperienceEngineCricket : ExperienceEngine {
 
 		// Check for MHT
 		ExperienceEngineCell cell = GetCellFromRelativePos(playerId, thisToken.GetRelativePosition(), token);
-		HandleMultiTokenInCell(thisToken, cell);
+		HandleMultiTokenInCell(thisToken, cell, null);
 	}
 
 	List<int> GetTiedPlayerIds () {

@@ -568,7 +568,7 @@ public class TreasureLudoGameController : IGameController, ITreasureLudoGameServ
     else
     {
 
-      _Service.CreateGame(_PlayerSetupType, onPrepared, roomCode);
+      _Service.CreateGame(_PlayerSetupType, onPrepared, roomCode, false);
     }
   }
 

@@ -562,7 +562,7 @@ namespace EE
             }
             else
             {
-                _Service.CreateGame(_PlayerSetupType, onPrepared, roomCode);
+                _Service.CreateGame(_PlayerSetupType, onPrepared, roomCode, false);
             }
         }
 

@@ -1,0 +1,28 @@
+using TeldaLio;
+
+/// <summary>
+/// Runs once the CoMa config is synced into memory: the game's hard-coded experiments (smart bots, dice biasing),
+/// whose defaults Bootstrap keeps in the PersistentDB, are overwritten by the CoMa experiments when CoMa has them.
+/// </summary>
+public static class ComaInMemOverwriter
+{
+	private static int NOT_IN_COMA = -1;
+
+	public static void UpdateInMem()
+	{
+		CoMaClient comaClient = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance());
+		Overwrite(comaClient, ComaStrings.COMA_EXPERIMENT_SMART_BOT, HardCodedExperiments.SMART_BOT);
+		Overwrite(comaClient, ComaStrings.COMA_EXPERIMENT_DICE_BIAS, HardCodedExperiments.DICE_BIAS);
+	}
+
+	private static void Overwrite(CoMaClient comaClient, string comaKey, string persistentKey)
+	{
+		int value = comaClient.Get<int>(comaKey, string.Empty, NOT_IN_COMA);
+		if (value == NOT_IN_COMA)
+		{
+			return;
+		}
+		PersistentDB.getInstance().Set(persistentKey, value, true);
+		MiviVo.Info("CoMa experiment ", comaKey, " overwrites ", persistentKey, " with ", value);
+	}
+}

@@ -1,0 +1,77 @@
+// A token (batsman) of the Cricket board (EE): opening, tie-breaker and free-hit animations, each with its length for the board to wait on.
+using UnityEngine;
+
+namespace EE
+{
+    public class ExperienceEngineTokenCricket : ExperienceEngineToken
+    {
+        [SerializeField]
+        private float openToCornerAnimDuration = 0.5f;
+
+        [SerializeField]
+        private float openToCellAnimDuration = 0.5f;
+
+        [SerializeField]
+        private float tieBreakerAnimDuration = 1f;
+
+        protected override void Awake()
+        {
+            // the token prefab held its player element, animator and sprite; a token made in code makes its own
+            if (GetComponent<Animator>() == null)
+            {
+                gameObject.AddComponent<Animator>();
+            }
+            if (GetComponentInChildren<SpriteRenderer>(true) == null)
+            {
+                gameObject.AddComponent<SpriteRenderer>();
+            }
+            ExperienceEnginePlayerElement playerElement = GetComponent<ExperienceEnginePlayerElement>();
+            if (playerElement == null)
+            {
+                playerElement = gameObject.AddComponent<ExperienceEnginePlayerElement>();
+            }
+            if (playerElement.GetSpriteGameObjects().Length == 0)
+            {
+                // as the editor does when the element is added: it takes the sprites to colour
+                gameObject.SendMessage("Reset");
+            }
+
+            base.Awake();
+        }
+
+        public float GetOpenToCornerAnimDuration()
+        {
+            return openToCornerAnimDuration;
+        }
+
+        public void OpenToCorner()
+        {
+            animator.SetTrigger("OpenToCorner");
+        }
+
+        public float GetOpenToCellAnimDuration()
+        {
+            return openToCellAnimDuration;
+        }
+
+        public void TieBreakerUnlock()
+        {
+            animator.SetTrigger("TieBreakerUnlock");
+        }
+
+        public float GetTieBreakerAnimDuration()
+        {
+            return tieBreakerAnimDuration;
+        }
+
+        public void ShowFreeHitVFX()
+        {
+            animator.SetBool("isFreeHit", true);
+        }
+
+        public void HideFreeHitVFX()
+        {
+            animator.SetBool("isFreeHit", false);
+        }
+    }
+}

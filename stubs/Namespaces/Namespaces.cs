@@ -1,0 +1,64 @@
+// Stand-in declarations of the namespaces that the game only imports (a `using` line) and takes no type from. Each holds one hidden type, because
+// a namespace with no type does not exist in the built Stubs assembly. (UnityEngine.Purchasing/Advertisements/Analytics: in UnityEngine/ImportedNamespaces.cs.)
+// Outside libraries imported but unused: DOTween, CodeStage Anti-Cheat, NiceVibrations, SimpleJSON, Utf8Json, I2 Localization, LeanCloud, ootii, Delight.
+namespace DG.Tweening { internal static class ImportOnly { } }
+namespace CodeStage.AntiCheat.ObscuredTypes { internal static class ImportOnly { } }
+namespace MoreMountains.NiceVibrations { internal static class ImportOnly { } }
+namespace SimpleJSON { internal static class ImportOnly { } }
+namespace Utf8Json { internal static class ImportOnly { } }
+namespace I2.Loc { internal static class ImportOnly { } }
+namespace LeanCloud { internal static class ImportOnly { } }
+namespace LeanCloud.Core.Internal { internal static class ImportOnly { } }
+namespace com.ootii.Messages { internal static class ImportOnly { } }
+namespace com.ootii.Actors.AnimationControllers { internal static class ImportOnly { } }
+namespace Delight.PubSub { internal static class ImportOnly { } }
+namespace Delight.PubSub.Events { internal static class ImportOnly { } }
+namespace Unity.SceneManagement { internal static class ImportOnly { } }
+namespace agora_utilities { internal static class ImportOnly { } }
+
+// Namespaces of the studio's other projects and packages, imported but unused here.
+namespace Assets.Scripts.Lib { internal static class ImportOnly { } }
+namespace Assets._Ludo.Scripts.BS { internal static class ImportOnly { } }
+namespace Assets._Ludo.Scripts.CoMa_Ludo { internal static class ImportOnly { } }
+namespace Braneno { internal static class ImportOnly { } }
+namespace Braneno.Cricket { internal static class ImportOnly { } }
+namespace CoreSDKANDROID { internal static class ImportOnly { } }
+namespace DORTANEX { internal static class ImportOnly { } }
+namespace EE.AudioSystem { internal static class ImportOnly { } }
+namespace ExtensionMethods { internal static class ImportOnly { } }
+namespace GameTypes { internal static class ImportOnly { } }
+namespace Gameplay { internal static class ImportOnly { } }
+namespace LPGameUtils { internal static class ImportOnly { } }
+namespace LPLibrary { internal static class ImportOnly { } }
+namespace LPUDomain { internal static class ImportOnly { } }
+namespace LPUtilities { internal static class ImportOnly { } }
+namespace LudoCommon.Localisation { internal static class ImportOnly { } }
+namespace LudoGame { internal static class ImportOnly { } }
+namespace LudoPlayer { internal static class ImportOnly { } }
+namespace LudoPlayer.Card { internal static class ImportOnly { } }
+namespace LudoPlayer.Extra { internal static class ImportOnly { } }
+namespace LudoPlayer.Screens { internal static class ImportOnly { } }
+namespace LudoPlayer.Screens.ChatPannel { internal static class ImportOnly { } }
+namespace LudoPlayerStates.Common { internal static class ImportOnly { } }
+namespace MMAnalytics { internal static class ImportOnly { } }
+namespace MMCommon { internal static class ImportOnly { } }
+namespace MMCore { internal static class ImportOnly { } }
+namespace MMEditor { internal static class ImportOnly { } }
+namespace MMFrameWork.Platform.Configuration { internal static class ImportOnly { } }
+namespace MMNetData.MMNetDataStorage { internal static class ImportOnly { } }
+namespace MMNetLib.ConfigSettingsSystem { internal static class ImportOnly { } }
+namespace MMRemote { internal static class ImportOnly { } }
+namespace MMStore { internal static class ImportOnly { } }
+namespace MiniSFS { internal static class ImportOnly { } }
+namespace PP.Utils { internal static class ImportOnly { } }
+namespace ServerModels { internal static class ImportOnly { } }
+namespace Service { internal static class ImportOnly { } }
+namespace SkySdk { internal static class ImportOnly { } }
+namespace TeldaLio.Extensions { internal static class ImportOnly { } }
+namespace TeldaLio.ModelGamePlay { internal static class ImportOnly { } }
+namespace TeldaLio.RoomCodeSystem { internal static class ImportOnly { } }
+namespace UIStateHorizontalScrollView { internal static class ImportOnly { } }
+namespace Unity8bitCoreSDK { internal static class ImportOnly { } }
+namespace forRebuild { internal static class ImportOnly { } }
+namespace ludo.strategy.util.logger.type.info { internal static class ImportOnly { } }
+namespace ludo.strategy.util.logger.type.telemetry { internal static class ImportOnly { } }
