@@ -1,0 +1,69 @@
+using System;
+using TeldaLio;
+using UnityEngine;
+using Xunit;
+
+namespace Ludo.Tests
+{
+    /// <summary>The SDK's jobs through its own classes, booted as MMWrapperBS boots them, on the stand-ins.</summary>
+    public class SdkTests : Player, IClassFixture<ServerFixture>
+    {
+        public SdkTests()
+        {
+            var sdk = new GameObject("MMWrapperBS");
+            sdk.AddComponent<TimeManager>();
+            sdk.AddComponent<GenericGameObject>();
+            sdk.AddComponent<MiviVo>();
+            sdk.AddComponent<ThreadingUtils>();
+        }
+
+        [Fact]
+        public void PersistentDbKeepsTypedValuesInTheStore()
+        {
+            PersistentDB pdb = PersistentDB.getInstance();
+            object heard = null;
+            pdb.AddChangeListener((value, id) => heard = value, "coins", "wallet");
+
+            pdb.Set("coins", 1250, false, "wallet");
+            pdb.Set("best", 9876543210L, false, "wallet");
+            pdb.Set("ratio", 1.5f, false, "wallet");
+            pdb.Set("name", "Asha", true, "wallet");
+            pdb.Set("music", false, false, "wallet");
+
+            Assert.Equal(1250, heard);
+            Assert.Equal(1250, pdb.GetSkipCache("coins", 0, false, "wallet"));
+            Assert.Equal(9876543210L, pdb.GetSkipCache("best", 0L, false, "wallet"));
+            Assert.Equal(1.5f, pdb.GetSkipCache("ratio", 0f, false, "wallet"));
+            Assert.Equal("Asha", pdb.GetSkipCache("name", "", true, "wallet"));
+            Assert.False(pdb.GetSkipCache("music", true, false, "wallet"));
+            Assert.True(pdb.Has("coins", false, "wallet"));
+
+            pdb.Delete("coins", false, "wallet");
+            Assert.False(pdb.Has("coins", false, "wallet"));
+            Assert.Equal(-1, pdb.Get("coins", -1, false, "wallet"));
+        }
+
+        [Fact]
+        public void InternetCheckReportsTheServerTime()
+        {
+            long serverTime = 0;
+            ConnectivityManager.getInstance(UniversalStaticConfiguration.getInstance()).InternetCheck(t => serverTime = t);
+
+            Assert.True(Engine.RunUntil(() => serverTime != 0, 30f));
+            Assert.InRange(serverTime, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);
+        }
+
+        [Fact]
+        public void RulesComputeFromStoredValues()
+        {
+            PersistentDB.getInstance().Set("level", 7, false, "player");
+
+            int reward = RuleEvaluationManager.EvaluateRule(
+                "if get<int>(\"level\",\"player\",0,false) >= 10 then return int 5 else if get<int>(\"level\",\"player\",0,false) >= 5 then return int 3 else return int 1", 0);
+            int sum = RuleEvaluationManager.EvaluateRule("if ((10 - 4) / 2) == 3 then return int (5 - 2 * 2 + 7) else return int -1", 0);
+
+            Assert.Equal(3, reward);
+            Assert.Equal(8, sum);
+        }
+    }
+}
