@@ -34,15 +34,9 @@ namespace Ludo.Tests
                 ThreadingUtils.RunOnForegroundQueue(() => cameBackOn = Thread.CurrentThread.ManagedThreadId);
             });
 
-            Assert.True(Engine.RunUntil(() => cameBackOn != 0, 5f) || RealWait(() => cameBackOn != 0));
+            Assert.True(RunUntilReal(() => cameBackOn != 0, 5f));
             Assert.NotEqual(mainThread, workedOn);
             Assert.Equal(mainThread, cameBackOn);
-        }
-
-        static bool RealWait(System.Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++) { Thread.Sleep(10); Engine.Step(); }
-            return condition();
         }
 
         static IEnumerator WaitThen(float seconds, System.Action then)

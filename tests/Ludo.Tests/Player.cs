@@ -18,6 +18,17 @@ namespace Ludo.Tests
             Engine.Reset();
         }
 
+        /// <summary>Steps frames at the pace of real time, as a device does, while work on other threads or the network goes on.</summary>
+        protected static bool RunUntilReal(Func<bool> condition, float seconds)
+        {
+            for (float t = 0f; t < seconds && !condition(); t += Engine.FrameSeconds)
+            {
+                System.Threading.Thread.Sleep((int)(Engine.FrameSeconds * 1000));
+                Engine.Step();
+            }
+            return condition();
+        }
+
         public virtual void Dispose()
         {
             Engine.Reset();

@@ -49,8 +49,18 @@ namespace Ludo.Tests
             long serverTime = 0;
             ConnectivityManager.getInstance(UniversalStaticConfiguration.getInstance()).InternetCheck(t => serverTime = t);
 
-            Assert.True(Engine.RunUntil(() => serverTime != 0, 30f));
+            Assert.True(RunUntilReal(() => serverTime != 0, 30f));
             Assert.InRange(serverTime, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);
+        }
+
+        [Fact]
+        public void ComaSyncAtBootReadsTheServersConfig()
+        {
+            new GameObject("Bootstrap").AddComponent<MMWrapperBS>();
+
+            Assert.True(RunUntilReal(() => MMWrapperBS.IsComaReady, 60f));
+            Assert.Equal(CoMaSyncStatus.Success, new CoMaLoadOperation().ComaSyncStatus());
+            Assert.Equal(30L, CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get<long>("match_making_timer", "", -1L));
         }
 
         [Fact]
