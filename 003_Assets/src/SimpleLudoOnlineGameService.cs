@@ -8,7 +8,6 @@ using TeldaLio;
 using Zenject;
 using static WebsocketMessageDispatcher;
 using static LPUnidux;
-using LPUnidux.LPStore;
 
 public class SimpleLudoOnlineGameService : ISimpleLudoGameService
 {

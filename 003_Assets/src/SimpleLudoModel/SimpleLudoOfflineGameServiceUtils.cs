@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using UniRx;
-using LPUnidux.LPStore;
+using static LPUnidux;
 using EE;
 using TeldaLio;
 using BestHTTP.JSON;

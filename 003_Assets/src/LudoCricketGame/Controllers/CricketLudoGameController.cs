@@ -6,7 +6,6 @@ using EE;
 using UniRx;
 using MMCore;
 using static LPUnidux;
-using LPUnidux.LPStore;
 using UnityEngine;
 using TeldaLio;
 using Delight.PubSub;

@@ -1,4 +1,4 @@
-using LPUnidux.LPStore.State;
+using static LPUnidux;
 
 public static class GlobalOverlayHandler
 {

@@ -1,5 +1,4 @@
 using System;
-using LPUnidux.LPStore.State;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;

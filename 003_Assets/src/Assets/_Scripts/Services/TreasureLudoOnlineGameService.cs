@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BestHTTP.JSON;
 using EE;
-using LPUnidux.LPStore;
-using LPUnidux.LPStore.Request;
-using LPUnidux.LPStore.State;
+using static LPUnidux;
 using UnityEngine;
 using UniRx;
 using TeldaLio;
 
-using LPUnidux.LPStore.LPDispatcher;
 using Zenject;
 public class TreasureLudoOnlineGameService : ITreasureLudoGameService
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using EE;
 using TeldaLio;
 using static LPUnidux;
-using LPUnidux.Actions;
 using TMPro;
 using UniRx;
 using UnityEngine;

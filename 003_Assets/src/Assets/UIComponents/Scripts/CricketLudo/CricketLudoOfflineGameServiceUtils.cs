@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using BestHTTP.JSON;
 using EE;
-using LPUnidux.LPStore.State;
+using static LPUnidux;
 using TeldaLio;
 using ModestTree;
 using UniRx;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using BestHTTP.JSON;
 using EE;
 using LPGameUtils;
-using LPUnidux.LPStore.State;
+using static LPUnidux;
 using TeldaLio;
 using UniRx;
 using UnityEngine;

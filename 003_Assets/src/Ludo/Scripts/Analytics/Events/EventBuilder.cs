@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LPUnidux.LPStore.State;
+using static LPUnidux;
 
 public static class EventBuilder
 {

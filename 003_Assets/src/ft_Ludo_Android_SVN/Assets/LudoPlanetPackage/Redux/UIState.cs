@@ -138,6 +138,11 @@ public class LPUnidux : SingletonMonoBehaviour<LPUnidux>, IStoreAccessor
         get => (Instance._store = Instance._store ?? new Unidux.Store<LPUIState>(LPState, Reducers));
     }
 
+    public static LPUIState State
+    {
+        get => LPStore.State;
+    }
+
     public static object Dispatch<TAction>(TAction action)
     {
         return LPStore.Dispatch(action);

@@ -6,7 +6,7 @@ using BestHTTP.JSON;
 using com.ootii.Messages;
 using EE;
 using Firebase.Analytics;
-using LPUnidux.LPStore.State;
+using static LPUnidux;
 using ModestTree;
 using UniRx;
 using UnityEngine;

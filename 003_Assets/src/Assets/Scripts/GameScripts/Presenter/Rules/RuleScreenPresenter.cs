@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using LPUnidux.LPStore.State;
+using static LPUnidux;
 using UniRx;
 using UnityEngine;
 using Zenject;
-using LPUnidux.LPStore;
 using UnityEngine.UI;
 
 public class RuleScreenPresenter : MonoBehaviour, IDisposable

@@ -1,4 +1,4 @@
-using LPUnidux.LPStore;
+using static LPUnidux;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

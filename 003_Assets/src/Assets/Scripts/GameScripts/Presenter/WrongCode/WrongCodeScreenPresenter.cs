@@ -1,7 +1,7 @@
 using UniRx;
 using UnityEngine;
 using Zenject;
-using LPUnidux.LPStore;
+using static LPUnidux;
 using UnityEngine.UI;
 
 public class WrongCodeScreenPresenter : MonoBehaviour

@@ -9,7 +9,6 @@ using TMPro;
 using CoreSDKANDROID;
 using MMAnalytics;
 using TeldaLio;
-using static LPUnidux.LPStore;
 
 public class LoadingScreenPresenter : MonoBehaviour, IDisposable
 {

@@ -8,8 +8,6 @@ using Zenject;
 using static LPUnidux;
 using TeldaLio;
 using TeldaLio.ModelGamePlay;
-using LPUnidux.LPStore.State;
-using LPUnidux.LPStore.ActionCreator;
 using UnityEngine.Purchasing;
 
 public class CricketLudoOnlineGameService : ICricketLudoGameService

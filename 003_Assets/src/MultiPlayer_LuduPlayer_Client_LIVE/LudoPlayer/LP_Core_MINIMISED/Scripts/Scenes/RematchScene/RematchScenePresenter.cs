@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LPUnidux.LPStore.State;
+using static LPUnidux;
 using LudoPlayerStates.Common;
 using UniRx;
 using UnityEngine;
