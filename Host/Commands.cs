@@ -1,0 +1,89 @@
+// The device's touch screen and back key, typed: click NAME, type NAME TEXT, back, wait SECONDS, screen, quit.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Debug = UnityEngine.Debug;
+
+namespace Host
+{
+    public static class Commands
+    {
+        public static void Run(string line, float speed)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return;
+            Console.WriteLine("> " + line.Trim());
+            switch (words[0])
+            {
+                case "click": Click(Arg(words, 1)); Wait(0.5f, speed); break;
+                case "type": Type(Arg(words, 1), words.Length > 2 ? words[2] : ""); Wait(0.5f, speed); break;
+                case "back": Input.ReleaseKey(KeyCode.Escape); Wait(0.5f, speed); break;
+                case "wait": Wait(float.Parse(Arg(words, 1), CultureInfo.InvariantCulture), speed); break;
+                case "screen": Screen(); break;
+                case "quit": Application.Quit(); break;
+                default: Console.WriteLine("commands: click NAME | type NAME TEXT | back | wait SECONDS | screen | quit"); break;
+            }
+        }
+
+        static string Arg(string[] words, int i) { return words.Length > i ? words[i] : ""; }
+
+        static void Wait(float seconds, float speed)
+        {
+            var clock = Stopwatch.StartNew();
+            float start = Time.time;
+            while (Time.time - start < seconds && !Engine.QuitRequested)
+            {
+                Engine.Step();
+                if (speed > 0f)
+                {
+                    double ahead = (Time.time - start) / speed - clock.Elapsed.TotalSeconds;
+                    if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                }
+            }
+        }
+
+        static GameObject Active(string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+        }
+
+        /// <summary>Presses the button with that name among active objects, or taps the object (OnMouseDown).</summary>
+        static void Click(string name)
+        {
+            GameObject go = Active(name);
+            if (go == null) { Console.WriteLine("no active object named " + name); return; }
+            Button button = go.GetComponent<Button>();
+            if (button != null) button.OnPointerClick(null);
+            else go.SendMessage("OnMouseDown");
+        }
+
+        static void Type(string name, string text)
+        {
+            InputField field = Active(name)?.GetComponent<InputField>();
+            if (field == null) { Console.WriteLine("no active input field named " + name); return; }
+            field.text = text;
+        }
+
+        /// <summary>Prints the router's current end point, then the texts and buttons of the active screens.</summary>
+        static void Screen()
+        {
+            Type router = Scenes.Find("SceneNavigationManager");
+            object manager = router?.GetMethod("getInstance").Invoke(null, null);
+            if (manager != null)
+            {
+                var stack = (Array)router.GetProperty("_BackStack").GetValue(manager);
+                int index = (int)router.GetProperty("_BackStackIndex").GetValue(manager);
+                object top = index >= 0 ? stack.GetValue(index) : null;
+                Console.WriteLine("route: " + (top == null ? "(none)" : top.GetType().GetField("url").GetValue(top)));
+            }
+            foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+                if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  text " + text.name + ": " + text.text);
+            foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>())
+                Console.WriteLine("  button " + button.name + (button.interactable ? "" : " (not interactable)"));
+        }
+    }
+}
