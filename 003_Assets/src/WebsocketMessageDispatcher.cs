@@ -669,7 +669,7 @@ public class WebsocketMessageDispatcher
                     if ((bool) LPStore.State.Network.IsGameSceneLoading &&
                         LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER &&
                         LPStore.State.onlineModeLoaderState.matchMakerState ==
-                        LoadingScreenOnlineModeState.MatchMakerState.MATCH_MAKING_STARTED)
+                        OnlineModeLoaderState.MatchMakerStates.Running)
                     {
                         LoadingScreenOnlineModeActions.DispatchForceStopMatchMaking();
                         Debug.Log("<color=blue>WEBSOCKET LOG:</color> DISPATCH FORCE STOP MATCHMAKING II");

@@ -62,7 +62,7 @@ public class ApiState
     {
         lock (this)
         {
-            var id = new Identity { MMId = "mm" + Hex(8), Secret = Hex(16) };
+            var id = new Identity { MMId = Hex(12), Secret = Hex(16) };
             id.Balances[0] = StartingBalance;
             Identities[id.MMId] = id;
             return id;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using TeldaLio;
 using UnityEngine;
 using Xunit;
@@ -56,11 +57,19 @@ namespace Ludo.Tests
         [Fact]
         public void ComaSyncAtBootReadsTheServersConfig()
         {
+            string config = Path.Combine(DataFolder, "coma.json");
+            File.WriteAllText(config, "{\"configs\":[{\"key\":\"match_making_timer\",\"type\":\"long\",\"default_value\":\"30\"}," +
+                "{\"key\":\"bet_rule\",\"type\":\"rule_long\",\"default_value\":\"if coma<long>(\\\"match_making_timer\\\",\\\"\\\") > 20 and get<int>(\\\"level\\\",\\\"player\\\",0,false) >= 5 then return int 500 else return int 100\"}]}");
+            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", config);
+            PersistentDB.getInstance().Set("level", 6, false, "player");
             new GameObject("Bootstrap").AddComponent<MMWrapperBS>();
 
             Assert.True(RunUntilReal(() => MMWrapperBS.IsComaReady, 60f));
+            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", null);
+            CoMaClient coma = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance());
             Assert.Equal(CoMaSyncStatus.Success, new CoMaLoadOperation().ComaSyncStatus());
-            Assert.Equal(30L, CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get<long>("match_making_timer", "", -1L));
+            Assert.Equal(30L, coma.Get<long>("match_making_timer", "", -1L));
+            Assert.Equal(500L, coma.Get<long>("bet_rule", "", -1L));
         }
 
         [Fact]
@@ -74,6 +83,20 @@ namespace Ludo.Tests
 
             Assert.Equal(3, reward);
             Assert.Equal(8, sum);
+            Assert.True(RuleEvaluationManager.EvaluateRule("if timesince(1699999000) > 600 then return bool true else return bool false", false));
+        }
+
+        [Fact]
+        public void SegmentsSplitUsersOnceAndKeepTheirPlace()
+        {
+            PersistentDB.getInstance().SetMMId("5f3a9c0e7b21d4e8a6c90f12");
+            const string rule = "if segment(3,\"exp2\",0,50,\"A\") then return tag \"a\" else if segment(3,\"exp2\",50,100,\"B\") then return tag \"b\" else return tag \"none\"";
+
+            string first = RuleEvaluationManager.EvaluateRuleTag(rule, "default");
+            PersistentDB.getInstance().SetMMId("0000000000000000000000ff");
+
+            Assert.Contains(first, new[] { "a", "b" });
+            Assert.Equal(first, RuleEvaluationManager.EvaluateRuleTag(rule, "default"));
         }
     }
 }

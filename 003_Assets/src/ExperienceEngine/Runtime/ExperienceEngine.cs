@@ -239,7 +239,7 @@ namespace EE
 
 		protected void InitCells()
 		{
-			cells = null;
+			this.cells = null;
 
 			ExperienceEngineCell[] cells = FindObjectsOfType<ExperienceEngineCell>();
 
@@ -1593,7 +1593,7 @@ namespace EE
 
 		public void SetPlayerEmoji(int playerNumber, EmojiState emojiState)
 		{
-			if (emojiState == EmojiState.NONE)
+			if (!System.Enum.IsDefined(typeof(EmojiState), emojiState))
 			{
 				return;
 			}

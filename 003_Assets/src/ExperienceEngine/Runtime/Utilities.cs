@@ -123,7 +123,7 @@ public static class Utilities
         return GetSpriteFromTexture(texture, texture.width, texture.height);
     }
 
-    public static Texture2D TextureFromSprite(Sprite sprite)
+    public static Texture2D TextureFromSprite(this Sprite sprite)
     {
         if (sprite == null)
         {

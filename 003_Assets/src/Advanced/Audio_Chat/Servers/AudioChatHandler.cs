@@ -417,7 +417,7 @@ public class AudioChatHandler : IAudioChatHandler
         if (isTokenReceived)
         {
             float matchMakingForceDelay = 0;
-            if (LPUnidux.LPStore.State.Mode.CurrentMode == LPUnidux.LPState.Mode.CurrentModeSelected.CLASSIC)
+            if (LPUnidux.LPStore.State.Mode.CurrentMode == ModesState.Modes.CLASSIC)
                 matchMakingForceDelay = AudioChatManager.MATCHMAKING_FORCE_DELAY_CLASSIC;
             else
                 matchMakingForceDelay = AudioChatManager.MATCHMAKING_FORCE_DELAY_CRICKET;

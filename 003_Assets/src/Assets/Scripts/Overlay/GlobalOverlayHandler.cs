@@ -4,7 +4,7 @@ public static class GlobalOverlayHandler
 {
     public static bool IsAnyOverlayActive()
     {
-       if (RuleState.Show||(HeaderDisplayState.InGameAreYouSurePanelDisplay==PanelDisplayState.Show)||(HeaderDisplayState.PopUpTintPanelDisplay==PanelDisplayState.Show) ||(DisconnectionGenericOverlayState.show==true)||(LoadingSceneTint.show==true))
+       if (State.RuleState.Show||(State.HeaderDisplayState.InGameAreYouSurePanelDisplay==HeadersDisplayState.DisplayStatus.ACTIVE)||(State.HeaderDisplayState.PopUpTintPanelDisplay==HeadersDisplayState.DisplayStatus.ACTIVE) ||(State.DisconnectionGenericOverlayState.show==true)||(State.LoadingSceneTint.show==true))
        {
            return true;
        }

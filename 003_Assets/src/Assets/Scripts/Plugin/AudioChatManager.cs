@@ -278,7 +278,7 @@ public class SimulationAudioChatHandler : IAudioChatHandler
 
         joinChannelDisposable.Dispose();
         float CURRENT_FORCE_DELAY = 0f;
-        if (LPUnidux.LPState.Mode.CurrentMode == LPUnidux.States.Mode.AvailableMode.Classic)
+        if (LPUnidux.LPState.Mode.CurrentMode == ModesState.Modes.CLASSIC)
             CURRENT_FORCE_DELAY = AudioChatManager.MATCHMAKING_FORCE_DELAY_CLASSIC;
         else
             CURRENT_FORCE_DELAY = AudioChatManager.MATCHMAKING_FORCE_DELAY_CRICKET;

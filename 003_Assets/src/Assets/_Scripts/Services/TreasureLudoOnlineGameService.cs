@@ -276,7 +276,7 @@ public class TreasureLudoOnlineGameService : ITreasureLudoGameService
         RegisterHandlers();
 
         //Check if this game is super-open to resume logic.
-        bool shouldOnlineResume = GameResumeAndAutoPlayState.ShouldOnlineResume;
+        bool shouldOnlineResume = State.GameResumeAndAutoPlayState.ShouldOnlineResume;
         if (shouldOnlineResume)
         {
             _PlayerIDMapping = new PlayerIDMapping();
@@ -335,6 +335,21 @@ public class TreasureLudoOnlineGameService : ITreasureLudoGameService
     public void CloseConnection()
     {
         _Dispatcher.CloseConnection();
+    }
+
+    public void CreateGameFromFile(string filePath, PlayerSetupType pst, Action<bool, string> onCreate)
+    {
+        LudoLogger.ImplementationMissingException("TreasureLudoOnlineGameService", "CreateGameFromFile");
+    }
+
+    public void StartPrivateGame()
+    {
+        LudoLogger.ImplementationMissingException("TreasureLudoOnlineGameService", "StartPrivateGame");
+    }
+
+    public void RestoreLoadedGame(string restoreFilePath)
+    {
+        LudoLogger.ImplementationMissingException("TreasureLudoOnlineGameService", "RestoreLoadedGame");
     }
 
     //client sends messages to server

@@ -40,21 +40,21 @@ namespace EE {
             }
         }
         public void DisableParent() {
-            if (LPUnidux.LPStore.State.ChoicePopup.VsComputerChoicePopupStatus == ChoicePopupState.VsComputerPopupState.Shown) {
+            if (LPUnidux.LPStore.State.ChoicePopup.VsComputerChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE) {
                 ChoicePopup.ShowVsComputer(false);
             }
-            if (LPUnidux.LPStore.State.ChoicePopup.LocalChoicePopupStatus == ChoicePopupState.LocalPopupState.Shown) {
+            if (LPUnidux.LPStore.State.ChoicePopup.LocalChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE) {
                 ChoicePopup.ShowLocal(false);
             }
-            if (LPUnidux.LPStore.State.ChoicePopup.OnlineChoicePopupStatus == ChoicePopupState.OnlinePopupState.Shown) {
+            if (LPUnidux.LPStore.State.ChoicePopup.OnlineChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE) {
                 ChoicePopup.ShowOnline(false);
             }
-            if (LPUnidux.LPStore.State.ChoicePopup.PrivateChoicePopupStatus == ChoicePopupState.PrivatePopupState.Shown) {
+            if (LPUnidux.LPStore.State.ChoicePopup.PrivateChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE) {
                 NewModeScreenPopup.ShowPrivate(false);
                 NewModeScreenPopup.ShowPrivateEnterCode(false);
                 NewJoinButtonStatusActions.DispatchUnclickedJoinButtonStatus();
             }
-            if (LPUnidux.LPStore.State.HeaderDisplayState.InGameAreYouSurePanelDisplay ==InGameHeaderDisplayState.InGameAreYouSurePanelDisplayState.Shown  ) {
+            if (LPUnidux.LPStore.State.HeaderDisplayState.InGameAreYouSurePanelDisplay ==HeadersDisplayState.DisplayStatus.ACTIVE  ) {
                 InGameHeaderDisplayActions.DispatchHideInGameAreYouSureAction();
             }
             if (LPUnidux.LPStore.State.RuleState.Show) {

@@ -868,14 +868,14 @@ public class InGamePresenter : MonoBehaviour, System.IDisposable
 
     private void OpenMailClient()
     {
-        string _mail = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get("Abuse_Report_mail", string.Empty);
+        string _mail = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get("Abuse_Report_mail", "", string.Empty);
         string url = "mailto:" + _mail + "?subject=";
 
-        string _subject = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get("Abuse_Report_subject", string.Empty);
+        string _subject = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get("Abuse_Report_subject", "", string.Empty);
         _subject = System.Text.RegularExpressions.Regex.Replace(_subject, "{reporter_mmid}", PersistentDB.getInstance().GetMMId());
         _subject = WWW.EscapeURL(_subject).Replace("+", "%20");
 
-        string _body = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get("Abuse_Report_body", string.Empty);
+        string _body = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get("Abuse_Report_body", "", string.Empty);
         _body = System.Text.RegularExpressions.Regex.Replace(_body, "{reported_mmid}", LPState.abuseConfirmReportSate.playerMMID);
         _body = System.Text.RegularExpressions.Regex.Replace(_body, "{app version}", PersistentDB.getInstance().GetBuildVersion());
         _body = System.Text.RegularExpressions.Regex.Replace(_body, "{coma_version}", CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).GetMaxComaVersion().ToString());

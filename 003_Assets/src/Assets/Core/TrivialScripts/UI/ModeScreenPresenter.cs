@@ -125,7 +125,7 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
         _ViewModel._ClassicModeButton.OnClickAsObservable()
         .Subscribe(_ =>
         {
-            if (LPUnidux.LPState.Mode.ThresholdStatus == ModeClickThresholdConstants.STATUS.INACTIVE)
+            if (LPUnidux.LPState.Mode.ThresholdStatus == ModesState.ModeClickStatus.THRESHOLD_INACTIVE)
             {
 				AnalyticsState.getInstance()._sourceScreen = AnalyticsConstant.Values.SOURCE_CHOICE;
 				LPUnidux.LPStore.Dispatch(new SetGameRule.Action{SelectedRule = ModesState.Modes.CLASSIC});
@@ -142,7 +142,7 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
         _ViewModel._CricketModeButton.OnClickAsObservable()
         .Subscribe(_ =>
         {
-            if (LPUnidux.LPState.Mode.ThresholdStatus == ModeClickThresholdConstants.STATUS.INACTIVE)
+            if (LPUnidux.LPState.Mode.ThresholdStatus == ModesState.ModeClickStatus.THRESHOLD_INACTIVE)
             {
 				AnalyticsState.getInstance()._sourceScreen = AnalyticsConstant.Values.SOURCE_CHOICE;
 				LPUnidux.LPStore.Dispatch(new SetGameRule.Action { SelectedRule = ModesState.Modes.CRICKET });

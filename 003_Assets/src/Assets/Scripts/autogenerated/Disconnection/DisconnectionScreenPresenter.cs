@@ -399,7 +399,7 @@ public class DisconnectionScreenPresenter : MonoBehaviour
                     LPStore.Dispatch(new SetGameMode.Action{SelectedMode = lastGameMode});
                     LPStore.Dispatch(new NewSetGameChoice.Action{SelectedChoice = lastGameVariant});
                     LPStore.Dispatch(new NewSetPlayerSetupType.Action{PlayerSetupType = lastPlayerChoice});
-                    if (lastGameMode == ModesState.Modes.STANDARD)
+                    if (lastGameMode == ModesState.Modes.CLASSIC)
                     {
                        Router.NavigateTo("./game", new Dictionary<string, object>());
                     }
@@ -468,7 +468,7 @@ public class DisconnectionScreenPresenter : MonoBehaviour
                 AnalyticsState.getInstance()._sourceScreen = AnalyticsConstant.Values.SOURCE_GAME_DISCONNECTED;
                 MatchMakingDisconnectionPopupDisplayActions.Hide();
 
-                if(LPStore.State.Mode.CurrentMode == ModesState.Modes.STANDARD)
+                if(LPStore.State.Mode.CurrentMode == ModesState.Modes.CLASSIC)
                 {
                     GameDisplayActions.DispatchHideClassicGameSceneAction();
                     NavigateFromGame.NavigateToLobby();
@@ -504,7 +504,7 @@ public class DisconnectionScreenPresenter : MonoBehaviour
                 RematchActionDispatcher.WsCleanup(true);
                 AudioActionDispatcher.HideAudioChatItems();
 
-                if (LPStore.State.Mode.CurrentMode == ModesState.Modes.STANDARD)
+                if (LPStore.State.Mode.CurrentMode == ModesState.Modes.CLASSIC)
                 {
                     GameDisplayActions.DispatchHideClassicGameSceneAction();
                     NavigateFromGame.NavigateToLobby();
@@ -600,7 +600,7 @@ public class DisconnectionScreenPresenter : MonoBehaviour
                        MatchMakingDisconnectionPopupDisplayActions.Hide();
                        HeaderDisplayActions.DispatchHideHeaderSceneAction();
                        DisconnectionDisplayActions.DispatchHideDisconnectionAction();
-                       if (lastGameMode == ModesState.Modes.STANDARD)
+                       if (lastGameMode == ModesState.Modes.CLASSIC)
                        {
                            Router.NavigateTo("./game", new Dictionary<string, object>());
                        }

@@ -221,10 +221,10 @@ public static class CricketLudoOfflineGameServiceUtils
     public static int HandleBiasedDiceRoll(int playerID, CricketLudoGameState _GameState)
     {
         int diceResult = -1;
-        int currentMode = PlayerPrefs.GetInt(Mode.CurrentMode.ToString());
+        int currentMode = PlayerPrefs.GetInt(State.Mode.CurrentMode.ToString());
         if (currentMode != 1)
         {
-            PlayerPrefs.SetInt(Mode.CurrentMode.ToString(), 1);
+            PlayerPrefs.SetInt(State.Mode.CurrentMode.ToString(), 1);
             diceResult = 2;
             return diceResult;
         }
@@ -580,7 +580,7 @@ public static class CricketLudoOfflineGameServiceUtils
 
             _Delegate.StartFirstPlayerTurn(_PlayerIDsTurnOrder[0], enableInteraction, _TotalTime, _ManualDelay, _BotDelay, _EnableAutoTimeoutMove, _ShowTimer, _TotalTime);
 
-            if (GameResumeAndAutoPlayState.ShouldResume) {
+            if (State.GameResumeAndAutoPlayState.ShouldResume) {
                 _Delegate.RestoreControl(GameResumeUtils.GetGameStateFilePath());
             }
 
@@ -665,9 +665,9 @@ public static class CricketLudoOfflineGameServiceUtils
                 playerScore = _GameState.ScoreForPlayer(playerID);
                 historyThisOver = _GameState.ScoreHistoryThisOverForPlayer(playerID);
                 wicketsCount = _GameState.GetWicketsForPlayer(playerID);
-                var winnersSoFar = GetWinnersSoFar(_GameState);
+                var unlockWinnersSoFar = GetWinnersSoFar(_GameState);
                 _Delegate.UnlockPeg(playerID, pegNumber, _GameState.DiceHistoryForPlayer(playerID),
-                    rollAgain, playerScore, winnersSoFar, historyThisOver, wicketsCount, enableInteraction, _TotalTime, _ManualDelay, _BotDelay, _EnableAutoTimeoutMove, _ShowTimer, _TotalTime);
+                    rollAgain, playerScore, unlockWinnersSoFar, historyThisOver, wicketsCount, enableInteraction, _TotalTime, _ManualDelay, _BotDelay, _EnableAutoTimeoutMove, _ShowTimer, _TotalTime);
 
                 // added for saving game state while performing moves 
                 SavingGameState();

@@ -276,7 +276,7 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
 
     private void HideAllPST()
     {
-        JoinButtonStatusActions.DispatchUnclickedJoinButtonStatus();
+        NewJoinButtonStatusActions.DispatchUnclickedJoinButtonStatus();
         ToggleVsComputerPST(false);
         ToggleLocalMultiplayerPST(false);
         ToggleOnlineMultiplayerPST(false);
@@ -319,7 +319,7 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
         else
         {
             ChoicePopup.ShowResume(false);
-            NavigateFromChoice.NavigateToNextScreen();
+            NewNavigateFromMode.NavigateToNextScreen();
         }
     }
 
@@ -580,7 +580,7 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
         _ChoiceScreen._EnterCodeClose.OnClickAsObservable().Subscribe(_ =>
         {
             ChoicePopupBulkControl.CloseAll();
-            JoinButtonStatusActions.DispatchUnclickedJoinButtonStatus();
+            NewJoinButtonStatusActions.DispatchUnclickedJoinButtonStatus();
         }).AddTo(_OnClickDisposables);
 
         _ChoiceScreen._ResumePopupClose.OnClickAsObservable().Subscribe(_ =>
@@ -655,19 +655,19 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
 
         _ChoiceScreen._ResumeYesButton.OnClickAsObservable().Subscribe(_ =>
         {
-            GameResume.SetShouldResume(true);
+            NewGameResume.SetShouldResume(true);
             AnalyticsState.getInstance()._didResume = true;
-            NavigateFromChoice.NavigateToNextScreen();
+            NewNavigateFromMode.NavigateToNextScreen();
             HideAllPST();
         }).AddTo(_OnClickDisposables);
 
         _ChoiceScreen._ResumeNoButton.OnClickAsObservable().Subscribe(_ =>
         {
-            GameResume.SetShouldResume(false);
+            NewGameResume.SetShouldResume(false);
             GameResumeUtils.RemoveSavedGameState();
 
             AnalyticsState.getInstance()._didResume = false;
-            NavigateFromChoice.NavigateToNextScreen();
+            NewNavigateFromMode.NavigateToNextScreen();
             HideAllPST();
         }).AddTo(_OnClickDisposables);
 
@@ -677,7 +677,7 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
 
             if (PersistentWalletManager.getInstance().GetCurrency(Currency.COIN) >= betAmount)
             {
-                BettingActions.SetBetAmount(betAmount);
+                NewBettingActions.SetBetAmount(betAmount);
                 Debug.Log("Selected pst " + LPStore.State.PlayerSetupType.CurrentPlayerSetupType);
                 Debug.Log("Bet Amount: " + betAmount);
                 PersistentWalletManager.getInstance().SetLastBetAmount(betAmount);
@@ -716,7 +716,7 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
                             AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.AUDIOCHAT_PERMISSION_RESULT);
                             ThreadingUtils.RunOnForegroundQueue(new ThreadingUtils.ThreadedTask(delegate
                             {
-                                NavigateFromChoice.NavigateToNextScreen();
+                                NewNavigateFromMode.NavigateToNextScreen();
                             }));
                             AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.GAME_INITIATED);
                         }
@@ -729,7 +729,7 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
                     AudioChatPermissionActions.DispatchEnableAction();
                     ThreadingUtils.RunOnForegroundQueue(new ThreadingUtils.ThreadedTask(delegate
                     {
-                        NavigateFromChoice.NavigateToNextScreen();
+                        NewNavigateFromMode.NavigateToNextScreen();
                     }));
                     AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.GAME_INITIATED);
                 }
@@ -790,7 +790,7 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
 
             var selectChoiceAction = new SetPlayerSetupType.Action { PlayerSetupType = PlayerSetTypeState.PlayerSetupType.CREATE_PRIVATE };
             LPStore.Dispatch(selectChoiceAction);
-            NavigateFromChoice.NavigateToNextScreen();
+            NewNavigateFromMode.NavigateToNextScreen();
 
             AnalyticsState.getInstance()._CurrentChoiceDetail = PlayerSetTypeState.PlayerSetupType.CREATE_PRIVATE;
 
@@ -804,10 +804,10 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
         _ChoiceScreen._JoinPrivateTableButton.OnClickAsObservable().Subscribe(_ =>
         {
             Debug.Log("join on click state:" + LPStore.State.Choice.JoinStatus);
-            if (LPStore.State.Choice.JoinStatus == ChoiceState.PrivateJoinButtonStatus.NORMAL)
+            if (LPStore.State.Choice.JoinStatus == ChoiceState.PrivateJoinButtonStatus.JOIN_UNCLICKED)
             {
                 _ChoiceScreen._EnterPrivateTableCodeInput.text = String.Empty;
-                JoinButtonStatusActions.DispatchClickedOnceJoinButtonStatus();
+                NewJoinButtonStatusActions.DispatchClickedOnceJoinButtonStatus();
                 ChoicePopup.ShowPrivateEnterCode(true);
             }
         }).AddTo(_OnClickDisposables);
@@ -823,14 +823,14 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
                 Debug.Log("Input field code set" + privateCode);
                 var setRoomAction = new SetRoomCode.Action { RoomCode = privateCode };
                 LPStore.Dispatch(setRoomAction);
-                NavigateFromChoice.NavigateToNextScreen();
+                NewNavigateFromMode.NavigateToNextScreen();
 
                 AnalyticsState.getInstance()._CurrentChoiceDetail = PlayerSetTypeState.PlayerSetupType.JOIN_PRIVATE;
 
                 //Analytics Event - No of users that selected Game setup type and start game
                 AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.GAME_INITIATED);
                 HideAllPST();
-                JoinButtonStatusActions.DispatchUnclickedJoinButtonStatus();
+                NewJoinButtonStatusActions.DispatchUnclickedJoinButtonStatus();
             }
         }).AddTo(_OnClickDisposables);
     }

@@ -170,7 +170,7 @@ public class GameInteractor : MonoBehaviour, INavigable
             return true;
         }
 
-        if (LPStore.State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerState.ON_INVITE_PLAYER_MODE)
+        if (LPStore.State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.Running)
         {
             return true;
         }    

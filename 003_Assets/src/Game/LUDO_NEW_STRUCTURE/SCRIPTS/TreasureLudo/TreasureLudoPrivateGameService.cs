@@ -185,7 +185,7 @@ public class TreasureLudoPrivateGameService : ITreasureLudoGameService {
         });
         _mypst = pst;
         RegisterHandlers();
-        if (GameResumeAndAutoPlayState.ShouldOnlineResume) {
+        if (LPStore.State.GameResumeAndAutoPlayState.ShouldOnlineResume) {
             _PlayerIDMapping = new PlayerIDMapping();
             _PlayerIDMapping.GetMapping();
             activeCorners = new List<int>();

@@ -244,7 +244,7 @@ namespace EE {
             }
 
             //score and name position for computer mode (player2 is secluded character)
-            if (isVsComputer || LPUnidux.LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.LOCAL) {
+            if (isVsComputer || LPUnidux.LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.LOCAL_MULTIPLAYER) {
                 playerNameText.localScale = new Vector3(1.1f, 1.1f, 1.1f);
             }
 

@@ -122,8 +122,8 @@ public static class EventBuilder
             { AnalyticsConstant.Keys.CHOICE_DETAIL, state._CurrentChoiceDetail.ToString() },         
             { AnalyticsConstant.Keys.PRIVATE_ROOM_HOST, state._isPrivateHost },
             { AnalyticsConstant.Keys.PRIVATE_ROOM_CODE, state._roomCode },
-            { AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(BetState.betAmount) },
-            { AnalyticsConstant.Keys.DIFFERENCE_FROM_SUGGESTED, Math.Abs(BetState.betAmount) - Math.Abs(state._baseBetAmount)},
+            { AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(LPStore.State.BetState.betAmount) },
+            { AnalyticsConstant.Keys.DIFFERENCE_FROM_SUGGESTED, Math.Abs(LPStore.State.BetState.betAmount) - Math.Abs(state._baseBetAmount)},
             { AnalyticsConstant.Keys.AUDIO_PERMISSION_STATUS, AudioChatManager.GetPermissionsStatus() },
             { AnalyticsConstant.Keys.GAME_START_ORIGIN,getSourceForGameStart(state) }
         };
@@ -149,19 +149,19 @@ public static class EventBuilder
         }
       
 
-        TeldaLio.MiviVo.Debug("***********PST**************** "+PlayerSetupType.CurrentPlayerSetupType.ToString());
+        TeldaLio.MiviVo.Debug("***********PST**************** "+LPStore.State.PlayerSetupType.CurrentPlayerSetupType.ToString());
         TeldaLio.MiviVo.Debug("***********BOTS**************** "+totalBots);
-        if(PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.FOUR_PLAYER)
+        if(LPStore.State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.FOUR_PLAYER)
         {
             totalRealPlayers  = 3 - totalBots;
-        }else if (PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.THREE_PLAYER)
+        }else if (LPStore.State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.THREE_PLAYER)
         {
             totalRealPlayers = 2 - totalBots;
-        }else if (PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
+        }else if (LPStore.State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
         {
             totalRealPlayers = 1 - totalBots;
         }
-        if(Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER)
+        if(LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER)
         {
             return totalRealPlayers;
         }
@@ -193,8 +193,8 @@ public static class EventBuilder
             { AnalyticsConstant.Keys.PRIVATE_ROOM_HOST, state._isPrivateHost },
             { AnalyticsConstant.Keys.PRIVATE_ROOM_CODE, state._roomCode },
             { AnalyticsConstant.Keys.PLAYERS_COUNT, state._totalPlayersCount },
-            { AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(BetState.betAmount) },
-            { AnalyticsConstant.Keys.DIFFERENCE_FROM_SUGGESTED, Math.Abs(BetState.betAmount) - Math.Abs(state._baseBetAmount)},
+            { AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(LPStore.State.BetState.betAmount) },
+            { AnalyticsConstant.Keys.DIFFERENCE_FROM_SUGGESTED, Math.Abs(LPStore.State.BetState.betAmount) - Math.Abs(state._baseBetAmount)},
             { AnalyticsConstant.Keys.AUDIO_PERMISSION_STATUS, AudioChatManager.GetPermissionsStatus() },
             { AnalyticsConstant.Keys.GAME_START_ORIGIN,getSourceForGameStart(state) },
             { AnalyticsConstant.Keys.BOT_OPPONENT_PERCENT, botOppenentPercent },
@@ -241,8 +241,8 @@ public static class EventBuilder
             { AnalyticsConstant.Keys.GAME_ID, state._gameID },
             { AnalyticsConstant.Keys.BOT_OPPONENT_PERCENT, botOppenentPercent},
             { AnalyticsConstant.Keys.FEMALE_OPPONENT_PERCENT, state._femaleOppenentPercent },
-            { AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(BetState.betAmount) },
-            { AnalyticsConstant.Keys.DIFFERENCE_FROM_SUGGESTED, Math.Abs(BetState.betAmount) - Math.Abs(state._baseBetAmount)},
+            { AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(LPStore.State.BetState.betAmount) },
+            { AnalyticsConstant.Keys.DIFFERENCE_FROM_SUGGESTED, Math.Abs(LPStore.State.BetState.betAmount) - Math.Abs(state._baseBetAmount)},
             { AnalyticsConstant.Keys.AUDIO_PERMISSION_STATUS, AudioChatManager.GetPermissionsStatus() },
             { AnalyticsConstant.Keys.GAME_START_ORIGIN,getSourceForGameStart(state) },
             { AnalyticsConstant.Keys.IS_OPPONENT_REP, state._IsOpponentRep },
@@ -294,7 +294,7 @@ public static class EventBuilder
             { AnalyticsConstant.Keys.BOT_OPPONENT_PERCENT,botOppenentPercent },
             { AnalyticsConstant.Keys.FEMALE_OPPONENT_PERCENT, state._femaleOppenentPercent },
             { AnalyticsConstant.Keys.AUDIO_PERMISSION_STATUS, AudioChatManager.GetPermissionsStatus() },
-            { AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(BetState.betAmount) },
+            { AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(LPStore.State.BetState.betAmount) },
             { AnalyticsConstant.Keys.IS_OPPONENT_REP, state._IsOpponentRep },
             { AnalyticsConstant.Keys.REP_OPPONENT_MMID, state._RepOpponentMMID },
             { AnalyticsConstant.Keys.OpponentState,opponentState },
@@ -459,7 +459,7 @@ public static class EventBuilder
 
     public static bool IsAutoplayOn()
     {
-        var autoPlayState = GameResumeAndAutoPlayState.IsAutoPlayOn;
+        var autoPlayState = LPStore.State.GameResumeAndAutoPlayState.IsAutoPlayOn;
         if(autoPlayState)
         {
             return true;
@@ -571,7 +571,7 @@ public static class EventBuilder
     public static Dictionary<string,object> getCompletionProperties(AnalyticsState state)
     {
         var properties = getGameplayProperties(state);
-        properties.Add(AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(BetState.betAmount));
+        properties.Add(AnalyticsConstant.Keys.BET_AMOUNT, Math.Abs(LPStore.State.BetState.betAmount));
         properties.Add(AnalyticsConstant.Keys.AUDIO_PERMISSION_STATUS, AudioChatManager.GetPermissionsStatus());
         properties.Add(AnalyticsConstant.UserProperty.AC_GAME_TALK_TIME, (int)state._AudioChatStatusCounter.GetSessionTalkingTime());
         properties.Add(AnalyticsConstant.UserProperty.AC_GAME_TALK_STATUS_TIME, (int)state._AudioChatStatusCounter.GetSessionTalkingStatusTime());

@@ -28,7 +28,7 @@ public class CustomGameControllerFactory : IFactory<GameMode, PlayerSetupType,IG
         }
         else
         {
-            SimpleLudoGameController simpleLudoGameController = _Container.Instantiate<SimpleLudoGameController>();
+            EE.SimpleLudoGameController simpleLudoGameController = _Container.Instantiate<EE.SimpleLudoGameController>();
             simpleLudoGameController.SetPlayerSetupType(playerSetupType);
             return simpleLudoGameController;
         }

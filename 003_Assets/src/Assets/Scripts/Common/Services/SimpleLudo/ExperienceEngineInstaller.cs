@@ -8,7 +8,7 @@ public class ExperienceEngineInstaller : MonoInstaller<ExperienceEngineInstaller
     public override void InstallBindings()
     {
         Container.Bind<string>().WithId("SimpleLudoExperienceEngine").FromInstance(GameSceneToLoad);
-        Container.BindInterfacesAndSelfTo<SimpleLudoGameController>().AsSingle().NonLazy();
+        Container.BindInterfacesAndSelfTo<EE.SimpleLudoGameController>().AsSingle().NonLazy();
         Container.BindFactory<PlayerSetupType, ISimpleLudoGameService, SimpleLudoGameServiceFactory>().FromFactory<CustomSimpleLudoGameServiceFactory>();
         
         Container.BindFactory<GameMode, PlayerSetupType, IGameController, GameControllerFactory>().FromFactory<CustomGameControllerFactory>();

@@ -105,11 +105,11 @@ public class NewModeScreenInteractor : MonoBehaviour, INavigable
 
     bool INavigable.OnBackPressed(Dictionary<string, object> context)
     {
-        if (LPStore.State.ChoicePopup.LocalChoicePopupStatus == NewModeScreenChoice.ChoicePopupStatus.SHOWN 
-            || LPStore.State.ChoicePopup.OnlineChoicePopupStatus == NewModeScreenChoice.ChoicePopupStatus.SHOWN
-            || LPStore.State.ChoicePopup.PrivateChoicePopupStatus == NewModeScreenChoice.ChoicePopupStatus.SHOWN
-            || LPStore.State.ChoicePopup.PrivateEnterCodePopupStatus == NewModeScreenChoice.ChoicePopupStatus.SHOWN
-            || LPStore.State.ChoicePopup.VsComputerChoicePopupStatus == NewModeScreenChoice.ChoicePopupStatus.SHOWN)
+        if (LPStore.State.ChoicePopup.LocalChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE 
+            || LPStore.State.ChoicePopup.OnlineChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE
+            || LPStore.State.ChoicePopup.PrivateChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE
+            || LPStore.State.ChoicePopup.PrivateEnterCodePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE
+            || LPStore.State.ChoicePopup.VsComputerChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE)
         {
             NewModePopupBulkControl.CloseAll();
         }

@@ -102,7 +102,7 @@ public class RuleScreenPresenter : MonoBehaviour, IDisposable
 
     public void Render()
     {
-        if (LPStore.State.RuleState.CurrentModeSelection == ModesState.Modes.NORMAL)
+        if (LPStore.State.RuleState.CurrentModeSelection == ModesState.Modes.CLASSIC)
         {
             _RuleScreen._ClassicRule.gameObject.SetActive(true);
             _RuleScreen._CricketRule.gameObject.SetActive(false);

@@ -52,7 +52,7 @@ public class WrongCodeScreenPresenter : MonoBehaviour
                 WrongCodeDisplayActions.DispatchHideWrongCodeAction();
                 GameNetworkActions.DispatchGameLoadingAction(false);
 
-                if (LPStore.State.Mode.CurrentMode == ModesState.Modes.NORMAL)
+                if (LPStore.State.Mode.CurrentMode == ModesState.Modes.CLASSIC)
                 {
                     GameDisplayActions.DispatchHideClassicGameSceneAction();
                     NavigateFromGame.NavigateToLobby();

@@ -83,10 +83,10 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
                 //Only display when from online mode
                 if (LPUnidux.LPStore.State.Choice.CurrentChoice ==  ChoiceState.Choices.ONLINE_MULTIPLAYER && !LPUnidux.LPState.GameResumeAndAutoPlayState.ShouldOnlineResume) {
                    if (LPUnidux.LPStore.State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.Stopped ||
-                       LPUnidux.LPStore.State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.Idle) {
+                       LPUnidux.LPStore.State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.NotShowing) {
                         _LoadingScrenPresenter.HandleNewOnlineMode(true);
                     _LoadingScrenPresenter.UpdateOnNetworkStateChange();
-                    if (LPUnidux.LPStore.State.Network.IsGameSceneLoading && LPUnidux.LPStore.State.onlineModeLoaderState.matchMakerState != OnlineModeLoaderState.MatchMakerStates.Idle) {
+                    if (LPUnidux.LPStore.State.Network.IsGameSceneLoading && LPUnidux.LPStore.State.onlineModeLoaderState.matchMakerState != OnlineModeLoaderState.MatchMakerStates.NotShowing) {
                         LoadingScreenOnlineModeActions.DispatchMatchMakingInProgress();
                     }
                    }

@@ -86,7 +86,7 @@ namespace EE
 
         public override void Show()
         {
-            if(LPUnidux.LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.KEY || LPUnidux.LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.VS_COMPUTER)
+            if(LPUnidux.LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.LOCAL_MULTIPLAYER || LPUnidux.LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.VS_COMPUTER)
             {
                 gameObject.SetActive(false);
             }

@@ -92,7 +92,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
                 }
             }
             else if ((State.Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER &&
-                        State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.None) ||
+                        State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.NotShowing) ||
                      (State.Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER &&
                         (State.GameResumeAndAutoPlayState.ShouldOnlineResume || State.Network.WasReconnect)                        
                         ))
@@ -167,7 +167,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
         GameNetworkActions.DispatchGameLoadingAction(false);
         GameNetworkActions.DispatchLastReconnectionAction(false);
 
-        if (State.Mode.CurrentMode == ModesState.Modes.NORMAL)
+        if (State.Mode.CurrentMode == ModesState.Modes.CLASSIC)
         {
             GameDisplayActions.DispatchHideClassicGameSceneAction();
             AnalyticsState.getInstance()._sourceScreen = AnalyticsConstant.Values.SOURCE_GAME_QUIT;
@@ -297,7 +297,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
 
     public void NonPrivateChoiceStateChange()
     {
-        if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.QUICK_PLAY ||
+        if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER ||
             State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.THREE_PLAYER ||
             State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.FOUR_PLAYER)
         {
@@ -344,7 +344,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
                 _ViewModel._ExceptOnlineModeLoadingElements.gameObject.SetActive(false);
                 _ViewModel._OnlineModeLoadingElements.gameObject.SetActive(true);
 
-                if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.QUICK_PLAY)
+                if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
                 {
                     _ViewModel._2PPanel.gameObject.SetActive(true);
                     _ViewModel._4PPanel.gameObject.SetActive(false);
@@ -373,7 +373,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
 
     private void UpdateProfileInfoForYou()
     {
-        if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.QUICK_PLAY)
+        if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
         {
             _ViewModel._2P_You_Pic.sprite = FacebookLoginHandler.GetInstance().FetchUserInfoFromFB().ProfilePic;
             _ViewModel._2P_You_Pic.name = FacebookLoginHandler.GetInstance().FetchUserInfoFromFB().Name;
@@ -387,7 +387,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
 
     public void UpdateParticipantInfo(int id, string name)
     {
-        if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.QUICK_PLAY)
+        if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
         {
             _ViewModel._2P_MatchMakingTicker_1.SetTickAndName(name, id);
         }
@@ -489,7 +489,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
                 .Subscribe();
             });
         }
-        else if (State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.None)
+        else if (State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.NotShowing)
             //starting matchmaking ... app will show match loading screen upon reaching first screen and first event comes in sequence
         {
             gameObject.SetActive(true);
@@ -509,7 +509,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
                 _ViewModel._4P_MatchMakingTicker_2.PlayTicker();
                 _ViewModel._4P_MatchMakingTicker_3.PlayTicker();
             }
-            else if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.QUICK_PLAY)
+            else if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
             {
                 _ViewModel._2P_MatchMakingTicker_1.ResetTicker();
                 _ViewModel._2P_MatchMakingTicker_1.PlayTicker();
@@ -530,7 +530,7 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
                 , () =>
                 {
                     AnalyticsState.getInstance()._CurrentMode =
-                        State.Mode.StartWithMode == ModesState.Modes.SHORT ? ModesState.Modes.SHORT : ModesState.Modes.NORMAL;
+                        State.Mode.StartWithMode == ModesState.Modes.SHORT ? ModesState.Modes.SHORT : ModesState.Modes.CLASSIC;
                     AnalyticsState.getInstance()._CurrentChoice = ChoiceState.Choices.ONLINE_MULTIPLAYER;
                     AnalyticsState.getInstance()._totalPlayersCount = Utilities.GetPlayerCount();
                     AnalyticsState.getInstance()._CurrentChoiceDetail =

@@ -11,7 +11,7 @@ public static class GameDisplayActions
 
         ToggleClassicGameDisplay.Action action = new ToggleClassicGameDisplay.Action();
         action.Status = false;
-        if (LPStore.IsValid())
+        if (LPStore != null)
         {
             LPStore.Dispatch(action);
         }

@@ -160,6 +160,16 @@ public class SimpleLudoPrivateGameService : ISimpleLudoGameService
         _Dispatcher.SendStartPrivatePayload(C.TYPE_START_PRIVATE, data);
     }
 
+    public void CreateGameFromFile(string filePath, PlayerSetupType pst, Action<bool, string> onCreate)
+    {
+        LudoLogger.ImplementationMissingException("SimpleLudoPrivateGameService", "CreateGameFromFile");
+    }
+
+    public void RestoreLoadedGame(string restoreFilePath)
+    {
+        LudoLogger.ImplementationMissingException("SimpleLudoPrivateGameService", "RestoreLoadedGame");
+    }
+
     private void RollDiceForResult(Dictionary<string, object> payload)
     {
         SimpleLudoOnlineGameServiceUtils.RollDiceForResult(

@@ -41,11 +41,11 @@ public class ChoiceScreenInteractor : MonoBehaviour, INavigable {
 
 	bool INavigable.OnBackPressed(Dictionary<string, object> context)
 	{
-		if ((LPStore.State.ChoicePopup.LocalChoicePopupStatus == ChoicePopupStatus.Open)
-			|| (LPStore.State.ChoicePopup.OnlineChoicePopupStatus == ChoicePopupStatus.Open)
-			|| (LPStore.State.ChoicePopup.PrivateChoicePopupStatus == ChoicePopupStatus.Open)
-			|| (LPStore.State.ChoicePopup.PrivateEnterCodePopupStatus == ChoicePopupStatus.Open)
-		    || (LPStore.State.ChoicePopup.VsComputerChoicePopupStatus == ChoicePopupStatus.Open))
+		if ((LPStore.State.ChoicePopup.LocalChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE)
+			|| (LPStore.State.ChoicePopup.OnlineChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE)
+			|| (LPStore.State.ChoicePopup.PrivateChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE)
+			|| (LPStore.State.ChoicePopup.PrivateEnterCodePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE)
+		    || (LPStore.State.ChoicePopup.VsComputerChoicePopupStatus == ChoicePopupState.ChoicePopupStatus.ACTIVE))
 		{
 			ChoicePopupBulkControl.CloseAll();
 

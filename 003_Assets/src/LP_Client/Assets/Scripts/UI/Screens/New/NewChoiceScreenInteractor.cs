@@ -188,7 +188,7 @@ NewChoiceScreenInteractor : MonoBehaviour,INavigable
 		LPStore.Subject
 			.Where(state => state.HeaderDisplayState.IsStateChanged)
 			.Subscribe(state => {
-				if(state.HeaderDisplayState.ProfileInfoPanelDisplay == Header.ProfilePanelState.Closed) {
+				if(state.HeaderDisplayState.ProfileInfoPanelDisplay == HeadersDisplayState.DisplayStatus.INACTIVE) {
 					_NewChoiceScreenPresenter.SetplayerImage ();
 				}
 			});

@@ -137,12 +137,12 @@ public class RematchScenePresenter : MonoBehaviour,
 
 		ResetScene();
 
-		if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetupType.TWO_PLAYER)
+		if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
 		{
 			_2P_player1.SetData(player1info);
 			_2P_player2.SetData(player2info);
 		}
-		else if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetupType.FOUR_PLAYER)
+		else if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.FOUR_PLAYER)
 		{
 			_4P_player1.SetData(player1info);
 			_4P_player2.SetData(player2info);
@@ -169,12 +169,12 @@ public class RematchScenePresenter : MonoBehaviour,
 			});
 		}
 
-		if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetupType.TWO_PLAYER)
+		if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
 		{
 			_ViewModel._2PPanel.gameObject.SetActive(true);
 			_ViewModel._4PPanel.gameObject.SetActive(false);
 		}
-		else if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetupType.FOUR_PLAYER)
+		else if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.FOUR_PLAYER)
 		{
 			_ViewModel._2PPanel.gameObject.SetActive(false);
 			_ViewModel._4PPanel.gameObject.SetActive(true);
@@ -200,27 +200,27 @@ public class RematchScenePresenter : MonoBehaviour,
 		tmpRawVocab = _LocalizationManager.GetlangMap();
 		string lang = "lang_eng";
 		_ViewModel._Rematch_Active_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_MAIN_BUTTON"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_MAIN_BUTTON"]));
 		_ViewModel._Rematch_Pressed_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_REQUEST_SENT"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_REQUEST_SENT"]));
 		_ViewModel._Rematch_Nudge_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_MAIN_BUTTON"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_MAIN_BUTTON"]));
 		_ViewModel._Home_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["SUMMARY_HOME"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["SUMMARY_HOME"]));
 		_ViewModel._New_Match_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_NEW_MATCH"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_NEW_MATCH"]));
 		_ViewModel._Rematch_Success_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_SUCCESS"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_SUCCESS"]));
 		_ViewModel._Game_Over_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_GAME_OVER"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_GAME_OVER"]));
 		_ViewModel._Match_Loading_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_MATCH_LOADING"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_MATCH_LOADING"]));
 		_ViewModel._Lets_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_LETS_PLAY_1"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_LETS_PLAY_1"]));
 		_ViewModel._PLay_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_LETS_PLAY_2"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_LETS_PLAY_2"]));
 		_ViewModel._Connection_Failed_Text.text = _LocalizationManager.GetActionMap()[languageKey](
-			LPUnidux.LPStore.LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_CONNECTION_FAILED"]));
+			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_CONNECTION_FAILED"]));
 		_2P_player1.Localize(_LocalizationManager, languageKey);
 		_2P_player2.Localize(_LocalizationManager, languageKey);
 		if (languageKey == "lang_eng")
@@ -244,7 +244,7 @@ public class RematchScenePresenter : MonoBehaviour,
 	}
 	private void SetMicStatus()
 	{
-		if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetupType.TWO_PLAYER)
+		if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
 		{
 			_2P_player1.SetMicStatus(false, false);
 			_2P_player2.SetMicStatus(false, false);
@@ -260,7 +260,7 @@ public class RematchScenePresenter : MonoBehaviour,
 				_2P_player2.SetMicStatus(true,false);
 			}
 		}
-		else if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetupType.FOUR_PLAYER)
+		else if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.FOUR_PLAYER)
 		{
 			_4P_player1.SetMicStatus(false, false);
 			_4P_player2.SetMicStatus(false, false);
@@ -291,7 +291,7 @@ public class RematchScenePresenter : MonoBehaviour,
 
 	private void ShowWinnerVfx(int winner)
 	{
-		if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetupType.TWO_PLAYER)
+		if (LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
 		{
 			if (winner == 0)
 			{
@@ -304,7 +304,7 @@ public class RematchScenePresenter : MonoBehaviour,
 				_2P_player2.SetWinnerVFX(true);
 			}
 		}
-		else if ((LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetupType.FOUR_PLAYER))
+		else if ((LPState.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.FOUR_PLAYER))
 		{
 			if (winner == 0)
 			{

@@ -581,14 +581,14 @@ public class AudioChatController : MonoBehaviour
 		}
 
 		playerStatus.AddState (CallStatus.Disconnected, new CallState_Disconnected (control, GetInstance ()));
-		playerStatus.AddState (CallStatus.Launch, new CallState_Start (control));		
+		playerStatus.AddState (CallStatus.Launch, new CallState_Start (control, GetInstance ()));		
 		playerStatus.AddState (CallStatus.Connecting, new CallState_Connecting (control, GetInstance ()));
-		playerStatus.AddState (CallStatus.PlayerConnected, new CallState_PlayerConnected (control));
+		playerStatus.AddState (CallStatus.PlayerConnected, new CallState_PlayerConnected (control, GetInstance ()));
 		playerStatus.AddState (CallStatus.OpponentConnected, new CallState_OpponentConnected (control));
 		playerStatus.AddState (CallStatus.Mute, new CallState_Mute (control, GetInstance ()));
 		playerStatus.AddState (CallStatus.Transition, new CallState_MikeMuting (control, GetInstance ()));
 		playerStatus.AddState (CallStatus.UnMute, new CallState_Talking (control, GetInstance ()));
-		playerStatus.AddState (CallStatus.ReConnecting, new CallState_ReConnecting (control));
+		playerStatus.AddState (CallStatus.ReConnecting, new CallState_ReConnecting (control, GetInstance ()));
 	
 
 		playerStatus.AddTransition (CallStatus.Disconnected, CallStatusControlFSM<CallStatus>.CallStatusEventType.PlayerConnecting, CallStatus.Disconnected);
@@ -616,13 +616,13 @@ public class AudioChatController : MonoBehaviour
 		var opponentStatus = new CallStatusControlFSM<CallStatus> (CallStatus.Launch, "Opponent");
 
 		opponentStatus.AddState (CallStatus.Disconnected, new CallState_Disconnected (control, GetInstance ()));
-		opponentStatus.AddState (CallStatus.Launch, new CallState_Start (control));		
-		opponentStatus.AddState (CallStatus.Connecting, new CallState_Connecting (control));
-		opponentStatus.AddState (CallStatus.PlayerConnected, new CallState_PlayerConnected (control));
+		opponentStatus.AddState (CallStatus.Launch, new CallState_Start (control, GetInstance ()));		
+		opponentStatus.AddState (CallStatus.Connecting, new CallState_Connecting (control, GetInstance ()));
+		opponentStatus.AddState (CallStatus.PlayerConnected, new CallState_PlayerConnected (control, GetInstance ()));
 		opponentStatus.AddState (CallStatus.OpponentConnected, new CallState_OpponentConnected (control));
-		opponentStatus.AddState (CallStatus.Mute, new CallState_Mute (control));
-		opponentStatus.AddState (CallStatus.Transition, new CallState_MikeMuting (control));
-		opponentStatus.AddState (CallStatus.UnMute, new CallState_Talking (control));
+		opponentStatus.AddState (CallStatus.Mute, new CallState_Mute (control, GetInstance ()));
+		opponentStatus.AddState (CallStatus.Transition, new CallState_MikeMuting (control, GetInstance ()));
+		opponentStatus.AddState (CallStatus.UnMute, new CallState_Talking (control, GetInstance ()));
 		opponentStatus.AddState (CallStatus.ReConnecting, new CallState_OpponentReConnecting (control));
 
 		opponentStatus.AddTransition (CallStatus.Connecting, CallStatusControlFSM<CallStatus>.CallStatusEventType.OpponentDisconnected, CallStatus.Disconnected);

@@ -57,9 +57,9 @@ public class IntroScreenPresenter : MonoBehaviour, IDisposable
 
 
 	private void VoiceHandle(){
-		var isFTUEComplete1 = PersistentDB.getInstance().Get<bool>(ConfigSettings.FIRST_TIME_INTRO_COMPLETE);
+		var isFTUEComplete1 = PersistentDB.getInstance().Get<bool>(ConfigSettings.FIRST_TIME_INTRO_COMPLETE, false);
 		var isFirstTimePermissionAsked =
-			PersistentDB.getInstance().Get<bool>(ConfigSettings.AUDIO_CHAT_PERMISSION_POPUP_ON);
+			PersistentDB.getInstance().Get<bool>(ConfigSettings.AUDIO_CHAT_PERMISSION_POPUP_ON, false);
 		if (isFirstTimePermissionAsked && !isFTUEComplete1) {
 			UnityEngine.Debug.LogError("force close at audichat permission ask");
 

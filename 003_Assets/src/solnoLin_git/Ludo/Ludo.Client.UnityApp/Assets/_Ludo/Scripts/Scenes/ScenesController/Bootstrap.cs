@@ -545,7 +545,7 @@ private void OnComaDone()
                             
                             NewGameResume.SetIsAutoPlayOn(true);
 
-                            if (_lastMode == ModesState.Modes.NORMAL) {
+                            if (_lastMode == ModesState.Modes.CLASSIC) {
                                 Router.NavigateTo ("/game", new Dictionary<string, object> ());
                             }
                             else if(_lastMode == ModesState.Modes.SHORT){

@@ -1,0 +1,20 @@
+/// <summary>
+/// Opens or closes the choice screen's private table popup.
+/// </summary>
+public static class PrivatePopupDisplay
+{
+    public class Action
+    {
+        public ChoicePopupState.ChoicePopupStatus Status = ChoicePopupState.ChoicePopupStatus.INACTIVE;
+    }
+
+    public class Reducer : Unidux.ReducerBase<LPUIState, Action>
+    {
+        public override LPUIState Reduce(LPUIState state, Action action)
+        {
+            state.ChoicePopup.PrivateChoicePopupStatus = action.Status;
+            state.ChoicePopup.SetStateChanged(true);
+            return state;
+        }
+    }
+}
