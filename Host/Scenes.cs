@@ -18,7 +18,7 @@ namespace Host
             new Dictionary<string, (string[], (string, string[])[])>
         {
             { Program.FirstScene, (new string[0], new[] {
-                ("Bootstrap", new[] { "LPUnidux", "MMWrapperBS", "BootstrapViewModel", "Bootstrap" }),
+                ("Bootstrap", new[] { "LPUnidux", "MMWrapperBS", "BootstrapViewModel", "Bootstrap", "TestConnectivityManager" }),
                 ("ForceUpdatePopup", new[] { "ForceUpdateViewModel", "ForceUpdatePopupPresenter", "ForceUpdatePopupInteractor" }) }) },
             { "FbLoginScene", Screen("FbLoginScreenViewModel", "FbLoginScreenPresenter", "FbLoginScreenInteractor") },
             { "IntroScene", Screen("IntroScreenViewModel", "IntroScreenPresenter", "IntroScreenInteractor") },
@@ -43,6 +43,7 @@ namespace Host
         /// <summary>Creates the scene's root objects inactive, then runs its context: installers, injection, activation.</summary>
         public static void Build(string sceneName)
         {
+            if (Boards.Build(sceneName)) return;
             if (!Table.TryGetValue(sceneName, out var scene))
             {
                 Debug.LogError("Host: no scene named " + sceneName);
