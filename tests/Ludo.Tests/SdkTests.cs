@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using TeldaLio;
 using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace Ludo.Tests
 {
@@ -54,22 +56,42 @@ namespace Ludo.Tests
             Assert.InRange(serverTime, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);
         }
 
+        /// <summary>Boots the SDK as the Bootstrap scene does, with a small CoMa config on the stand-in server.</summary>
+        static void BootWithConfig()
+        {
+            string config = Path.Combine(Application.persistentDataPath, "coma.json");
+            File.WriteAllText(config, "{\"configs\":[{\"key\":\"match_making_timer\",\"type\":\"long\",\"default_value\":\"30\"}," +
+                "{\"key\":\"active_languages\",\"type\":\"string[]\",\"default_value\":\"[lang_eng;lang_hind]\"}," +
+                "{\"key\":\"bet_rule\",\"type\":\"rule_long\",\"default_value\":\"if coma<long>(\\\"match_making_timer\\\",\\\"\\\") > 20 and get<int>(\\\"level\\\",\\\"player\\\",0,false) >= 5 then return int 500 else return int 100\"}]}");
+            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", config);
+            new GameObject("Bootstrap").AddComponent<MMWrapperBS>();
+            Assert.True(RunUntilReal(() => MMWrapperBS.IsComaReady, 60f));
+            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", null);
+        }
+
         [Fact]
         public void ComaSyncAtBootReadsTheServersConfig()
         {
-            string config = Path.Combine(DataFolder, "coma.json");
-            File.WriteAllText(config, "{\"configs\":[{\"key\":\"match_making_timer\",\"type\":\"long\",\"default_value\":\"30\"}," +
-                "{\"key\":\"bet_rule\",\"type\":\"rule_long\",\"default_value\":\"if coma<long>(\\\"match_making_timer\\\",\\\"\\\") > 20 and get<int>(\\\"level\\\",\\\"player\\\",0,false) >= 5 then return int 500 else return int 100\"}]}");
-            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", config);
             PersistentDB.getInstance().Set("level", 6, false, "player");
-            new GameObject("Bootstrap").AddComponent<MMWrapperBS>();
+            BootWithConfig();
 
-            Assert.True(RunUntilReal(() => MMWrapperBS.IsComaReady, 60f));
-            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", null);
             CoMaClient coma = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance());
             Assert.Equal(CoMaSyncStatus.Success, new CoMaLoadOperation().ComaSyncStatus());
             Assert.Equal(30L, coma.Get<long>("match_making_timer", "", -1L));
             Assert.Equal(500L, coma.Get<long>("bet_rule", "", -1L));
+        }
+
+        [Fact]
+        public void HindiTextGoesThroughTheConverter()
+        {
+            BootWithConfig();
+            ProjectContext.Instance.Install(typeof(ProjectInstaller));
+            RLocalizationManager localization = ProjectContext.Instance.Container.Resolve<RLocalizationManager>();
+            MMWrapperBS.OnComaDone();
+
+            string glyphs = localization.GetActionMap()["lang_hind"]("कि");
+            Assert.Equal(new[] { 0xBF, 0x95 }, glyphs.Select(c => (int)c));
+            Assert.Equal("Play", localization.GetActionMap()["lang_eng"]("Play"));
         }
 
         [Fact]
