@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Zenject;
 
 namespace Host
@@ -13,34 +14,57 @@ namespace Host
     {
         static readonly Assembly Game = Assembly.Load("Ludo");
 
-        /// <summary>Scene name: its installers, then its root objects, each a name and the components it holds.</summary>
-        static readonly Dictionary<string, (string[] installers, (string name, string[] components)[] roots)> Table =
+        /// <summary>Scene name: its installers, then its objects, each a path ("Parent/Child" for a child object; a trailing "!":
+        /// the scene holds it inactive) and the components it holds ("Type:field*N": its array field holds N blank elements).
+        /// As the scene's ZenjectBinding did, each object is also bound under its name as id.</summary>
+        static readonly Dictionary<string, (string[] installers, (string path, string[] components)[] objects)> Table =
             new Dictionary<string, (string[], (string, string[])[])>
         {
             { Program.FirstScene, (new string[0], new[] {
-                ("Bootstrap", new[] { "LPUnidux", "MMWrapperBS", "BootstrapViewModel", "Bootstrap", "TestConnectivityManager" }),
-                ("ForceUpdatePopup", new[] { "ForceUpdateViewModel", "ForceUpdatePopupPresenter", "ForceUpdatePopupInteractor" }) }) },
-            { "FbLoginScene", Screen("FbLoginScreenViewModel", "FbLoginScreenPresenter", "FbLoginScreenInteractor") },
-            { "IntroScene", Screen("IntroScreenViewModel", "IntroScreenPresenter", "IntroScreenInteractor") },
-            { "NewChoiceScene", Screen("NewChoiceScreenViewModel", "NewChoiceScreenPresenter", "NewChoiceScreenInteractor") },
-            { "NewModeScene", Screen("NewModeScreenViewModel", "NewModeScreenPresenter", "NewModeScreenInteractor") },
-            { "RuleScene", Screen("RuleScreenViewModel", "RuleScreenPresenter", "RuleScreenInteractor") },
-            { "GameSummaryScene", Screen("SummaryScreenViewModel", "GameSummaryScreenPresenter", "GameSummaryInteractor") },
-            { "HeaderScene", Screen("HeaderScreenViewModel", "HeaderPresenter", "HeaderInteractor") },
-            { "InGameheaderScene", Screen("InGameHeaderScreenViewModel", "InGamePresenter", "InGameHeaderScreeninteractor") },
-            { "DisconnectionScene", Screen("DisconnectionScreenViewModel", "DisconnectionScreenPresenter", "DisconnectionScreenInteractor") },
-            { "WrongCodeScene", Screen("WrongCodeScreenViewModel", "WrongCodeScreenPresenter", "WrongCodeScreenInteractor") },
-            { "Loadingscene", Screen("LoadingScreenViewModel", "LoadingScreenPresenter", "LoadingScreenInteractor") },
-            { "SoftLoaderScene", Screen("SoftLoaderViewModel", "SoftLoaderPresenter", "SoftLoaderInteractor") },
-            { "RematchScene", Screen("RematchSceneViewModel", "RematchScenePresenter", "RematchSceneInteractor") },
+                ("Bootstrap", new[] { "LPUnidux", "MMWrapperBS", "Bootstrap", "TestConnectivityManager", "UISpriteProvider:images*1" }),
+                ("Bootstrap/BootstrapCanvas", new[] { "BootstrapViewModel" }),
+                ("ForceUpdatePopup", new[] { "ForceUpdatePopupInteractor" }),
+                ("ForceUpdatePopup/ForceUpdatePopupPresenter", new[] { "ForceUpdateViewModel", "ForceUpdatePopupPresenter" }),
+                ("ForceUpdatePopup/ForceUpdatePopupPresenter/ForceUpdateTint!", new[] { "UnityEngine.UI.Image" }),
+                ("ForceUpdatePopup/ForceUpdatePopupPresenter/UpdatePopupBanner!", new[] { "UnityEngine.UI.Image" }),
+                ("ForceUpdatePopup/ForceUpdatePopupPresenter/UpdateButton!", new[] { "UnityEngine.UI.Button" }),
+                ("ForceUpdatePopup/ForceUpdatePopupPresenter/UpdateGameHeaderText!", new[] { "TMPro.TextMeshProUGUI" }),
+                ("ForceUpdatePopup/ForceUpdatePopupPresenter/UpdateGameBodyText!", new[] { "TMPro.TextMeshProUGUI" }) }) },
+            { "FbLoginScene", Screen("FbLoginScreenInteractor", "FbLoginScreenPresenter", "FbLoginScreenViewModel") },
+            { "IntroScene", Screen("IntroScreenInteractor", "IntroScreenPresenter", "IntroScreenViewModel") },
+            { "NewChoiceScene", Screen("NewChoiceScreenInteractor", "NewChoiceScreenPresenter", "NewChoiceScreenViewModel",
+                ("SharePanelHolderForChoice", new string[0]), ("SharePanelHolderForChoice/SharePanel", new[] { "SharePanel" })) },
+            { "NewModeScene", Screen("NewModeScreenInteractor", "NewModeScreenPresenter", "NewModeScreenViewModel") },
+            { "RuleScene", Screen("RuleScreenInteractor", "RuleScreenPresenter", "RuleScreenViewModel") },
+            { "GameSummaryScene", Screen("GameSummaryInteractor", "GameSummaryScreenPresenter", "SummaryScreenViewModel",
+                ("", new[] { "UnityEngine.Animator" }),
+                ("SharePanelHolderGameSummary", new string[0]), ("SharePanelHolderGameSummary/SharePanel", new[] { "SharePanel" })) },
+            { "HeaderScene", Screen("HeaderInteractor", "HeaderPresenter", "HeaderScreenViewModel") },
+            { "InGameheaderScene", Screen("InGameHeaderScreeninteractor", "InGamePresenter", "InGameHeaderScreenViewModel") },
+            { "DisconnectionScene", Screen("DisconnectionScreenInteractor", "DisconnectionScreenPresenter", "DisconnectionScreenViewModel") },
+            { "WrongCodeScene", Screen("WrongCodeScreenInteractor", "WrongCodeScreenPresenter", "WrongCodeScreenViewModel") },
+            { "Loadingscene", Screen("LoadingScreenInteractor", "LoadingScreenPresenter", "LoadingScreenViewModel",
+                ("JoinedPlayers", new[] { "TMPro.TextMeshProUGUI" }), ("JoinedPlayers/Icon", new[] { "UnityEngine.UI.Image" })) },
+            { "SoftLoaderScene", Screen("SoftLoaderInteractor", "SoftLoaderPresenter", "SoftLoaderViewModel") },
+            { "RematchScene", Screen("RematchSceneInteractor", "RematchScenePresenter", "RematchSceneViewModel",
+                new[] { "2P_RematchPlayer1/Player_1", "2P_RematchPlayer2/Player_2", "4P_RematchPlayer1/Player_1", "4P_RematchPlayer2/Player_2",
+                    "4P_RematchPlayer3/Player_3", "4P_RematchPlayer4/Player_4" }.SelectMany(path => new[] {
+                    (path.Split('/')[0], new string[0]), (path, new[] { "EachRematchPlayerPrefabScript" }) }).ToArray()) },
         };
 
-        static (string[], (string, string[])[]) Screen(params string[] components)
+        /// <summary>A screen: the interactor at the root, the presenter and its view model on the child it shows and hides; more
+        /// objects go under the presenter's object (path "": more components on the interactor's).</summary>
+        static (string[], (string, string[])[]) Screen(string interactor, string presenter, string viewModel, params (string path, string[] components)[] more)
         {
-            return (new string[0], new[] { (components.Last(), components) });
+            string canvas = interactor + "/" + presenter;
+            var objects = new List<(string, string[])> { (interactor, new[] { interactor }), (canvas, new[] { viewModel, presenter }) };
+            objects.AddRange(more.Select(o => (o.path == "" ? interactor : canvas + "/" + o.path, o.components)));
+            return (new string[0], objects.ToArray());
         }
 
-        /// <summary>Creates the scene's root objects inactive, then runs its context: installers, injection, activation.</summary>
+        /// <summary>Creates the scene's objects (the roots inactive), then runs its context: installers, injection, activation.
+        /// The blank UI objects that injection made for ids nothing binds (buttons, texts, images) are put under the object whose
+        /// component holds them, where the scene held them, so they show and hide with it.</summary>
         public static void Build(string sceneName)
         {
             if (Boards.Build(sceneName)) return;
@@ -49,31 +73,72 @@ namespace Host
                 Debug.LogError("Host: no scene named " + sceneName);
                 return;
             }
-            var roots = new List<GameObject>();
+            var made = new Dictionary<string, GameObject>();
             var components = new List<Component>();
-            foreach (var (name, types) in scene.roots)
+            var inactive = new List<GameObject>();
+            foreach (var (entry, types) in scene.objects)
             {
-                var go = new GameObject(name);
-                go.SetActive(false);
-                foreach (string typeName in types)
+                string path = entry.TrimEnd('!');
+                int slash = path.LastIndexOf('/');
+                GameObject go = made.TryGetValue(path, out GameObject existing) ? existing : new GameObject(path.Substring(slash + 1));
+                if (slash < 0) go.SetActive(false);
+                else go.transform.SetParent(made[path.Substring(0, slash)].transform, false);
+                if (entry.EndsWith("!")) inactive.Add(go);
+                made[path] = go;
+                foreach (string spec in types)
                 {
-                    Type t = Find(typeName);
-                    if (t != null) components.Add(go.AddComponent(t));
+                    string[] parts = spec.Split(':', '*');
+                    Type t = Find(parts[0]);
+                    if (t == null) continue;
+                    Component c = go.AddComponent(t);
+                    components.Add(c);
+                    if (parts.Length == 3) Fill(c, parts[1], int.Parse(parts[2]));
                 }
-                roots.Add(go);
             }
+            foreach (GameObject go in inactive) go.SetActive(false);
+            GameObject[] roots = made.Values.Where(g => g.transform.parent == null).ToArray();
             Type[] installers = scene.installers.Select(Find).Where(t => t != null).ToArray();
-            SceneContext.Run(sceneName, roots.ToArray(), container =>
+            SceneContext.Run(sceneName, roots, container =>
             {
                 foreach (Component c in components.GroupBy(c => c.GetType()).Select(g => g.First()))
                     container.Bind(c.GetType()).FromInstance(c);
+                foreach (GameObject go in made.Values)
+                {
+                    container.Bind(typeof(GameObject)).WithId(go.name).FromInstance(go);
+                    container.Bind(typeof(RectTransform), typeof(Transform)).WithId(go.name).FromInstance(go.transform);
+                    foreach (Component c in go.GetComponents<Component>().Where(c => !(c is Transform)))
+                        container.Bind(c.GetType()).WithId(go.name).FromInstance(c);
+                }
             }, installers);
+            var blanks = new HashSet<GameObject>(SceneManager.GetSceneByName(sceneName).GetRootGameObjects().Where(g => !roots.Contains(g) && IsBlank(g)));
+            foreach (Component c in components)
+                foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    GameObject held = f.GetValue(c) is GameObject g ? g : (f.GetValue(c) as Component)?.gameObject;
+                    if (held != null && blanks.Remove(held)) held.transform.SetParent(c.transform, false);
+                }
         }
 
-        /// <summary>A class of the game by name; a class still left out of the build is reported and skipped.</summary>
+        /// <summary>Sets the component's array field to n blank elements, as the scene listed them.</summary>
+        static void Fill(Component c, string field, int n)
+        {
+            FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var array = Array.CreateInstance(f.FieldType.GetElementType(), n);
+            for (int i = 0; i < n; i++) array.SetValue(Engine.Blank(f.FieldType.GetElementType(), field + i), i);
+            f.SetValue(c, array);
+        }
+
+        /// <summary>An object made only of engine parts (a blank the scene's injection made), not one the game's code set up.</summary>
+        static bool IsBlank(GameObject go)
+        {
+            return go.name != "SceneContext" && go.transform.childCount == 0
+                && go.GetComponents<Component>().All(c => c.GetType().Assembly == typeof(GameObject).Assembly);
+        }
+
+        /// <summary>A class of the game (or of the engine, by its full name) by name; a class still left out of the build is reported and skipped.</summary>
         public static Type Find(string typeName)
         {
-            Type t = Game.GetType(typeName);
+            Type t = Game.GetType(typeName) ?? typeof(GameObject).Assembly.GetType(typeName);
             if (t == null) Debug.LogWarning("Host: class " + typeName + " is not in the build");
             return t;
         }

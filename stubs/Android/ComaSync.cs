@@ -64,7 +64,7 @@ namespace AndroidStandIn
         /// Replaces ConfigTable with the document's rows. Values are stored as ComaInMemDB reads them back:
         /// Base64(UTF-8(value with each character XOR-ed with the key's characters in turn)), the inverse of CustomEncryption.Decrypt.
         /// </summary>
-        static int Write(string root, string json)
+        internal static int Write(string root, string json)
         {
             using (JsonDocument doc = JsonDocument.Parse(json))
             using (SqliteConnection c = Open(root))

@@ -61,6 +61,9 @@ namespace AndroidStandIn
         public static void copyFileFromStreamingAssetsToPath(string file, string path)
         {
             string source = Path.Combine(Application.streamingAssetsPath, file);
+            // The APK's StreamingAssets/ConfigData.db is the default config shipped with the program (coma-config.json beside it).
+            string shipped = Path.Combine(AppContext.BaseDirectory, "coma-config.json");
+            if (!File.Exists(source) && file == "ConfigData.db" && File.Exists(shipped)) ComaSync.Write(Application.streamingAssetsPath, File.ReadAllText(shipped));
             if (!File.Exists(source))
             {
                 Debug.LogWarning("Android: copyFileFromStreamingAssetsToPath: no StreamingAssets file " + file);

@@ -65,6 +65,8 @@ namespace Mono.Data.Sqlite
     {
         internal readonly List<SqliteParameter> Items = new List<SqliteParameter>();
 
+        public void Clear() { Items.Clear(); }
+
         public SqliteParameter Add(SqliteParameter parameter)
         {
             int i = Items.FindIndex(p => p.ParameterName == parameter.ParameterName);

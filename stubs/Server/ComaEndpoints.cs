@@ -1,5 +1,6 @@
 // Stand-in for the CoMa config service: GET /coma/config answers the config document the Android stand-in's CoMa sync writes to ConfigData.db.
-// The document comes from the JSON file named by LUDO_COMA_CONFIG (same shape), else from the small built-in default below.
+// The document comes from the JSON file named by LUDO_COMA_CONFIG, else from the default, coma-config.json beside this file: the keys
+// the game reads at start and on its screens, and the English texts of the screens (tag lang_eng; Hindi texts fall back to English).
 // Shape: { "config_version": 1, "configs": [ { "tag", "key", "type", "default_value", "exp_value", "exp_start_ts", "exp_end_ts",
 // "min_build_version" } ] }; values are CoMa text ("true", "30", "[a;b]"). A file may give a value as a JSON number, bool or array
 // and may leave out any field but key, type and default_value: the answer is normalised.
@@ -15,34 +16,8 @@ using Microsoft.AspNetCore.Routing;
 
 public static class ComaEndpoints
 {
-    // tag, key, type, default value: the keys the game reads at start and on its first screens.
-    static readonly string[][] Defaults =
-    {
-        new[] { "", "diwali_active", "bool", "false" },
-        new[] { "", "kill_switch_for_ftue", "bool", "false" },
-        new[] { "", "active_languages", "string[]", "[lang_eng;lang_hind]" },
-        new[] { "", "default_lang", "string", "lang_eng" },
-        new[] { "lang_eng", "LANGUAGE", "string", "English" },
-        new[] { "lang_hind", "LANGUAGE", "string", "हिंदी" },
-        new[] { "modes", "active_modes", "string[]", "[classic;cricket]" },
-        new[] { "choices", "active_choices", "string[]", "[private;online;computer;local]" },
-        new[] { "", "is_four_player", "bool", "true" },
-        new[] { "", "default_player_choice", "string", "4P" },
-        new[] { "", "match_making_timer", "long", "30" },
-        new[] { "", "resume_waiting_time", "long", "60" },
-        new[] { "", "private_code_timer", "long", "300" },
-        new[] { "", "rematch_2P", "bool", "true" },
-        new[] { "voice_chat", "is_chat_enabled", "bool", "true" },
-        new[] { "", "ac_linger_duration", "long", "20" },
-        new[] { "first_launch", "first_launch_reward", "long", "200" },
-        new[] { "", "share_code_title", "string", "Ludo private room" },
-        new[] { "", "share_code_body", "string", "Join my {mode} Ludo room with the code {code}" },
-        new[] { "", "share_code_chooser_text", "string", "Share the room code" },
-        new[] { "", "App_share_link_body", "string", "Play Ludo with me" },
-        new[] { "", "feedback_mail", "string", "feedback@ludo.invalid" },
-        new[] { "", "feedback_subject", "string", "Ludo feedback" },
-        new[] { "", "feedback_body", "string", "" },
-    };
+    /// <summary>The default config: coma-config.json beside this file, copied next to the program.</summary>
+    public static readonly string DefaultFile = Path.Combine(AppContext.BaseDirectory, "coma-config.json");
 
     public static void Map(WebApplication app)
     {
@@ -52,16 +27,8 @@ public static class ComaEndpoints
     static JsonObject Document()
     {
         string file = Environment.GetEnvironmentVariable("LUDO_COMA_CONFIG");
-        JsonObject source = string.IsNullOrEmpty(file)
-            ? new JsonObject
-            {
-                ["config_version"] = 1,
-                ["configs"] = new JsonArray(Defaults.Select(d => (JsonNode)new JsonObject
-                {
-                    ["tag"] = d[0], ["key"] = d[1], ["type"] = d[2], ["default_value"] = d[3]
-                }).ToArray())
-            }
-            : JsonNode.Parse(File.ReadAllText(file)).AsObject();
+        if (string.IsNullOrEmpty(file)) file = DefaultFile;
+        JsonObject source = JsonNode.Parse(File.ReadAllText(file)).AsObject();
 
         long version = Number(source["config_version"], 1);
         var rows = new JsonArray();

@@ -1,4 +1,4 @@
-// Stands in for the game's servers (the HTTP API under getBaseUrl(), later the websocket game server), on 127.0.0.1 only.
+// Stands in for the game's servers (the HTTP API under getBaseUrl() and the websocket game server at /lobby/chat), on 127.0.0.1 only.
 // In-process: StandInServer.Start("http://127.0.0.1:0") returns the started app; StandInServer.Address(app) is its bound address.
 // As its own program: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080
 using System;
@@ -32,6 +32,7 @@ public static class StandInServer
         builder.Logging.SetMinimumLevel(logRequests ? LogLevel.Information : LogLevel.Warning);
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         builder.Services.AddSingleton(new ApiState());
+        builder.Services.AddSingleton(new GameServer());
         WebApplication app = builder.Build();
         Map(app);
         return app;
@@ -47,6 +48,12 @@ public static class StandInServer
     public static ApiState State(WebApplication app)
     {
         return app.Services.GetRequiredService<ApiState>();
+    }
+
+    /// <summary>The websocket game server's tables and settings (bot delay, match wait, turn timeout...).</summary>
+    public static GameServer Games(WebApplication app)
+    {
+        return app.Services.GetRequiredService<GameServer>();
     }
 
     public static void Map(WebApplication app)
@@ -66,7 +73,7 @@ public static class StandInServer
         SdkEndpoints.Map(app);
         WalletEndpoints.Map(app);
         ComaEndpoints.Map(app);
-        // The websocket game server (WebsocketMessageDispatcher's lobby at /lobby/chat) is mapped here when written.
+        GameServer.Map(app, Games(app));
     }
 
     static string Loopback(string url)

@@ -97,7 +97,9 @@ namespace UnityEngine
         /// <summary>Forgets every object, routine and the clock: a fresh player (tests).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in GameObject.All.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+            // objects made by OnDestroy/OnDisable while destroying (a singleton's Instance) go too
+            for (int pass = 0; pass < 3 && GameObject.All.Count > 0; pass++)
+                foreach (GameObject go in GameObject.All.ToArray()) if (go.transform.parent == null) go.DestroyNow();
             GameObject.All.Clear();
             live.Clear(); routines.Clear(); pending.Clear();
             lock (posted) posted.Clear();
@@ -209,6 +211,8 @@ namespace UnityEngine
                 switch (y)
                 {
                     case null:
+                        int frame = Time.frameCount;
+                        r.Waiting = () => Time.frameCount > frame; // the next frame, also when started during this frame's Update
                         return;
                     case WaitForSeconds w:
                         float due = Time.time + w.Seconds;
@@ -235,6 +239,8 @@ namespace UnityEngine
                         r.Stack.Push(nested);
                         continue;
                     default:
+                        int next = Time.frameCount;
+                        r.Waiting = () => Time.frameCount > next;
                         return;
                 }
             }
@@ -296,6 +302,7 @@ namespace UnityEngine
                         if (f.IsInitOnly || f.IsLiteral || f.GetValue(c) != null) continue;
                         if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                         if (f.GetCustomAttribute<NonSerializedAttribute>() != null) continue;
+                        if (f.GetCustomAttributes().Any(a => a.GetType().Name == "InjectAttribute")) continue; // injection fills it
                         object value = BlankValue(f.FieldType, f.Name, c);
                         if (value != null) f.SetValue(c, value);
                     }
@@ -310,6 +317,16 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type.IsClass && !type.IsAbstract && type.IsSerializable && type.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
                 return Activator.CreateInstance(type);
+            if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && !typeof(Transform).IsAssignableFrom(type))
+            {
+                // a child of the owner, woken with it: in a scene being built, after the scene's injection
+                var child = new GameObject(name);
+                child.SetActive(false);
+                child.transform.SetParent(owner.transform, false);
+                Component made = child.AddComponent(type);
+                child.SetActive(true);
+                return made;
+            }
             if (typeof(Object).IsAssignableFrom(type))
             {
                 Object blank = Blank(type, name);

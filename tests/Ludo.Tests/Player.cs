@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using TeldaLio;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +18,33 @@ namespace Ludo.Tests
         {
             Application.DataFolder = DataFolder;
             Engine.Reset();
+            ForgetComa();
+        }
+
+        /// <summary>CoMa's in-memory copy is made once a launch: each test is a new launch.</summary>
+        static void ForgetComa()
+        {
+            MMWrapperBS.IsComaReady = false;
+            MMWrapperBS.IsInMemSyncInProgress = false;
+            typeof(ComaInMemDB).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(ComaInMemDB).GetField("ready", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
+
+        /// <summary>Boots the SDK as the Bootstrap scene does, with this CoMa config served by the stand-in server.</summary>
+        protected static void BootWithComa(string configJson)
+        {
+            string config = Path.Combine(Application.persistentDataPath, "coma.json");
+            File.WriteAllText(config, configJson);
+            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", config);
+            try
+            {
+                new GameObject("Bootstrap").AddComponent<MMWrapperBS>();
+                Assert.True(RunUntilReal(() => MMWrapperBS.IsComaReady, 60f));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", null);
+            }
         }
 
         /// <summary>Steps frames at the pace of real time, as a device does, while work on other threads or the network goes on.</summary>

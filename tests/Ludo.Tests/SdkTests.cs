@@ -56,27 +56,19 @@ namespace Ludo.Tests
             Assert.InRange(serverTime, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);
         }
 
-        /// <summary>Boots the SDK as the Bootstrap scene does, with a small CoMa config on the stand-in server.</summary>
-        static void BootWithConfig()
-        {
-            string config = Path.Combine(Application.persistentDataPath, "coma.json");
-            File.WriteAllText(config, "{\"configs\":[{\"key\":\"match_making_timer\",\"type\":\"long\",\"default_value\":\"30\"}," +
-                "{\"key\":\"active_languages\",\"type\":\"string[]\",\"default_value\":\"[lang_eng;lang_hind]\"}," +
-                "{\"key\":\"bet_rule\",\"type\":\"rule_long\",\"default_value\":\"if coma<long>(\\\"match_making_timer\\\",\\\"\\\") > 20 and get<int>(\\\"level\\\",\\\"player\\\",0,false) >= 5 then return int 500 else return int 100\"}]}");
-            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", config);
-            new GameObject("Bootstrap").AddComponent<MMWrapperBS>();
-            Assert.True(RunUntilReal(() => MMWrapperBS.IsComaReady, 60f));
-            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", null);
-        }
+        const string Config = "{\"configs\":[{\"key\":\"match_making_timer\",\"type\":\"long\",\"default_value\":\"30\"}," +
+            "{\"key\":\"active_languages\",\"type\":\"string[]\",\"default_value\":\"[lang_eng;lang_hind]\"}," +
+            "{\"key\":\"bet_rule\",\"type\":\"rule_long\",\"default_value\":\"if coma<long>(\\\"match_making_timer\\\",\\\"\\\") > 20 and get<int>(\\\"level\\\",\\\"player\\\",0,false) >= 5 then return int 500 else return int 100\"}]}";
 
         [Fact]
         public void ComaSyncAtBootReadsTheServersConfig()
         {
             PersistentDB.getInstance().Set("level", 6, false, "player");
-            BootWithConfig();
 
-            CoMaClient coma = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance());
+            BootWithComa(Config);
+
             Assert.Equal(CoMaSyncStatus.Success, new CoMaLoadOperation().ComaSyncStatus());
+            CoMaClient coma = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance());
             Assert.Equal(30L, coma.Get<long>("match_making_timer", "", -1L));
             Assert.Equal(500L, coma.Get<long>("bet_rule", "", -1L));
         }
@@ -84,7 +76,7 @@ namespace Ludo.Tests
         [Fact]
         public void HindiTextGoesThroughTheConverter()
         {
-            BootWithConfig();
+            BootWithComa(Config);
             ProjectContext.Instance.Install(typeof(ProjectInstaller));
             RLocalizationManager localization = ProjectContext.Instance.Container.Resolve<RLocalizationManager>();
             MMWrapperBS.OnComaDone();

@@ -1,6 +1,6 @@
 // Stand-in for BestHTTP.JSON.Json, on System.Text.Json with BestHTTP's shapes: objects decode to Dictionary<string, object>,
 // arrays to List<object>, numbers to double, true/false to bool, null to null; text that is not JSON decodes to null.
-// Encode writes dictionaries, lists and arrays, strings, numbers and bools; any other value (an enum...) as its ToString() text.
+// Encode writes dictionaries, lists and arrays, strings, numbers (enums too, as BestHTTP does for value types) and bools; any other value as its ToString() text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -90,6 +90,9 @@ namespace BestHTTP.JSON
                     return;
                 case ulong u:
                     writer.WriteNumberValue(u);
+                    return;
+                case Enum _: // a value type: BestHTTP writes it as its number
+                    writer.WriteNumberValue(Convert.ToInt64(value));
                     return;
                 case float _: case double _: case decimal _:
                     double d = Convert.ToDouble(value);

@@ -206,7 +206,7 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
         }
         
 
-        if (!isHotSeatMode)
+        if (LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER || LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.PRIVATE_TABLE)
         {
         
             PlayerIDMapping playerIDMapping = new PlayerIDMapping();

@@ -131,7 +131,7 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
 				LPUnidux.LPStore.Dispatch(new SetGameRule.Action{SelectedRule = ModesState.Modes.CLASSIC});
                 LPUnidux.LPStore.Dispatch(new SetGameMode.Action { SelectedMode = ModesState.Modes.CLASSIC });
                 Debug.Log("Selected Mode "+LPUnidux.LPStore.State.Mode.CurrentMode.ToString());
-				AnalyticsState.getInstance()._CurrentMode=ModesState.Modes.SHORT;
+				AnalyticsState.getInstance()._CurrentMode=ModesState.Modes.CLASSIC;
 				AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.MODE_SELECTED);
 				NavigateFromMode.NavigateToNextScreen();
 				ModeClickThresholdActions.DispatchModeClickThresholdInActive();

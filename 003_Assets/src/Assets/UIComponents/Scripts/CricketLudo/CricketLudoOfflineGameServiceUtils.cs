@@ -43,7 +43,7 @@ public static class CricketLudoOfflineGameServiceUtils
 
         for (var i = curIndex; i < _PlayerIDsTurnOrder.Count + curIndex; i++)
         {
-            if (!_GameState.IsAllOut(i % _PlayerIDsTurnOrder.Count))
+            if (!_GameState.IsAllOut(_PlayerIDsTurnOrder[i % _PlayerIDsTurnOrder.Count]))
             {
                 return _PlayerIDsTurnOrder[i % _PlayerIDsTurnOrder.Count];
             }

@@ -241,7 +241,7 @@ public class GameInteractor : MonoBehaviour, INavigable
         LPStore.Subject.Where(state => state.PlayerSetupType.IsStateChanged).Subscribe(state => {
             if (state.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.CREATE_PRIVATE)
             {
-                if (state.Mode.CurrentMode == ModesState.Modes.CLASSIC || state.Mode.CurrentMode == ModesState.Modes.SHORT)
+                if (state.Mode.CurrentMode == ModesState.Modes.CLASSIC)
                 {
                     AnalyticsState.getInstance()._isPrivateHost = true;
                     StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
@@ -254,7 +254,7 @@ public class GameInteractor : MonoBehaviour, INavigable
 
             if (state.Network.IsRoomCreated == true)
             {
-                if (state.Mode.CurrentMode == ModesState.Modes.CLASSIC || state.Mode.CurrentMode == ModesState.Modes.SHORT)
+                if (state.Mode.CurrentMode == ModesState.Modes.CLASSIC)
                 {
                     GameController.StartPrivateGame();
                     Debug.Log("====Room Created====");

@@ -48,6 +48,7 @@ public class TreasureLudoPrivateGameService : ITreasureLudoGameService {
         _Dispatcher.AddGameMessageSubscriber(C.TYPE_SET_CURRENT, SetCurrentMoves);
         _Dispatcher.AddGameMessageSubscriber(C.TYPE_UNLOCK_PEG, UnlockPeg);
         _Dispatcher.AddGameMessageSubscriber(C.TYPE_MOVE_PEG, MovePeg);
+        _Dispatcher.AddGameMessageSubscriber(C.TYPE_ROLL_PICK_CHEST_RESULT, payload => TreasureLudoOnlineGameServiceUtils.RollPickChestResult(payload, _myPlayerID, _PlayerIDMapping, _Delegate));
         _Dispatcher.AddGameMessageSubscriber(C.TYPE_GAME_WON, GameWon);
         _Dispatcher.AddGameMessageSubscriber(C.TYPE_APPLY_BOT_MOVE, ApplyBotMove);
         _Dispatcher.AddGameMessageSubscriber(C.TYPE_RECEIVED_EMOJI, OnReceivedEmoji);

@@ -632,7 +632,7 @@ namespace EE
         {
 
             _BotRollOnTimeout.Dispose();
-		    for (int i = 0; i < 3; i++) {
+		    for (int i = 0; i < 4; i++) {
 			    _Actuator.DisposeTimer (i);
 		    }
         }

@@ -8,7 +8,7 @@ public class CustomCricketLudoGameServiceFactory : IFactory<PlayerSetupType,ICri
 
     public ICricketLudoGameService Create(PlayerSetupType playerSetupType)
     {
-        if(playerSetupType == PlayerSetupType.SINGLE || playerSetupType == PlayerSetupType.HOTSEAT_3P || playerSetupType == PlayerSetupType.HOTSEAT_4P)
+        if(playerSetupType == PlayerSetupType.HOTSEAT_2P || playerSetupType == PlayerSetupType.HOTSEAT_3P || playerSetupType == PlayerSetupType.HOTSEAT_4P)
         {
             var subContainer = _Container.CreateSubContainer();
             subContainer.Bind<CricketLudoGameState>().ToSelf().AsSingle();

@@ -7,7 +7,7 @@ public class CustomSimpleLudoGameServiceFactory : IFactory<PlayerSetupType,ISimp
 
     public ISimpleLudoGameService Create(PlayerSetupType playerSetupType)
     {
-        if(playerSetupType == PlayerSetupType.SINGLE || playerSetupType == PlayerSetupType.HOTSEAT_3P || playerSetupType == PlayerSetupType.HOTSEAT_4P)
+        if(playerSetupType == PlayerSetupType.HOTSEAT_2P || playerSetupType == PlayerSetupType.HOTSEAT_3P || playerSetupType == PlayerSetupType.HOTSEAT_4P)
         {
             var subContainer = _Container.CreateSubContainer();
             subContainer.Bind<SimpleLudoGameState>().ToSelf().AsSingle();

@@ -8,7 +8,7 @@ public class CustomTreasureLudoGameServiceFactory : IFactory<PlayerSetupType, IT
 
     public ITreasureLudoGameService Create(PlayerSetupType playerSetupType)
     {
-        if (playerSetupType == PlayerSetupType.SINGLE || playerSetupType == PlayerSetupType.HOTSEAT_3P || playerSetupType == PlayerSetupType.HOTSEAT_4P)
+        if (playerSetupType == PlayerSetupType.HOTSEAT_2P || playerSetupType == PlayerSetupType.HOTSEAT_3P || playerSetupType == PlayerSetupType.HOTSEAT_4P)
         {
             var subContainer = _Container.CreateSubContainer();
             subContainer.Bind<TreasureLudoGameState>().ToSelf().AsSingle();

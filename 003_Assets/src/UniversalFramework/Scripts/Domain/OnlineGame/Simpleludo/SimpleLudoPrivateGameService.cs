@@ -31,7 +31,7 @@ public class SimpleLudoPrivateGameService : ISimpleLudoGameService
     private List<string> PlayersName = new List<string>();
 	private TeldaLio.MMAadharClient _MMAadharClient = null;
 	string _MMID = null;
-	int _myPlayerID = -1;
+	int _myPlayerID = 0;
 	Action _onBegin = null;
 	private void ResetRollStartTime()
     {

@@ -315,7 +315,7 @@ public class CricketLudoOnlineGameService : ICricketLudoGameService
                 if (LPStore.State.GameResumeAndAutoPlayState.IsAutoPlayOn)
                 {
                     var autoplayMovecount = PersistentDB.getInstance().Get<int>("autoplay_moves_count", 0, true, "DEFAULT");
-                    PersistentDB.getInstance().Set<int>("human_moves_count", autoplayMovecount + 1, true, "DEFAULT");
+                    PersistentDB.getInstance().Set<int>("autoplay_moves_count", autoplayMovecount + 1, true, "DEFAULT");
                 }
             }
 

@@ -689,6 +689,8 @@ public static class NewNavigateFromMode
 				Router.NavigateTo ("./game", new Dictionary<string, object> ());
 			else if(currentMode == ModesState.Modes.CRICKET)
 				Router.NavigateTo ("./cricket-game", new Dictionary<string, object> ());
+			else if(currentMode == ModesState.Modes.TREASURE)
+				Router.NavigateTo ("./treasure-game", new Dictionary<string, object> ());
 		}
 	}
 

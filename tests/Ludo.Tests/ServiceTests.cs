@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AndroidStandIn;
+using Microsoft.Data.Sqlite;
+using TeldaLio;
+using UnityEngine;
+using Xunit;
+
+namespace Ludo.Tests
+{
+    /// <summary>The SDK's service jobs (issue 18) through the first commit's classes, on the stand-in server and Android side.</summary>
+    public class ServiceTests : Player, IClassFixture<ServerFixture>
+    {
+        readonly ApiState server;
+        readonly UniversalStaticConfiguration config = UniversalStaticConfiguration.getInstance();
+
+        public ServiceTests(ServerFixture fixture)
+        {
+            server = StandInServer.State(fixture.App);
+            var sdk = new GameObject("MMWrapperBS");
+            sdk.AddComponent<TimeManager>();
+            sdk.AddComponent<GenericGameObject>();
+            sdk.AddComponent<MiviVo>();
+            sdk.AddComponent<ThreadingUtils>();
+        }
+
+        /// <summary>Waits until the MMAadhar identity is known (registered with the stand-in server if new).</summary>
+        void WithIdentity()
+        {
+            bool ready = false;
+            MMAadharClient.getInstance(config).PostMMIDAndSecretLoaded((id, secret) => ready = true);
+            MMAadharClient.getInstance(config).LoadMMIDAndSecret(new Dictionary<string, object>(), () => { });
+            Assert.True(RunUntilReal(() => ready, 20f));
+        }
+
+        /// <summary>The parts of MMWrapperBS's boot these jobs rest on (the CoMa sync left out: its in-memory copy is made once per process).</summary>
+        void Boot()
+        {
+            MMAadharGameObjectWrapper.SetConfiguration(config);
+            PersistentDB.getInstance().SetGameName("LUDOMM");
+            new GameObject("MMAadhar").AddComponent<MMAadharGameObjectWrapper>();
+            WithIdentity();
+            GCMController.getInstance(config);
+            MMWrapperBS.StartUploadingTasks();
+        }
+
+        [Fact]
+        public void BootRegistersThePushTokenWithTheServer()
+        {
+            Boot();
+
+            Assert.True(RunUntilReal(() => PersistentDB.getInstance().Has("sns_endpoint_arn_sha256", false, "DEFAULT"), 20f));
+            lock (AndroidRecord.Entries) Assert.Contains(AndroidRecord.Entries, e => e.StartsWith("registerForGCM"));
+        }
+
+        [Fact]
+        public void AppUpdateMigratesTheShippedConfigAndCallsBack()
+        {
+            PersistentDB.getInstance().SetBuildVersion("1.0");
+            Application.version = "2.0";
+            CoMaLoadOperation done = null;
+            try
+            {
+                CoMaClient.getInstance(config).PreComaSync(op => done = op);
+            }
+            finally
+            {
+                Application.version = "1.0";
+                PersistentDB.getInstance().SetBuildVersion("1.0");
+            }
+
+            Assert.NotNull(done);
+            string temp = Path.Combine(Application.persistentDataPath, "TempComa", "ConfigData.db");
+            using (var db = new SqliteConnection("Data Source=" + temp + ";Pooling=false"))
+            {
+                db.Open();
+                SqliteCommand count = db.CreateCommand();
+                count.CommandText = "SELECT COUNT(*) FROM ConfigTable";
+                Assert.True(Convert.ToInt64(count.ExecuteScalar()) > 0);
+            }
+            Assert.True(PersistentDB.getInstance().Get("coma_update_on_app_update_status", false, false, "coma_load_op"));
+        }
+
+        [Fact]
+        public void LedgerQueriesSumAndDateTheRecords()
+        {
+            LedgerManager ledger = LedgerManager.getInstance();
+            long now = TimeManager.Instance.currentTimestamp();
+            using (var db = new SqliteConnection("Data Source=" + ledger.GetLedgerFilePath() + ";Pooling=false"))
+            {
+                db.Open();
+                SqliteCommand insert = db.CreateCommand();
+                insert.CommandText = "INSERT INTO LedgerTable (timestamp, type, flow, wallet, amount, level) VALUES "
+                    + "(" + (now - 100) + ", 'bet', 'sink', 'coin', 50, 3), (" + (now - 40) + ", 'bet', 'sink', 'coin', 70, 4), (" + (now - 10) + ", 'win', 'source', 'coin', 120, 4)";
+                insert.ExecuteNonQuery();
+            }
+
+            Assert.Equal(120f, ledger.Aggregate("bet", "sink"));
+            Assert.Equal(120f, ledger.Aggregate("win"));
+            Assert.InRange(ledger.TimeSinceLastRecord("bet", "sink", "coin"), 40, 45);
+            Assert.Equal(1, ledger.SinceLastX("level", 3));
+        }
+
+        [Fact]
+        public void WalletSyncAndRewardsReachTheServerAndTheLocalBalance()
+        {
+            WithIdentity();
+            bool synced = false;
+            WalletTaskTrigger.GetWallet(() => synced = true);
+            Assert.True(RunUntilReal(() => synced, 20f));
+            long balance = PersistentWalletManager.getInstance().GetCurrency(Currency.COIN);
+            Assert.Equal(server.Identities[MMAadharClient.getInstance(config).MMID].Balances[0], balance);
+
+            bool shared = false, reported = false;
+            WalletTaskTrigger.UpdateWalletForShare(Currency.COIN, 50, () => shared = true, () => { });
+            Assert.True(RunUntilReal(() => shared && PersistentWalletManager.getInstance().GetCurrency(Currency.COIN) == balance + 50, 20f));
+            WalletTaskTrigger.UpdateWalletForReportAbuse(Currency.COIN, 30, () => reported = true, () => { });
+            Assert.True(RunUntilReal(() => reported && PersistentWalletManager.getInstance().GetCurrency(Currency.COIN) == balance + 80, 20f));
+        }
+
+        [Fact]
+        public void AdRewardsStopAtTheServersDailyLimit()
+        {
+            WithIdentity();
+            server.AdRewardLimit = 0;
+            bool? reached = null, failed = null;
+            try
+            {
+                WalletTaskTrigger.CheckAdLimit(() => reached = true, () => reached = false, () => { });
+                Assert.True(RunUntilReal(() => reached != null, 20f));
+                WalletTaskTrigger.UpdateWallet(Currency.COIN, 50, () => failed = false, () => failed = true, RewardState.Available);
+                Assert.True(RunUntilReal(() => failed != null, 20f));
+            }
+            finally
+            {
+                server.AdRewardLimit = 10;
+            }
+            Assert.True(reached);
+            Assert.True(failed);
+        }
+
+        [Fact]
+        public void ForceUpdateFlagFollowsTheServersMinimumVersion()
+        {
+            server.MinVersion = "99";
+            Boot();
+            ForceUpdateManager.getInstance(config);
+
+            Assert.True(RunUntilReal(() => PersistentDB.getInstance().Get("should_force_update-" + Application.version, false, false, "DEFAULT"), 20f));
+        }
+
+        [Fact]
+        public void ReceiptValidationAnswersUnpaid()
+        {
+            string error = null;
+            IAPHelper.validate(config.getBaseUrl(), new Dictionary<string, object> { { "receipt", "r-1" } }, r => error = "paid", e => error = e);
+
+            Assert.True(RunUntilReal(() => error != null, 20f));
+            Assert.Equal("unpaid", error);
+        }
+
+        [Fact]
+        public void MaintenanceWindowComesFromTheServer()
+        {
+            server.DowntimeWarn = 1700000000;
+            long warn = 0;
+            ServerMaintenanceService.MaintenenceWarningTime(t => warn = t);
+
+            Assert.True(RunUntilReal(() => warn != 0, 20f));
+            Assert.Equal(1700000000, warn);
+        }
+
+        [Fact]
+        public void ConnectivityListenersMayAddListenersWhileRun()
+        {
+            ConnectivityManager connectivity = ConnectivityManager.getInstance(config);
+            int outer = 0, inner = 0;
+            connectivity.SetListener("outer-test", done =>
+            {
+                outer++;
+                connectivity.SetListener("inner-test", d => { inner++; d(true); }, 0);
+                done(true);
+            }, 0);
+
+            Assert.True(RunUntilReal(() => inner == 1, 20f));
+            Assert.Equal(1, outer);
+        }
+
+        [Fact]
+        public void LogsAndDatabasesAreUploadedToTheServer()
+        {
+            MiviVo.Info("a line for the uploaded log");
+            LedgerManager.getInstance();
+            Boot();
+            string mmid = PersistentDB.getInstance().GetMMId();
+
+            Assert.True(RunUntilReal(() => { lock (server) return new[] { "DEBUGLOGS", "LEDGER" }.All(t => server.Uploads.ContainsKey(mmid + "/" + t)); }, 20f));
+        }
+
+        [Fact]
+        public void ProfilesAreSavedAndListed()
+        {
+            WithIdentity();
+            bool? saved = null;
+            List<Dictionary<string, object>> profiles = null;
+            SaveAndLoadManager.getInstance(config).SaveProfile("test-profile", ok => saved = ok);
+            Assert.True(RunUntilReal(() => saved != null, 20f));
+            SaveAndLoadManager.getInstance(config).GetListOfProfiles(list => profiles = list);
+            Assert.True(RunUntilReal(() => profiles != null, 20f));
+
+            Assert.True(saved);
+            Assert.Contains(profiles, p => (string)p[SaveAndLoadManager.PROFILE_NAME] == "test-profile");
+        }
+    }
+}
