@@ -32,6 +32,7 @@ namespace Ludo.Tests
             pdb.Set("ratio", 1.5f, false, "wallet");
             pdb.Set("name", "Asha", true, "wallet");
             pdb.Set("music", false, false, "wallet");
+            pdb.Set("ladder", new[] { 100, 200, 500 }, false, "wallet");
 
             Assert.Equal(1250, heard);
             Assert.Equal(1250, pdb.GetSkipCache("coins", 0, false, "wallet"));
@@ -39,6 +40,8 @@ namespace Ludo.Tests
             Assert.Equal(1.5f, pdb.GetSkipCache("ratio", 0f, false, "wallet"));
             Assert.Equal("Asha", pdb.GetSkipCache("name", "", true, "wallet"));
             Assert.False(pdb.GetSkipCache("music", true, false, "wallet"));
+            Assert.Equal(new[] { 100, 200, 500 }, pdb.GetSkipCache("ladder", new int[0], false, "wallet"));
+            Assert.Equal(1250, pdb.GetFromTag("wallet")["coins"]);
             Assert.True(pdb.Has("coins", false, "wallet"));
 
             pdb.Delete("coins", false, "wallet");
