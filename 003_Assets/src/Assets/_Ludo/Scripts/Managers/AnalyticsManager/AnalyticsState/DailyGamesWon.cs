@@ -1,38 +1,11 @@
-using System;
-using TeldaLio;
-using UniRx;
-
 /// <summary>
 /// Games won today; kept in PersistentDB and reset on a new day.
 /// </summary>
-public class DailyGamesWon : EventProperty
+public class DailyGamesWon : DailyEventCounter
 {
     public const string KEY_COUNT = "an-daily-games-won";
-    public const string KEY_DAY = "an-daily-games-won-day";
 
-    private PersistentDB _pdb;
-
-    public DailyGamesWon(AnalyticsState state)
+    public DailyGamesWon(AnalyticsState state) : base(state, eAnalyticsEvent.GAME_WON, KEY_COUNT)
     {
-        _pdb = PersistentDB.getInstance();
-
-        state.AnalyticsEventsForEventPropertyBeforeEvent
-            .Where(value => value == eAnalyticsEvent.GAME_WON)
-            .Do(value =>
-            {
-                int count = (int)GetValue() + 1;
-                _pdb.Set<string>(KEY_DAY, DateTime.Now.ToString("yyyy-MM-dd"));
-                _pdb.Set<int>(KEY_COUNT, count);
-            })
-            .Subscribe();
-    }
-
-    public object GetValue()
-    {
-        if (_pdb.Get<string>(KEY_DAY, string.Empty) != DateTime.Now.ToString("yyyy-MM-dd"))
-        {
-            return 0;
-        }
-        return _pdb.Get<int>(KEY_COUNT, 0);
     }
 }

@@ -1,38 +1,11 @@
-using System;
-using TeldaLio;
-using UniRx;
-
 /// <summary>
 /// Games started today; kept in PersistentDB and reset on a new day.
 /// </summary>
-public class TodayGamesPlayed : EventProperty
+public class TodayGamesPlayed : DailyEventCounter
 {
     public const string KEY_COUNT = "an-today-games-played";
-    public const string KEY_DAY = "an-today-games-played-day";
 
-    private PersistentDB _pdb;
-
-    public TodayGamesPlayed(AnalyticsState state)
+    public TodayGamesPlayed(AnalyticsState state) : base(state, eAnalyticsEvent.GAME_START, KEY_COUNT)
     {
-        _pdb = PersistentDB.getInstance();
-
-        state.AnalyticsEventsForEventPropertyBeforeEvent
-            .Where(value => value == eAnalyticsEvent.GAME_START)
-            .Do(value =>
-            {
-                int count = (int)GetValue() + 1;
-                _pdb.Set<string>(KEY_DAY, DateTime.Now.ToString("yyyy-MM-dd"));
-                _pdb.Set<int>(KEY_COUNT, count);
-            })
-            .Subscribe();
-    }
-
-    public object GetValue()
-    {
-        if (_pdb.Get<string>(KEY_DAY, string.Empty) != DateTime.Now.ToString("yyyy-MM-dd"))
-        {
-            return 0;
-        }
-        return _pdb.Get<int>(KEY_COUNT, 0);
     }
 }

@@ -1,30 +1,11 @@
-using TeldaLio;
-using UniRx;
-
 /// <summary>
 /// Games started since install; kept in PersistentDB.
 /// </summary>
-public class TotalGamesPlayed : EventProperty
+public class TotalGamesPlayed : LifetimeEventCounter
 {
     public const string KEY_COUNT = "an-total-games-played";
 
-    private PersistentDB _pdb;
-
-    public TotalGamesPlayed(AnalyticsState state)
+    public TotalGamesPlayed(AnalyticsState state) : base(state, eAnalyticsEvent.GAME_START, KEY_COUNT)
     {
-        _pdb = PersistentDB.getInstance();
-
-        state.AnalyticsEventsForEventPropertyBeforeEvent
-            .Where(value => value == eAnalyticsEvent.GAME_START)
-            .Do(value =>
-            {
-                _pdb.Set<int>(KEY_COUNT, _pdb.Get<int>(KEY_COUNT, 0) + 1);
-            })
-            .Subscribe();
-    }
-
-    public object GetValue()
-    {
-        return _pdb.Get<int>(KEY_COUNT, 0);
     }
 }
