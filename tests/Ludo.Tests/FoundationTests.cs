@@ -17,11 +17,7 @@ namespace Ludo.Tests
     {
         public FoundationTests()
         {
-            var sdk = new GameObject("MMWrapperBS");
-            sdk.AddComponent<TimeManager>();
-            sdk.AddComponent<GenericGameObject>();
-            sdk.AddComponent<MiviVo>();
-            sdk.AddComponent<ThreadingUtils>();
+            StartSdk();
         }
 
         [Fact]

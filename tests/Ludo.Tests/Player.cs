@@ -21,6 +21,16 @@ namespace Ludo.Tests
             ForgetComa();
         }
 
+        /// <summary>The SDK parts that MMWrapperBS adds first: the clock, coroutines, logging and the thread queues.</summary>
+        protected static void StartSdk()
+        {
+            var sdk = new GameObject("MMWrapperBS");
+            sdk.AddComponent<TimeManager>();
+            sdk.AddComponent<GenericGameObject>();
+            sdk.AddComponent<MiviVo>();
+            sdk.AddComponent<ThreadingUtils>();
+        }
+
         /// <summary>CoMa's in-memory copy is made once a launch: each test is a new launch.</summary>
         static void ForgetComa()
         {

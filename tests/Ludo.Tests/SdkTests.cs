@@ -13,11 +13,7 @@ namespace Ludo.Tests
     {
         public SdkTests()
         {
-            var sdk = new GameObject("MMWrapperBS");
-            sdk.AddComponent<TimeManager>();
-            sdk.AddComponent<GenericGameObject>();
-            sdk.AddComponent<MiviVo>();
-            sdk.AddComponent<ThreadingUtils>();
+            StartSdk();
         }
 
         [Fact]

@@ -19,11 +19,7 @@ namespace Ludo.Tests
         public ServiceTests(ServerFixture fixture)
         {
             server = StandInServer.State(fixture.App);
-            var sdk = new GameObject("MMWrapperBS");
-            sdk.AddComponent<TimeManager>();
-            sdk.AddComponent<GenericGameObject>();
-            sdk.AddComponent<MiviVo>();
-            sdk.AddComponent<ThreadingUtils>();
+            StartSdk();
         }
 
         /// <summary>Waits until the MMAadhar identity is known (registered with the stand-in server if new).</summary>
