@@ -2,7 +2,6 @@
 // the cells, tokens, dice and panels that the scene files held, built as the board's code expects them, and the scene's
 // context: its installer, the bindings its ZenjectBinding components made (the board, and the actuator under its interfaces).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using EE;
 using TMPro;
@@ -185,9 +184,7 @@ namespace Host
             Child(root, "Timer", typeof(ExperienceEngineTimerAnalog));
             Child(root, "GemsPanel", typeof(ExperienceEngineGemsUI));
 
-            GameObject holder = Child(root, typeof(TBoard).Name);
-            holder.SetActive(false);
-            var board = holder.AddComponent<TBoard>();
+            var board = Child(root, typeof(TBoard).Name, typeof(TBoard)).GetComponent<TBoard>();
             board.playerStartCells = Enumerable.Range(0, 4).Select(p => 1 + p * quarter).ToArray();
             board.playerCorners = corners;
             board.playerAvatarBorders = borders;
@@ -198,7 +195,6 @@ namespace Host
             board.timeOutVFX = Prefab(prefabs, "VFX_TimeOut", typeof(ExperienceEnginePlayerElement));
             board.diceTypeDataObject = ScriptableObject.CreateInstance<ExperienceEngineDiceTypeDataObject>();
             board.diceTypeDataObject.InitOptions(new[] { DiceType.Default });
-            holder.SetActive(true);
             return board;
         }
 
