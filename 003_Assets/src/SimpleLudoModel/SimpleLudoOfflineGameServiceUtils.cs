@@ -426,6 +426,7 @@ public static class SimpleLudoOfflineGameServiceUtils
         {
             case PlayerSetupType.NONE:
             case PlayerSetupType.VS_COMPUTER_2P:
+            case PlayerSetupType.HOTSEAT_2P:
                 {
                     Setup2pGame(
                         pst,
