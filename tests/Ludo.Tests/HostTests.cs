@@ -58,16 +58,20 @@ namespace Ludo.Tests
             Host.Program.Start();
 
             string route = WaitForRoute(20, "fblogin", "new-choice-selection");
-            if (route == "fblogin")
+            // a new user: the intro, then the first (online) game; a user who saw the intro: the lobby
+            for (int tries = 0; tries < 3 && route == "fblogin"; tries++)
             {
                 Host.Commands.Run("click FbLoginButton", 10f);
-                // a new user: the intro, then the first (online) game; a user who saw the intro: the lobby
                 route = WaitForRoute(20, "game", "new-choice-selection");
-                if (route == "game")
+            }
+            if (route == "game")
+            {
+                Host.Commands.Run("wait 20", 10f); // matchmaking, then the game starts
+                for (int tries = 0; tries < 3 && route == "game"; tries++)
                 {
-                    Host.Commands.Run("wait 20", 10f); // matchmaking, then the game starts
                     Host.Commands.Run("click InClassicGameExitLobby", 10f);
                     Host.Commands.Run("click AreYouSureYes", 10f);
+                    route = WaitForRoute(10, "new-choice-selection");
                 }
             }
             Assert.Equal("new-choice-selection", WaitForRoute(10, "new-choice-selection"));
