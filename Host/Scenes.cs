@@ -15,7 +15,8 @@ namespace Host
         static readonly Assembly Game = Assembly.Load("Ludo");
 
         /// <summary>Scene name: its installers, then its objects, each a path ("Parent/Child" for a child object; a trailing "!":
-        /// the scene holds it inactive) and the components it holds ("Type:field*N": its array field holds N blank elements).
+        /// the scene holds it inactive) and the components it holds ("Type:field*N": its array field holds N blank elements;
+        /// ">Id": the blank the injection makes for that id goes under this object, as a popup's texts and buttons).
         /// As the scene's ZenjectBinding did, each object is also bound under its name as id.</summary>
         static readonly Dictionary<string, (string[] installers, (string path, string[] components)[] objects)> Table =
             new Dictionary<string, (string[], (string, string[])[])>
@@ -34,14 +35,43 @@ namespace Host
             { "IntroScene", Screen("IntroScreenInteractor", "IntroScreenPresenter", "IntroScreenViewModel") },
             { "NewChoiceScene", Screen("NewChoiceScreenInteractor", "NewChoiceScreenPresenter", "NewChoiceScreenViewModel",
                 ("SharePanelHolderForChoice", new string[0]), ("SharePanelHolderForChoice/SharePanel", new[] { "SharePanel" })) },
-            { "NewModeScene", Screen("NewModeScreenInteractor", "NewModeScreenPresenter", "NewModeScreenViewModel") },
+            { "NewModeScene", Screen("NewModeScreenInteractor", "NewModeScreenPresenter", "NewModeScreenViewModel",
+                Popup("EnterCodePopup", "InputCodePvt", "JoinCode", "EnterCodePopupClose", "EnterCodeText", "PrivateJoinCodeButtonText"),
+                Popup("PrivateTableChoicePopup", "CreatePvt", "JoinPvt", "OnlineWithFrindsChoiceText", "CreatTableText", "JoinTableInfoText", "JoinTableText"),
+                Popup("ResumePopup", "ResumePopupClose", "ResumeHeader", "ResumeSubHeader", "ResumeYesText", "ResumeNoText", "ResumeYes", "ResumeNo")) },
             { "RuleScene", Screen("RuleScreenInteractor", "RuleScreenPresenter", "RuleScreenViewModel") },
             { "GameSummaryScene", Screen("GameSummaryInteractor", "GameSummaryScreenPresenter", "SummaryScreenViewModel",
                 ("", new[] { "UnityEngine.Animator" }),
                 ("SharePanelHolderGameSummary", new string[0]), ("SharePanelHolderGameSummary/SharePanel", new[] { "SharePanel" })) },
             { "HeaderScene", Screen("HeaderInteractor", "HeaderPresenter", "HeaderScreenViewModel") },
-            { "InGameheaderScene", Screen("InGameHeaderScreeninteractor", "InGamePresenter", "InGameHeaderScreenViewModel") },
-            { "DisconnectionScene", Screen("DisconnectionScreenInteractor", "DisconnectionScreenPresenter", "DisconnectionScreenViewModel") },
+            { "InGameheaderScene", Screen("InGameHeaderScreeninteractor", "InGamePresenter", "InGameHeaderScreenViewModel",
+                Popup("AreYouSure", "AreYouSureNo", "AreYouSureYes", "YesButtonText", "NoButtonText", "PopupHeader", "PopupSubText", "SubTextBetAmountLost"),
+                Popup("FreeCoinPopup", "FreeCoinHeader", "FreeCoinSubText1", "TimeLeftSubText", "FreeCoinSubText2", "WatchAdButtonYes",
+                    "WatchAdButtonInActive", "WatchAdButtonText", "NoWatchAdButtonText", "FreeCoinsPopupCloseButton", "FreeCoinAdAvailableText"),
+                Popup("RewardCoinPopup", "RewardCoinHeader", "RewardCoinSubText", "RewardButton", "RewardButtonText", "RewardCoinsPopupCloseButton",
+                    "CoinAmountText", "RewardAmountButtonText", "RewardCoinsText"),
+                Popup("SettingsPopup", "SettingsHeader", "SettingsEnglishSelected", "SettingsEnglishUnSelected", "SettingsHindiSelected",
+                    "SettingsHindiUnSelected", "SettingsClose", "SettingsVibration", "Music_Sfx_Text", "SettingsAccept", "SessionIdText", "ReportAbuseButton", "ReportInfo", "ReportAbuseText"),
+                Popup("ReportAbusePopup", "crossButton", "AbuserImage", "AbuserName"),
+                Popup("ReportAbuseConfirm", "AbuseConfirmButton", "AbuseDeclineButton", "AbuserImage2", "AbuserName2", "ReportConfirmInfo",
+                    "AbuseConfirmQuestionText", "AbuseConfirmYes", "AbuseConfirmNo"),
+                Popup("SharePopup", "SharePopupHeader", "SharePopupBodyText", "SharePopupPanelHolder", "SharePopupCloseButton")) },
+            { "DisconnectionScene", Screen("DisconnectionScreenInteractor", "DisconnectionScreenPresenter", "DisconnectionScreenViewModel",
+                Popup("SessionTimeoutBanner:UnityEngine.UI.Image", "SessionTimeoutHeader"),
+                Popup("DisconnectionBanner", "DisconnectionHeader", "reconnectButton", "ReconnectText"),
+                Popup("DisconnectionOnlineBanner", "DisconnectionOnlineHeader", "reconnectOnlineButton", "ReconnectOnlineText"),
+                Popup("NoInternetConnectionBanner", "NoInternetConnectionHeader"),
+                Popup("PvtCreatorLeftBanner:UnityEngine.UI.Image", "PvtCreatorLeftHeader", "PvtCreatorLeftSubText"),
+                Popup("PvtTableFullBanner:UnityEngine.UI.Image", "PvtTableFullHeader", "PvtTableFullSubText"),
+                Popup("InsufficientBanner:UnityEngine.UI.Image", "InsufficientHeader", "InsufficientSubText"),
+                Popup("LSTCBanner", "LSTCHeader", "LSTCAcceptButton", "LSTCEnglishSelected", "LSTCEnglishUnSelected", "LSTCHindiSelected",
+                    "LSTCHindiUnSelected", "LSTCAcceptButtonText"),
+                Popup("FbDisconnectionBanner", "FBreconnectButton", "FBReconnectText", "FBDisconnectionHeader"),
+                Popup("ExitFromGameBanner", "ExitFromGameBanner", "ExitFromGameButton", "ExitFromGameButtonText"),
+                Popup("MatchMakingDisconnectionBanner", "MatchMakingReconnectButton", "MathMakingReconnectText", "MatchMakingDisconnectionHeader"),
+                Popup("ReconnectionTimeoutBanner", "ReconnectionTimeoutButton", "ReconnectionTimeoutText", "ReconnectionTimeoutHeader"),
+                Popup("RematchDisconnectionBanner", "RematchGoHomeButton", "RematchGoHomeText", "RematchDisconnectionHeader"),
+                Popup("SM_Banner", "SM_Header", "SM_Message", "SM_Timer_Message", "SM_Timer", "SM_Button", "SM_Button_Text")) },
             { "WrongCodeScene", Screen("WrongCodeScreenInteractor", "WrongCodeScreenPresenter", "WrongCodeScreenViewModel") },
             { "Loadingscene", Screen("LoadingScreenInteractor", "LoadingScreenPresenter", "LoadingScreenViewModel",
                 ("JoinedPlayers", new[] { "TMPro.TextMeshProUGUI" }), ("JoinedPlayers/Icon", new[] { "UnityEngine.UI.Image" })) },
@@ -57,9 +87,20 @@ namespace Host
         static (string[], (string, string[])[]) Screen(string interactor, string presenter, string viewModel, params (string path, string[] components)[] more)
         {
             string canvas = interactor + "/" + presenter;
+            presenter = presenter.TrimEnd('!');
             var objects = new List<(string, string[])> { (interactor, new[] { interactor }), (canvas, new[] { viewModel, presenter }) };
-            objects.AddRange(more.Select(o => (o.path == "" ? interactor : canvas + "/" + o.path, o.components)));
+            objects.AddRange(more.Select(o => (o.path == "" ? interactor : canvas.TrimEnd('!') + "/" + o.path, o.components)));
             return (new string[0], objects.ToArray());
+        }
+
+        /// <summary>A popup the scene holds inactive ("Name" or "Name:Type"), with the texts and buttons under it; it pops in and out
+        /// through its PopupTransitionAnim.</summary>
+        static (string, string[]) Popup(string popup, params string[] children)
+        {
+            string[] parts = popup.Split(':');
+            var components = new List<string> { "UnityEngine.Animator", "EE.PopupTransitionAnim" };
+            if (parts.Length > 1) components.Add(parts[1]);
+            return (parts[0] + "!", components.Concat(children.Select(c => ">" + c)).ToArray());
         }
 
         /// <summary>Creates the scene's objects (the roots inactive), then runs its context: installers, injection, activation.
@@ -76,6 +117,7 @@ namespace Host
             var made = new Dictionary<string, GameObject>();
             var components = new List<Component>();
             var inactive = new List<GameObject>();
+            var holders = new Dictionary<string, GameObject>();
             foreach (var (entry, types) in scene.objects)
             {
                 string path = entry.TrimEnd('!');
@@ -87,6 +129,7 @@ namespace Host
                 made[path] = go;
                 foreach (string spec in types)
                 {
+                    if (spec.StartsWith(">")) { holders[spec.Substring(1)] = go; continue; }
                     string[] parts = spec.Split(':', '*');
                     Type t = Find(parts[0]);
                     if (t == null) continue;
@@ -115,7 +158,8 @@ namespace Host
                 foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     GameObject held = f.GetValue(c) is GameObject g ? g : (f.GetValue(c) as Component)?.gameObject;
-                    if (held != null && blanks.Remove(held)) held.transform.SetParent(c.transform, false);
+                    if (held != null && blanks.Remove(held))
+                        held.transform.SetParent(holders.TryGetValue(held.name, out GameObject holder) ? holder.transform : c.transform, false);
                 }
         }
 

@@ -9,40 +9,6 @@ namespace Ludo.Tests
     /// <summary>The program's start: the Host boots Bootstrap and its screens, and typed clicks take a user to the lobby.</summary>
     public class HostTests : Player
     {
-        static string Route()
-        {
-            SceneNavigationManager router = SceneNavigationManager.getInstance();
-            return router._BackStackIndex >= 0 ? router._BackStack[router._BackStackIndex].url : "";
-        }
-
-        /// <summary>Runs the Host's "wait" (10x real time) until the route is one of those given; says which one.</summary>
-        static string WaitForRoute(float seconds, params string[] routes)
-        {
-            var clock = Stopwatch.StartNew();
-            while (Array.IndexOf(routes, Route()) < 0 && clock.Elapsed.TotalSeconds < seconds)
-                Host.Commands.Run("wait 1", 10f);
-            return Route();
-        }
-
-        // MMWrapperBS's callbacks as a launch finds them (Bootstrap replaces them)
-        readonly Action comaDone = MMWrapperBS.OnComaDone;
-        readonly Action<CoMaLoadOperation> comaProgress = MMWrapperBS.OnComaProgress;
-        readonly Action mmidFailed = MMWrapperBS.OnPostMMIDTimeboxFailedAndComaInMemSyncd;
-        readonly Action dontSync = MMWrapperBS.OnDontSyncComaFlagAndComaInMemSyncd;
-
-        /// <summary>The statics a launch of the app starts with (the tests of this process share them).</summary>
-        void Launch()
-        {
-            MMWrapperBS.IsComaReady = false;
-            MMWrapperBS.IsInMemSyncInProgress = false;
-            MMWrapperBS.OnComaDone = comaDone;
-            MMWrapperBS.OnComaProgress = comaProgress;
-            MMWrapperBS.OnPostMMIDTimeboxFailedAndComaInMemSyncd = mmidFailed;
-            MMWrapperBS.OnDontSyncComaFlagAndComaInMemSyncd = dontSync;
-            NavigationManager._Instance = null;
-            typeof(SceneNavigationManager).GetField("_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-
         public override void Dispose()
         {
             base.Dispose();
