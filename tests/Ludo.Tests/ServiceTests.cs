@@ -7,6 +7,7 @@ using Microsoft.Data.Sqlite;
 using TeldaLio;
 using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace Ludo.Tests
 {
@@ -208,6 +209,132 @@ namespace Ludo.Tests
 
             Assert.True(saved);
             Assert.Contains(profiles, p => (string)p[SaveAndLoadManager.PROFILE_NAME] == "test-profile");
+        }
+        static string Row(string tag, string key, string type, string value, string experiment = "")
+        {
+            return "{\"tag\":\"" + tag + "\",\"key\":\"" + key + "\",\"type\":\"" + type + "\",\"default_value\":\"" + value + "\"" + experiment + "}";
+        }
+
+        static string[] AndroidEntriesAfter(int count)
+        {
+            lock (AndroidRecord.Entries) return AndroidRecord.Entries.Skip(count).ToArray();
+        }
+
+        [Fact]
+        public void ComaHandsOutTagsMapsObjectArraysAndExperimentsInTheirWindow()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            BootWithComa("{\"config_version\":7,\"configs\":[" + string.Join(",",
+                Row("shop", "items", "tag[]", "[item_1;item_2]"), Row("item_1", "name", "string", "Dice"), Row("item_2", "name", "string", "Board"),
+                Row("offer_a", "price", "long", "500"), Row("offer_a", "ladder", "long[]", "[1;2]"),
+                Row("offer_a", "first", "tag", "item_1"), Row("offer_a", "all", "tag[]", "[item_1;item_2]"),
+                Row("", "exp_live", "long", "1", ",\"exp_value\":\"2\",\"exp_start_ts\":" + (now - 100) + ",\"exp_end_ts\":" + (now + 100)),
+                Row("", "exp_over", "long", "1", ",\"exp_value\":\"3\",\"exp_start_ts\":" + (now - 200) + ",\"exp_end_ts\":" + (now - 100)),
+                Row("", "exp_always", "long", "1", ",\"exp_value\":\"4\"")) + "]}");
+            CoMaClient coma = CoMaClient.getInstance(config);
+
+            Assert.Equal(7, ComaInMemDB.getInstance().GetMaxConfigVersion());
+            Assert.Equal(new List<string> { "item_1", "item_2" }, coma.GetValueTagArray("items", "shop"));
+            Assert.Equal(new[] { "Dice", "Board" }, coma.GetObjectArray("items", "shop").Select(i => ((Dictionary<string, object>)i)["name"]));
+            Dictionary<string, object> offer = coma.GetMapFromTag("offer_a");
+            Assert.Equal(500L, offer["price"]);
+            Assert.Equal(new List<long> { 1, 2 }, offer["ladder"]);
+            Assert.Equal("Dice", ((Dictionary<string, object>)offer["first"])["name"]);
+            Assert.Equal(2, ((List<object>)offer["all"]).Count);
+            Assert.Equal(2L, coma.Get<long>("exp_live", "", -1L));
+            Assert.Equal(1L, coma.Get<long>("exp_over", "", -1L));
+            Assert.Equal(4L, coma.Get<long>("exp_always", "", -1L));
+        }
+
+        [Fact]
+        public void NotificationsAreScheduledFromComaWhenTheirStateKeysChange()
+        {
+            ProjectContext.Instance.Install(typeof(ProjectInstaller));
+            NotificationManager notifications = ProjectContext.Instance.Container.Resolve<NotificationManager>();
+            BootWithComa(File.ReadAllText(ComaEndpoints.DefaultFile));
+            int before = AndroidEntriesAfter(0).Length;
+
+            notifications.CreateNewFreeCoinNotification();
+            LPAdManager.getInstance().UpdateSuccessfulAdwatch();
+            PersistentDB.getInstance().Set<long>(LPAdManager.NEXT_REWARD_TS_KEY, 0); // the hourly reward open again for the other tests
+
+            string[] scheduled = AndroidEntriesAfter(before).Where(e => e.StartsWith("scheduleLocalNotification standard placement=1 tag=free_coins")).ToArray();
+            Assert.Contains(scheduled, e => e.Contains(" in=240000 ") && e.Contains("\"title\":\"Free coins\""));
+            Assert.Contains(scheduled, e => e.Contains(" in=3600000 "));
+        }
+
+        [Fact]
+        public void SharesReachAndroidAsChooserIntentsWithTheirText()
+        {
+            BootWithComa(File.ReadAllText(ComaEndpoints.DefaultFile));
+            int before = AndroidEntriesAfter(0).Length;
+            bool shared = false;
+
+            Sharing.ShareCode("classic", "4821");
+            SocialSharing.shareOn(new EachItemInfo { text = "Play Ludo", branchUrl = "https://ludo.invalid/s/1", OnSuccess = () => shared = true }, ShareTypes.facebook, "com.facebook.katana");
+
+            string[] started = AndroidEntriesAfter(before).Where(e => e.StartsWith("startActivity Intent(android.intent.action.CHOOSER")).ToArray();
+            Assert.Equal(2, started.Length);
+            Assert.Contains("android.intent.extra.TEXT=Join my classic Ludo room with the code 4821", started[0]);
+            Assert.Contains("android.intent.extra.TITLE=Share the room code", started[0]);
+            Assert.Contains("android.intent.extra.TEXT=https://ludo.invalid/s/1", started[1]);
+            Assert.True(shared);
+        }
+
+        [Fact]
+        public void AdsShowBannerInterstitialAndRewardFreeCoinsOncePerHour()
+        {
+            var heard = new List<string>();
+            Application.LogCallback listen = (message, stack, type) => { lock (heard) heard.Add(message); };
+            Application.logMessageReceived += listen;
+            try
+            {
+                WithIdentity();
+                ProjectContext.Instance.Install(typeof(ProjectInstaller));
+                MMAdManager ads = MMAdManager.Instance;
+                ads.Initialize();
+                bool interstitial = false, rewarded = false, credited = false;
+                ads.ShowBannerAdTop();
+                ads.OnInterstitialLoadSuccess = ads.ShowInterstitial;
+                ads.OnInterstitialAdShowSuccess = () => interstitial = true;
+                ads.LoadInterstitial();
+                LPAdManager lp = LPAdManager.getInstance();
+                PersistentDB.getInstance().Set<long>(LPAdManager.NEXT_REWARD_TS_KEY, 0);
+                lp.ShowRewardedVideo(() => rewarded = true);
+                Engine.RunFrames(3);
+                Assert.Contains("IronSource.displayBanner", heard);
+                Assert.True(interstitial && rewarded);
+
+                WalletTaskTrigger.GetWallet(() => credited = true);
+                Assert.True(RunUntilReal(() => credited, 20f));
+                credited = false;
+                long balance = PersistentWalletManager.getInstance().GetCurrency(Currency.COIN);
+                long reward = lp.GetAdWatchReward();
+                WalletTaskTrigger.UpdateWallet(Currency.COIN, reward, () => { credited = true; lp.UpdateSuccessfulAdwatch(); }, () => { }, lp.GetHourlyRewardState());
+                Assert.True(RunUntilReal(() => credited, 20f));
+                Assert.Equal(balance + reward, PersistentWalletManager.getInstance().GetCurrency(Currency.COIN));
+                Assert.Equal(RewardState.NotAvailable, lp.GetHourlyRewardState());
+                Assert.InRange(lp.GetNextRewardTimeLeft(), 3590, 3600);
+            }
+            finally
+            {
+                Application.logMessageReceived -= listen;
+                PersistentDB.getInstance().Set<long>(LPAdManager.NEXT_REWARD_TS_KEY, 0);
+            }
+        }
+
+        [Fact]
+        public void UploadsRepeatEveryFiveMinutesOfSimulatedTime()
+        {
+            MiviVo.Info("a line for the uploaded log");
+            Boot();
+            string logs = PersistentDB.getInstance().GetMMId() + "/DEBUGLOGS";
+            Assert.True(RunUntilReal(() => { lock (server) return server.Uploads.ContainsKey(logs); }, 20f));
+            lock (server) server.Uploads.Remove(logs);
+
+            Engine.RunSeconds(FileUploader.UPLOAD_CRON_TIMEGAP + 10);
+
+            Assert.True(RunUntilReal(() => { lock (server) return server.Uploads.ContainsKey(logs); }, 20f));
         }
     }
 }
