@@ -51,14 +51,28 @@ namespace Host
             return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
         }
 
-        /// <summary>Presses the button with that name among active objects, or taps the object (OnMouseDown).</summary>
+        /// <summary>Presses the button with that name among active objects, or taps the object (the finger down there, and OnMouseDown).</summary>
         static void Click(string name)
         {
             GameObject go = Active(name);
             if (go == null) { Console.WriteLine("no active object named " + name); return; }
             Button button = go.GetComponent<Button>();
             if (button != null) button.OnPointerClick(null);
-            else go.SendMessage("OnMouseDown");
+            else
+            {
+                Press(go.transform.position);
+                go.SendMessage("OnMouseDown");
+            }
+        }
+
+        /// <summary>The finger down on the screen at that place of the world, as Input shows it to the next frame.</summary>
+        static void Press(Vector3 place)
+        {
+            Camera cam = Camera.main;
+            if (cam == null) return;
+            Vector3 d = place - cam.transform.position;
+            float h = cam.orthographicSize, w = h * cam.aspect;
+            Input.PressMouseButton(0, new Vector3((d.x / (2 * w) + 0.5f) * UnityEngine.Screen.width, (d.y / (2 * h) + 0.5f) * UnityEngine.Screen.height, 0));
         }
 
         static void Type(string name, string text)

@@ -14,6 +14,12 @@ namespace Host
     {
         static readonly Assembly Game = Assembly.Load("Ludo");
 
+        /// <summary>The popups' exit clips end with the animation event DisableParent.</summary>
+        static Scenes()
+        {
+            Animator.ClipEvents["BounceOut"] = Animator.ClipEvents["ZoomOut"] = "DisableParent";
+        }
+
         /// <summary>Scene name: its installers, then its objects, each a path ("Parent/Child" for a child object; a trailing "!":
         /// the scene holds it inactive) and the components it holds ("Type:field*N": its array field holds N blank elements;
         /// ">Id": the blank the injection makes for that id goes under this object, as a popup's texts and buttons).
@@ -38,7 +44,14 @@ namespace Host
             { "NewModeScene", Screen("NewModeScreenInteractor", "NewModeScreenPresenter", "NewModeScreenViewModel",
                 Popup("EnterCodePopup", "InputCodePvt", "JoinCode", "EnterCodePopupClose", "EnterCodeText", "PrivateJoinCodeButtonText"),
                 Popup("PrivateTableChoicePopup", "CreatePvt", "JoinPvt", "OnlineWithFrindsChoiceText", "CreatTableText", "JoinTableInfoText", "JoinTableText"),
-                Popup("ResumePopup", "ResumePopupClose", "ResumeHeader", "ResumeSubHeader", "ResumeYesText", "ResumeNoText", "ResumeYes", "ResumeNo")) },
+                Popup("ResumePopup", "ResumePopupClose", "ResumeHeader", "ResumeSubHeader", "ResumeYesText", "ResumeNoText", "ResumeYes", "ResumeNo"),
+                ("OnlineInfoSurfacePanel!", new[] { ">OnlineMultiplayer2P", ">OnlineMultiplayer4P", ">Online2PSelected", ">Online2PUnSelected",
+                    ">Online4PSelected", ">Online4PUnSelected", ">StartMatchButton", ">StartMatchButtonText", ">SelectBetText", ">OnlineChoiceText" }),
+                ("PrivateInfoSurfacePanel!", new string[0]),
+                ("VsComputerInfoSurfacePanel!", new[] { ">VsComputer2P", ">VsComputer4P", ">VsComputerStartButton", ">VsComputer2PSelected",
+                    ">VsComputer2PUnSelected", ">VsComputer4PSelected", ">VsComputer4PUnSelected", ">VsCompChoiceText", ">VsCompNoOfPlayerText", ">VsCompPlayText" }),
+                ("LocalInfoSurfacePanel!", new[] { ">LocalMultiplayer2P", ">LocalMultiplayer4P", ">LocalMultiplayerStartButton", ">Local2PSelected",
+                    ">Local2PUnSelected", ">Local4PSelected", ">Local4PUnSelected", ">LocalChoiceText", ">NoOfPlayerText", ">PlayText" })) },
             { "RuleScene", Screen("RuleScreenInteractor", "RuleScreenPresenter", "RuleScreenViewModel") },
             { "GameSummaryScene", Screen("GameSummaryInteractor", "GameSummaryScreenPresenter", "SummaryScreenViewModel",
                 ("", new[] { "UnityEngine.Animator" }),
@@ -79,7 +92,8 @@ namespace Host
             { "RematchScene", Screen("RematchSceneInteractor", "RematchScenePresenter", "RematchSceneViewModel",
                 new[] { "2P_RematchPlayer1/Player_1", "2P_RematchPlayer2/Player_2", "4P_RematchPlayer1/Player_1", "4P_RematchPlayer2/Player_2",
                     "4P_RematchPlayer3/Player_3", "4P_RematchPlayer4/Player_4" }.SelectMany(path => new[] {
-                    (path.Split('/')[0], new string[0]), (path, new[] { "EachRematchPlayerPrefabScript" }) }).ToArray()) },
+                    (path.Split('/')[0], new string[0]), (path, new[] { "EachRematchPlayerPrefabScript" }) })
+                    .Append(("", new[] { "RematchActuator" })).ToArray()) },
         };
 
         /// <summary>A screen: the interactor at the root, the presenter and its view model on the child it shows and hides; more

@@ -26,8 +26,15 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
 
-        /// <summary>A trigger stays set until ResetTrigger (no transition consumes it here).</summary>
-        public void SetTrigger(string name) { parameters[name] = true; }
+        /// <summary>The animation event at the end of the clip a trigger plays (trigger: message), as the host's scenes hold the clips.</summary>
+        public static readonly Dictionary<string, string> ClipEvents = new Dictionary<string, string>();
+
+        /// <summary>A trigger stays set until ResetTrigger (no transition consumes it here); its clip's end event is sent the next frame.</summary>
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            if (ClipEvents.TryGetValue(name, out string message)) Engine.Post(() => { if (this != null) gameObject.SendMessage(message); });
+        }
         public void ResetTrigger(string name) { parameters[name] = false; }
 
         /// <summary>Back to the default state: every parameter cleared.</summary>

@@ -30,6 +30,7 @@ namespace Ludo.Tests
         void BootToLobby()
         {
             Launch();
+            Environment.SetEnvironmentVariable("LUDO_SERVER", null); // a server of its own, with the settings of the test
             Host.Program.StartServers();
             Host.Program.Start();
             string route = WaitForRoute(20, "fblogin", "new-choice-selection");
@@ -89,6 +90,110 @@ namespace Ludo.Tests
             Do("click exitToLobbyWrongCode");
             Assert.False(Shows("exitToLobbyWrongCode"));
             Assert.Equal("new-choice-selection", WaitForRoute(5, "new-choice-selection"));
+
+            // session timeout, table full and creator left show on their store actions and "return home" dismisses them; reconnect shows its button
+            foreach (var (show, banner) in new (Action, string)[] { (SessionTimedOutDisplayActions.DispatchShowAction, "SessionTimeoutBanner"),
+                (PrivateTableFullDisplayActions.DispatchShowAction, "PvtTableFullBanner"), (PrivateTableCreatorLeftDisplayActions.DispatchShowAction, "PvtCreatorLeftBanner") })
+            {
+                show();
+                Do("wait 1");
+                Assert.True(Shows(banner), banner);
+                Do("click exitToLobby");
+                Assert.False(Shows(banner), banner);
+            }
+            DisconnectionDisplayActions.DispatchShowDisconnectionAction();
+            Do("wait 1");
+            Assert.True(Shows("DisconnectionBanner") && Shows("reconnectButton"));
+            DisconnectionDisplayActions.DispatchHideDisconnectionAction();
+            Do("wait 1");
+            Assert.False(Shows("DisconnectionBanner"));
+        }
+
+        static string Text(string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().FirstOrDefault(t => t.name == name)?.text;
+        }
+
+        [Fact]
+        public void ForceUpdatePopupShowsWhenTheServerWantsANewerVersion()
+        {
+            Environment.SetEnvironmentVariable("LUDO_MIN_VERSION", "99");
+            try
+            {
+                Launch();
+                Environment.SetEnvironmentVariable("LUDO_SERVER", null); // a server of its own, with the settings of the test
+                Host.Program.StartServers();
+                Host.Program.Start();
+                Assert.Equal("force-update-popup", WaitForRoute(20, "force-update-popup"));
+                Assert.True(Shows("UpdateButton"));
+                Do("click UpdateButton");
+                Assert.True(Engine.QuitRequested);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LUDO_MIN_VERSION", null);
+            }
+        }
+
+        [Fact]
+        public void LobbyHeaderModePanelsRulesAndInGameHeaderAnswer()
+        {
+            // a downtime announced by the server shows the lobby's maintenance countdown
+            Environment.SetEnvironmentVariable("LUDO_DOWNTIME", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60) + ",+600,+1200");
+            try { BootToLobby(); }
+            finally { Environment.SetEnvironmentVariable("LUDO_DOWNTIME", null); }
+            Do("wait 2");
+            Assert.True(Shows("SM_MsgText") && Shows("SM_TimeText"));
+
+            // sound and SFX toggles are kept in the store
+            bool sound = LPUnidux.LPStore.State.InGameSoundStatus.show, sfx = LPUnidux.LPStore.State.InGameSfxStatus.active;
+            Do("click OutOfGameSound");
+            Do("click OutOfGameSfx");
+            Assert.True(LPUnidux.LPStore.State.InGameSoundStatus.show != sound && LPUnidux.LPStore.State.InGameSfxStatus.active != sfx);
+            Do("click OutOfGameSound");
+            Do("click OutOfGameSfx");
+
+            // free coins by rewarded video: the reward is credited
+            long coins = long.Parse(Text("CoinHudChoice"));
+            Do("click AdButton");
+            Assert.True(Shows("RewardButton"));
+            Do("click RewardButton");
+            for (int i = 0; i < 20 && Text("CoinHudChoice") == coins.ToString(); i++) Do("wait 1");
+            Assert.True(long.Parse(Text("CoinHudChoice")) > coins);
+
+            // the mode screen shows only the chosen choice's panel; the bet moves along the ladder
+            Do("click OnlineMultiplayerChoice");
+            Assert.Equal("new-mode-selection", WaitForRoute(5, "new-mode-selection"));
+            Assert.True(Shows("StartMatchButton") && !Shows("VsComputerStartButton") && !Shows("LocalMultiplayerStartButton"));
+            for (int i = 0; i < 6; i++) Do("click MinusButton"); // the ladder's first step, wherever an earlier launch left it
+            string bet = Text("WinAmount");
+            Do("click PlusButton");
+            Assert.True(long.Parse(Text("WinAmount")) > long.Parse(bet));
+            Do("click MinusButton");
+            Assert.Equal(bet, Text("WinAmount"));
+            Do("back");
+            Assert.Equal("new-choice-selection", WaitForRoute(5, "new-choice-selection"));
+            Do("click VsComputerChoice");
+            Assert.Equal("new-mode-selection", WaitForRoute(5, "new-mode-selection"));
+            Assert.True(Shows("VsComputerStartButton") && !Shows("StartMatchButton") && !Shows("LocalMultiplayerStartButton"));
+
+            // in a game: the rules open and the back key closes them; the menu; exit asks "are you sure"
+            Do("click VsComputerStartButton");
+            Assert.Equal("game", WaitForRoute(10, "game"));
+            Do("click InClassicGameRules");
+            Assert.True(Shows("HideRulePanelButton"));
+            Do("back");
+            Assert.False(Shows("HideRulePanelButton"));
+            Do("click InClassicGameMenu");
+            Assert.True(Shows("SettingsClose") && Shows("ReportAbuseButton"));
+            Do("click SettingsClose");
+            Do("click InClassicGameExitLobby");
+            Assert.True(Shows("AreYouSureYes"));
+            Do("click AreYouSureNo");
+            Assert.False(Shows("AreYouSureYes"));
+            Do("click InClassicGameExitLobby");
+            Do("click AreYouSureYes");
+            Assert.Equal("new-choice-selection", WaitForRoute(10, "new-choice-selection"));
         }
     }
 }
