@@ -178,7 +178,11 @@ namespace Host
                     new PlayerCountState { isActive = p != 4, playerNum = p },
                     new PlayerCountState { isActive = true, playerNum = p }
                 };
-                Child(root, "EmojiPanel " + p, typeof(ExperienceEnginePlayerElement), typeof(ExperienceEngineEmojiUI)).GetComponent<ExperienceEnginePlayerElement>().SetPlayer(p);
+                GameObject emojiPanel = Child(root, "EmojiPanel " + p, typeof(ExperienceEnginePlayerElement), typeof(ExperienceEngineEmojiUI));
+                emojiPanel.GetComponent<ExperienceEnginePlayerElement>().SetPlayer(p);
+                // its emoji buttons, "Emoji<State><player>": each one's onClick plays that EmojiState, as the scene's buttons did
+                foreach (EmojiState e in Enum.GetValues(typeof(EmojiState)))
+                    Child(emojiPanel, "Emoji" + e + p, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => emojiPanel.GetComponent<ExperienceEngineEmojiUI>().PlayEmoji((int)e));
             }
             Child(root, "Dice", typeof(Animator), typeof(ExperienceEngineDice));
             Child(root, "Timer", typeof(ExperienceEngineTimerAnalog));

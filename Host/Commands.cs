@@ -57,7 +57,11 @@ namespace Host
             GameObject go = Active(name);
             if (go == null) { Console.WriteLine("no active object named " + name); return; }
             Button button = go.GetComponent<Button>();
-            if (button != null) button.OnPointerClick(null);
+            if (button != null)
+            {
+                try { button.OnPointerClick(null); }
+                catch (Exception e) { Debug.LogException(e); } // as the event system does: the error is logged, the app goes on
+            }
             else
             {
                 Press(go.transform.position);

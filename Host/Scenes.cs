@@ -43,16 +43,18 @@ namespace Host
                 ("SharePanelHolderForChoice", new string[0]), ("SharePanelHolderForChoice/SharePanel", new[] { "SharePanel" })) },
             { "NewModeScene", Screen("NewModeScreenInteractor", "NewModeScreenPresenter", "NewModeScreenViewModel",
                 Popup("EnterCodePopup", "InputCodePvt", "JoinCode", "EnterCodePopupClose", "EnterCodeText", "PrivateJoinCodeButtonText"),
-                Popup("PrivateTableChoicePopup", "CreatePvt", "JoinPvt", "OnlineWithFrindsChoiceText", "CreatTableText", "JoinTableInfoText", "JoinTableText"),
+                Popup("PrivateTableChoicePopup", "OnlineWithFrindsChoiceText", "CreatTableText", "JoinTableInfoText", "JoinTableText"),
                 Popup("ResumePopup", "ResumePopupClose", "ResumeHeader", "ResumeSubHeader", "ResumeYesText", "ResumeNoText", "ResumeYes", "ResumeNo"),
                 ("OnlineInfoSurfacePanel!", new[] { ">OnlineMultiplayer2P", ">OnlineMultiplayer4P", ">Online2PSelected", ">Online2PUnSelected",
                     ">Online4PSelected", ">Online4PUnSelected", ">StartMatchButton", ">StartMatchButtonText", ">SelectBetText", ">OnlineChoiceText" }),
-                ("PrivateInfoSurfacePanel!", new string[0]),
+                ("PrivateInfoSurfacePanel!", new[] { ">CreatePvt", ">JoinPvt" }),
                 ("VsComputerInfoSurfacePanel!", new[] { ">VsComputer2P", ">VsComputer4P", ">VsComputerStartButton", ">VsComputer2PSelected",
                     ">VsComputer2PUnSelected", ">VsComputer4PSelected", ">VsComputer4PUnSelected", ">VsCompChoiceText", ">VsCompNoOfPlayerText", ">VsCompPlayText" }),
                 ("LocalInfoSurfacePanel!", new[] { ">LocalMultiplayer2P", ">LocalMultiplayer4P", ">LocalMultiplayerStartButton", ">Local2PSelected",
                     ">Local2PUnSelected", ">Local4PSelected", ">Local4PUnSelected", ">LocalChoiceText", ">NoOfPlayerText", ">PlayText" })) },
-            { "RuleScene", Screen("RuleScreenInteractor", "RuleScreenPresenter", "RuleScreenViewModel") },
+            { "RuleScene", Screen("RuleScreenInteractor", "RuleScreenPresenter", "RuleScreenViewModel",
+                ("RulePanel", new[] { "UnityEngine.Animator", "EE.PopupTransitionAnim", ">HideRulePanelButton", ">GotItText" }),
+                Rules("Classic", "Play3"), Rules("Cricket", "Special2"), Rules("Quick", "Play3")) },
             { "GameSummaryScene", Screen("GameSummaryInteractor", "GameSummaryScreenPresenter", "SummaryScreenViewModel",
                 ("", new[] { "UnityEngine.Animator" }),
                 ("SharePanelHolderGameSummary", new string[0]), ("SharePanelHolderGameSummary/SharePanel", new[] { "SharePanel" })) },
@@ -105,6 +107,13 @@ namespace Host
             var objects = new List<(string, string[])> { (interactor, new[] { interactor }), (canvas, new[] { viewModel, presenter }) };
             objects.AddRange(more.Select(o => (o.path == "" ? interactor : canvas.TrimEnd('!') + "/" + o.path, o.components)));
             return (new string[0], objects.ToArray());
+        }
+
+        /// <summary>A mode's rules panel under the rule screen's popup, holding its texts.</summary>
+        static (string, string[]) Rules(string mode, string last)
+        {
+            string[] texts = { "Header", "WinHeader", "PlayHeader", "SpecialHeader", "Win1", "Win2Small", "Play1", "Play2", "Special1", last };
+            return ("RulePanel/" + mode + "Rule", new[] { "UnityEngine.UI.Image" }.Concat(texts.Select(t => ">" + mode + t)).ToArray());
         }
 
         /// <summary>A popup the scene holds inactive ("Name" or "Name:Type"), with the texts and buttons under it; it pops in and out

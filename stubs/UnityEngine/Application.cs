@@ -55,6 +55,7 @@ namespace UnityEngine
         {
             Debug.Log("Application.Quit");
             quitting?.Invoke();
+            Engine.Broadcast("OnApplicationQuit", null);
             Engine.QuitRequested = true;
         }
 

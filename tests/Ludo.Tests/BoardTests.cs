@@ -81,6 +81,26 @@ namespace Ludo.Tests
             Assert.True(Near(GameObject.Find("Corner 1"), Token(1, 1)));
         }
 
+        [Fact]
+        public void CricketBoardGoesOnAfterAFreeHitTheTimerPlayed()
+        {
+            Choose(ModesState.Modes.CRICKET, ChoiceState.Choices.VS_COMPUTER, PlayerSetTypeState.PlayerSetupType.TWO_PLAYER);
+            SceneManager.Load("ExperienceEngineCricket", LoadSceneMode.Additive);
+            ICricketLudoActuator actuator = UnityEngine.Object.FindObjectOfType<CricketExperienceEngineActuator>();
+            Engine.RunFrames(3);
+            var profiles = new PlayerProfile[2];
+            profiles[0].isLocalPlayer = true;
+            profiles[1].isComputerPlayer = true;
+            actuator.SetupGame(6, 2, profiles, false, null, new[] { 7, 16, 25, 34 }, new[] { 2, 11, 20, 29 });
+            actuator.StartPlayerTurn(0, () => { });
+            Engine.RunFrames(60);
+            Completes(done => actuator.MovePeg(0, 0, 2, false, true, false, false, done));
+            actuator.RequestFreeHit(0, runs => { }); // the wheel shows; the player lets the turn's timer play it
+            Engine.RunFrames(30);
+            Completes(done => actuator.RollFreeHitResult(0, 4, done));
+            Completes(done => actuator.RollDiceResult(0, 3, done)); // the board's next step still plays
+        }
+
         /// <summary>The call's completion comes after simulated frames, not at once.</summary>
         static void Completes(Action<Action> call)
         {

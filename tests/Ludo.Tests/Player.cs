@@ -19,6 +19,7 @@ namespace Ludo.Tests
             Application.DataFolder = DataFolder;
             Engine.Reset();
             ForgetComa();
+            ForgetAdListeners();
         }
 
         /// <summary>The SDK parts that MMWrapperBS adds first: the clock, coroutines, logging and the thread queues.</summary>
@@ -38,6 +39,14 @@ namespace Ludo.Tests
             MMWrapperBS.IsInMemSyncInProgress = false;
             typeof(ComaInMemDB).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(ComaInMemDB).GetField("ready", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
+
+        /// <summary>IronSource's events are static: each launch's MMAdManager subscribes once, so an earlier test's managers (with their
+        /// callbacks into gone screens) would answer this test's interstitials too.</summary>
+        static void ForgetAdListeners()
+        {
+            foreach (FieldInfo f in typeof(IronSourceEvents).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
         }
 
         /// <summary>Boots the SDK as the Bootstrap scene does, with this CoMa config served by the stand-in server.</summary>

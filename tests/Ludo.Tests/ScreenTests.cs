@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using TeldaLio;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,7 @@ namespace Ludo.Tests
             base.Dispose();
             Launch();
             Environment.SetEnvironmentVariable("LUDO_SERVER", null);
+            PersistentDB.getInstance().Set<long>(LPAdManager.NEXT_REWARD_TS_KEY, 0); // the hourly free coins open again for the other tests
         }
 
         /// <summary>Whether an object of that name is active (what `screen` would list).</summary>
@@ -26,13 +28,20 @@ namespace Ludo.Tests
             Host.Commands.Run(command, 10f);
         }
 
+        /// <summary>Starts the Host from the launch, with a server of its own (the settings of the test).</summary>
+        void Boot()
+        {
+            Launch();
+            PersistenceManagement.ClearLastSessionData(); // no game left to resume by an earlier test's user (it skips the login and the intro)
+            Environment.SetEnvironmentVariable("LUDO_SERVER", null);
+            Host.Program.StartServers();
+            Host.Program.Start();
+        }
+
         /// <summary>Boots the Host to the lobby (through the FB login and the first game for a new user).</summary>
         void BootToLobby()
         {
-            Launch();
-            Environment.SetEnvironmentVariable("LUDO_SERVER", null); // a server of its own, with the settings of the test
-            Host.Program.StartServers();
-            Host.Program.Start();
+            Boot();
             string route = WaitForRoute(20, "fblogin", "new-choice-selection");
             for (int tries = 0; tries < 3 && route == "fblogin"; tries++)
             {
@@ -49,7 +58,7 @@ namespace Ludo.Tests
             if (Shows("LSTCAcceptButton")) Do("click LSTCAcceptButton");
         }
 
-        [Fact(Skip = "Flaky in the full suite: after some test orders a click has no effect on the screen (order-dependent state); stabilize before enabling")]
+        [Fact]
         public void LobbyModeScreenAndPopupsAnswerTheirButtons()
         {
             BootToLobby();
@@ -126,8 +135,13 @@ namespace Ludo.Tests
                 Host.Program.Start();
                 Assert.Equal("force-update-popup", WaitForRoute(20, "force-update-popup"));
                 Assert.True(Shows("UpdateButton"));
+                var heard = new System.Collections.Generic.List<string>();
+                Application.LogCallback listen = (message, stack, type) => heard.Add(message);
+                Application.logMessageReceived += listen;
                 Do("click UpdateButton");
+                Application.logMessageReceived -= listen;
                 Assert.True(Engine.QuitRequested);
+                Assert.Contains(heard, m => m.StartsWith("Application.OpenURL market://details?id=")); // the store, as the app quits
             }
             finally
             {
@@ -135,7 +149,166 @@ namespace Ludo.Tests
             }
         }
 
-        [Fact(Skip = "Flaky in the full suite: after some test orders a click has no effect on the screen (order-dependent state); stabilize before enabling")]
+        /// <summary>Runs the Host's frames until the condition holds (or the seconds of real time run out).</summary>
+        static bool WaitUntil(Func<bool> condition, float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < seconds) Do("wait 0.5");
+            return condition();
+        }
+
+        [Fact]
+        public void OnlineSearchShowsTheMatchmakingScreenUntilTheTableIsFull()
+        {
+            BootToLobby();
+            Do("click OnlineMultiplayerChoice");
+            Assert.Equal("new-mode-selection", WaitForRoute(5, "new-mode-selection"));
+            Do("click ClassicMode"); // the screen's default follows the count of online games played (cricket at one of them)
+            Do("click OnlineMultiplayer2P");
+            Do("click StartMatchButton");
+            Assert.True(WaitUntil(() => !string.IsNullOrEmpty(Text("MatchTimerSeconds")), 10));
+            Assert.True(Shows("OnlineModeLoadingElements") && Shows("2PPanel") && !Shows("4PPanel") && Shows("TextSearching"));
+            Assert.Equal("Test User", Text("2P_You_Name")); // the player's own name while the table fills
+            int left = int.Parse(Text("MatchTimerSeconds").TrimEnd('s'));
+            Do("wait 2");
+            string now = Text("MatchTimerSeconds")?.TrimEnd('s');
+            Assert.True(string.IsNullOrEmpty(now) || int.Parse(now) < left); // the CoMa's search time ticks down (or the table is full already)
+            Assert.True(WaitUntil(() => !Shows("OnlineModeLoadingElements"), 30)); // a table of players: the game starts
+            Assert.Equal("game", Route());
+            Assert.True(UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Count(t => t.name == "Name" && !string.IsNullOrEmpty(t.text)) >= 2);
+            Do("wait 3"); // the game's first moments (its start closes the header's popups)
+            Do("click InClassicGameExitLobby");
+            Do("click AreYouSureYes");
+            Assert.Equal("new-choice-selection", WaitForRoute(10, "new-choice-selection"));
+        }
+
+        [Fact]
+        public void ReportAbuseInTheGameMailsTheReportAndLeavesForTheLobby()
+        {
+            var heard = new System.Collections.Generic.List<string>();
+            Application.LogCallback listen = (message, stack, type) => heard.Add(message);
+            BootToLobby();
+            long coins = long.Parse(Text("CoinHudChoice"));
+            Do("click OnlineMultiplayerChoice");
+            Do("click ClassicMode");
+            Do("click StartMatchButton");
+            Assert.True(WaitUntil(() => Route() == "game" && !Shows("OnlineModeLoadingElements"), 40));
+            Do("wait 3"); // the game's first moments (its start closes the header's popups)
+            Application.logMessageReceived += listen;
+            try
+            {
+                Do("click InClassicGameMenu");
+                Do("click ReportAbuseButton");
+                Assert.True(Shows("AbuseConfirmButton") && Shows("AbuseDeclineButton"));
+                Do("click AbuseDeclineButton");
+                Assert.False(Shows("AbuseConfirmButton"));
+                Do("click ReportAbuseButton");
+                Do("click AbuseConfirmButton");
+                Assert.Equal("new-choice-selection", WaitForRoute(10, "new-choice-selection"));
+            }
+            finally
+            {
+                Application.logMessageReceived -= listen;
+            }
+            Assert.Contains(heard, m => m.StartsWith("Application.OpenURL mailto:abuse@ludo.invalid?subject=Abuse%20report%20from%20") && m.Contains("&body=Reported%20player%20"));
+            Assert.Contains("======REWARD TYPE======= ReportAbuseReturn", heard);
+            Do("wait 2");
+            Assert.Equal(coins, long.Parse(Text("CoinHudChoice"))); // the bet back (0 here: FirstLaunchUtils.DisableWallet)
+        }
+
+        [Fact]
+        public void LobbyBackKeyAsksBeforeLeavingTheApp()
+        {
+            BootToLobby();
+            Do("back");
+            Assert.True(Shows("AreYouSureYes") && Shows("AreYouSureNo"));
+            Do("click AreYouSureNo");
+            Assert.False(Shows("AreYouSureYes"));
+            Assert.False(Engine.QuitRequested);
+            Do("back");
+            Do("click AreYouSureYes");
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void FreeCoinsShowTheSoftLoaderWhileTheWalletAnswers()
+        {
+            BootToLobby();
+            long coins = long.Parse(Text("CoinHudChoice"));
+            Do("click AdButton");
+            bool loader = false;
+            Action watch = () => loader |= Shows("SoftLoaderPresenter");
+            Engine.FrameUpdate += watch;
+            try
+            {
+                Do("click RewardButton");
+                Assert.True(WaitUntil(() => Text("CoinHudChoice") != coins.ToString(), 20));
+            }
+            finally
+            {
+                Engine.FrameUpdate -= watch;
+            }
+            Assert.True(loader);
+            Assert.False(Shows("SoftLoaderPresenter"));
+            Assert.True(long.Parse(Text("CoinHudChoice")) > coins);
+        }
+
+        [Fact]
+        public void FbLoginFailureKeepsTheLoginScreenForARetry()
+        {
+            PersistentDB.getInstance().Set(FacebookLoginHandler.FACEBOOK_LOGIN_COMPLETE, false, true); // a user who is not logged in
+            Environment.SetEnvironmentVariable("LUDO_FB_LOGIN", "fail");
+            try
+            {
+                Boot();
+                Assert.Equal("fblogin", WaitForRoute(20, "fblogin"));
+                bool bar = false;
+                Action watch = () => bar |= Shows("ProgressBar");
+                Engine.FrameUpdate += watch;
+                try
+                {
+                    Do("click FbLoginButton");
+                    Assert.True(WaitUntil(() => bar && !Shows("ProgressBar"), 20)); // the login's progress bar, gone with the failure
+                }
+                finally
+                {
+                    Engine.FrameUpdate -= watch;
+                }
+                Assert.Equal("fblogin", Route());
+                Assert.True(Shows("FbloginContainer") && Shows("FbLoginButton"));
+                Assert.False(PersistentDB.getInstance().Get(FacebookLoginHandler.FACEBOOK_LOGIN_COMPLETE, true, true));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LUDO_FB_LOGIN", null);
+            }
+            Do("click FbLoginButton"); // the retry logs in
+            Assert.NotEqual("fblogin", WaitForRoute(20, "Intro", "new-choice-selection", "game"));
+            Assert.True(PersistentDB.getInstance().Get(FacebookLoginHandler.FACEBOOK_LOGIN_COMPLETE, false, true));
+        }
+
+        [Fact]
+        public void SettingsSwitchToHindiShowsTheConvertedTexts()
+        {
+            BootToLobby();
+            try
+            {
+                Do("click NewChoiceSettings");
+                Do("click SettingsHindiUnSelected");
+                RLocalizationManager localization = RLocalizationManager.GetInstance();
+                Assert.Equal("lang_hind", localization.GetActiveLanguage());
+                // the CoMa's Hindi text (lang_hind) in the converter's 8-bit glyphs
+                Assert.Equal(localization.GetActionMap()["lang_hind"]("संगीत और ध्वनि"), Text("Music_Sfx_Text"));
+                Assert.True(Shows("SettingsHindiSelected") && !Shows("SettingsHindiUnSelected"));
+            }
+            finally
+            {
+                Do("click SettingsEnglishUnSelected"); // the user of the other tests reads English
+            }
+            Assert.Equal("lang_eng", RLocalizationManager.GetInstance().GetActiveLanguage());
+        }
+
+        [Fact]
         public void LobbyHeaderModePanelsRulesAndInGameHeaderAnswer()
         {
             // a downtime announced by the server shows the lobby's maintenance countdown
@@ -176,13 +349,17 @@ namespace Ludo.Tests
             Do("click VsComputerChoice");
             Assert.Equal("new-mode-selection", WaitForRoute(5, "new-mode-selection"));
             Assert.True(Shows("VsComputerStartButton") && !Shows("StartMatchButton") && !Shows("LocalMultiplayerStartButton"));
+            Do("click ClassicMode"); // the screen's default follows the count of online games played (cricket at one of them)
 
             // in a game: the rules open and the back key closes them; the menu; exit asks "are you sure"
             Do("click VsComputerStartButton");
             Assert.Equal("game", WaitForRoute(10, "game"));
             Do("click InClassicGameRules");
-            Assert.True(Shows("HideRulePanelButton"));
+            Assert.True(Shows("HideRulePanelButton") && Shows("ClassicHeader") && !Shows("CricketHeader") && !Shows("QuickHeader"));
             Do("back");
+            Assert.False(Shows("HideRulePanelButton"));
+            Do("click InClassicGameRules");
+            Do("click HideRulePanelButton");
             Assert.False(Shows("HideRulePanelButton"));
             Do("click InClassicGameMenu");
             Assert.True(Shows("SettingsClose") && Shows("ReportAbuseButton"));

@@ -847,6 +847,7 @@ public class ExperienceEngineCricket : ExperienceEngine {
 			ExperienceEnginePlayerScore playerScore = playerScoreUIs[playerId - 1];
 			if (IsLocalPlayer(playerNumber)) {
 				freeHitMiniGame.PlayOutro();
+				vfxSequencer.VfxDoneCallback(FourthPriorityVFX);
 				SpawnFreeHitResultVFX(freeHitMiniGameResultVFX, freeHitMiniGameResultPosition.position, playerScore.transform, result);
 			} else {
 				SpawnFreeHitResultVFX(freeHitResultVFX, currentFreeHitToken.transform.position, playerScore.transform, result);

@@ -376,12 +376,12 @@ public class LoadingScreenPresenter : MonoBehaviour, IDisposable
         if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.TWO_PLAYER)
         {
             _ViewModel._2P_You_Pic.sprite = FacebookLoginHandler.GetInstance().FetchUserInfoFromFB().ProfilePic;
-            _ViewModel._2P_You_Pic.name = FacebookLoginHandler.GetInstance().FetchUserInfoFromFB().Name;
+            _ViewModel._2P_You_Name.text = FacebookLoginHandler.GetInstance().FetchUserInfoFromFB().Name;
         }
         else if (State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.FOUR_PLAYER)
         {
             _ViewModel._4P_You_Pic.sprite = FacebookLoginHandler.GetInstance().FetchUserInfoFromFB().ProfilePic;
-            _ViewModel._4P_You_Pic.name = FacebookLoginHandler.GetInstance().FetchUserInfoFromFB().Name;
+            _ViewModel._4P_You_Name.text = FacebookLoginHandler.GetInstance().FetchUserInfoFromFB().Name;
         }
     }
 
