@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Zenject;
 
 namespace Host
@@ -22,6 +23,7 @@ namespace Host
 
         /// <summary>Scene name: its installers, then its objects, each a path ("Parent/Child" for a child object; a trailing "!":
         /// the scene holds it inactive) and the components it holds ("Type:field*N": its array field holds N blank elements;
+        /// "Type:field": its field holds the scene's object named as the field, a prefab;
         /// ">Id": the blank the injection makes for that id goes under this object, as a popup's texts and buttons).
         /// As the scene's ZenjectBinding did, each object is also bound under its name as id.</summary>
         static readonly Dictionary<string, (string[] installers, (string path, string[] components)[] objects)> Table =
@@ -40,7 +42,7 @@ namespace Host
             { "FbLoginScene", Screen("FbLoginScreenInteractor", "FbLoginScreenPresenter", "FbLoginScreenViewModel") },
             { "IntroScene", Screen("IntroScreenInteractor", "IntroScreenPresenter", "IntroScreenViewModel") },
             { "NewChoiceScene", Screen("NewChoiceScreenInteractor", "NewChoiceScreenPresenter", "NewChoiceScreenViewModel",
-                ("SharePanelHolderForChoice", new string[0]), ("SharePanelHolderForChoice/SharePanel", new[] { "SharePanel" })) },
+                Share("SharePanelHolderForChoice")) },
             { "NewModeScene", Screen("NewModeScreenInteractor", "NewModeScreenPresenter", "NewModeScreenViewModel",
                 Popup("EnterCodePopup", "InputCodePvt", "JoinCode", "EnterCodePopupClose", "EnterCodeText", "PrivateJoinCodeButtonText"),
                 Popup("PrivateTableChoicePopup", "OnlineWithFrindsChoiceText", "CreatTableText", "JoinTableInfoText", "JoinTableText"),
@@ -56,8 +58,7 @@ namespace Host
                 ("RulePanel", new[] { "UnityEngine.Animator", "EE.PopupTransitionAnim", ">HideRulePanelButton", ">GotItText" }),
                 Rules("Classic", "Play3"), Rules("Cricket", "Special2"), Rules("Quick", "Play3")) },
             { "GameSummaryScene", Screen("GameSummaryInteractor", "GameSummaryScreenPresenter", "SummaryScreenViewModel",
-                ("", new[] { "UnityEngine.Animator" }),
-                ("SharePanelHolderGameSummary", new string[0]), ("SharePanelHolderGameSummary/SharePanel", new[] { "SharePanel" })) },
+                Share("SharePanelHolderGameSummary").Prepend(("", new[] { "UnityEngine.Animator" })).ToArray()) },
             { "HeaderScene", Screen("HeaderInteractor", "HeaderPresenter", "HeaderScreenViewModel") },
             { "InGameheaderScene", Screen("InGameHeaderScreeninteractor", "InGamePresenter", "InGameHeaderScreenViewModel",
                 Popup("AreYouSure", "AreYouSureNo", "AreYouSureYes", "YesButtonText", "NoButtonText", "PopupHeader", "PopupSubText", "SubTextBetAmountLost"),
@@ -116,6 +117,14 @@ namespace Host
             return ("RulePanel/" + mode + "Rule", new[] { "UnityEngine.UI.Image" }.Concat(texts.Select(t => ">" + mode + t)).ToArray());
         }
 
+        /// <summary>The share panel under its holder, with the icon prefab it makes one of per share type.</summary>
+        static (string, string[])[] Share(string holder)
+        {
+            string panel = holder + "/SharePanel";
+            return new[] { (holder, new string[0]), (panel, new[] { "SharePanel:EachIconPrefab" }), (panel + "/Prefabs!", new string[0]),
+                (panel + "/Prefabs/EachIconPrefab", new[] { "EachItemPrefabScript", "Host.ShareIcon" }) };
+        }
+
         /// <summary>A popup the scene holds inactive ("Name" or "Name:Type"), with the texts and buttons under it; it pops in and out
         /// through its PopupTransitionAnim.</summary>
         static (string, string[]) Popup(string popup, params string[] children)
@@ -141,6 +150,7 @@ namespace Host
             var components = new List<Component>();
             var inactive = new List<GameObject>();
             var holders = new Dictionary<string, GameObject>();
+            var prefabFields = new List<(Component, FieldInfo)>();
             foreach (var (entry, types) in scene.objects)
             {
                 string path = entry.TrimEnd('!');
@@ -159,7 +169,13 @@ namespace Host
                     Component c = go.AddComponent(t);
                     components.Add(c);
                     if (parts.Length == 3) Fill(c, parts[1], int.Parse(parts[2]));
+                    if (parts.Length == 2) prefabFields.Add((c, t.GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)));
                 }
+            }
+            foreach (var (c, f) in prefabFields)
+            {
+                UnityEngine.Object.DestroyImmediate((UnityEngine.Object)f.GetValue(c)); // the blank filled in for it
+                f.SetValue(c, made.Values.First(g => g.name == f.Name));
             }
             foreach (GameObject go in inactive) go.SetActive(false);
             GameObject[] roots = made.Values.Where(g => g.transform.parent == null).ToArray();
@@ -186,12 +202,16 @@ namespace Host
                 }
         }
 
-        /// <summary>Sets the component's array field to n blank elements, as the scene listed them.</summary>
+        /// <summary>Sets the component's array field to n blank elements, as the scene listed them (a sprite on its blank texture,
+        /// as a sprite asset always has one).</summary>
         static void Fill(Component c, string field, int n)
         {
             FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             var array = Array.CreateInstance(f.FieldType.GetElementType(), n);
-            for (int i = 0; i < n; i++) array.SetValue(Engine.Blank(f.FieldType.GetElementType(), field + i), i);
+            for (int i = 0; i < n; i++)
+                array.SetValue(f.FieldType.GetElementType() == typeof(Sprite)
+                    ? Sprite.Create(new Texture2D(128, 128) { name = field + i }, new Rect(0, 0, 128, 128), Vector2.zero)
+                    : Engine.Blank(f.FieldType.GetElementType(), field + i), i);
             f.SetValue(c, array);
         }
 
@@ -205,9 +225,21 @@ namespace Host
         /// <summary>A class of the game (or of the engine, by its full name) by name; a class still left out of the build is reported and skipped.</summary>
         public static Type Find(string typeName)
         {
-            Type t = Game.GetType(typeName) ?? typeof(GameObject).Assembly.GetType(typeName);
+            Type t = Game.GetType(typeName) ?? typeof(GameObject).Assembly.GetType(typeName) ?? typeof(Scenes).Assembly.GetType(typeName);
             if (t == null) Debug.LogWarning("Host: class " + typeName + " is not in the build");
             return t;
+        }
+    }
+
+    /// <summary>A share icon (EachItemPrefabScript) shows its share type by its picture, the panel's sprite for the type; here its
+    /// button takes the picture's name (ShareChatIcon, FaceBookIcon, WhatAppIcon), so that the player can click it by name.</summary>
+    public class ShareIcon : MonoBehaviour
+    {
+        void Start()
+        {
+            Sprite picture = GetComponentInChildren<Image>().sprite;
+            Button button = GetComponentInChildren<Button>();
+            if (picture != null) button.name = button.gameObject.name = picture.name; // the stand-in's component keeps its own name
         }
     }
 }

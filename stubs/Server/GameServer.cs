@@ -161,7 +161,10 @@ public class GameServer
         if (!rooms.TryGetValue(code, out GameTable table) || table.Started)
             client.Send("MATCH", "code_does_not_exist", null, null);
         else if (table.Humans >= table.Size)
-            client.Send("MATCH", "table_is_full", null, null);
+        {
+            client.Send("MATCH", "add_player", table.Session, new Dictionary<string, object>()); // the client reads table_is_full once in the session
+            client.Send("GAME", "table_is_full", table.Session, null);
+        }
         else
             table.Sit(client, Str(data, "player_name"), Str(data, "fb_id"), 0);
     }

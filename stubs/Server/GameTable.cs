@@ -158,6 +158,8 @@ public class GameTable
         seat.Client = null;
         if (!Started)
         {
+            if (Private && seat.Id == 0)
+                foreach (Seat other in seats.Where(s => s != seat && s.Client != null)) other.Client.Send("GAME", "table_creator_left", Session, null);
             seats.Remove(seat);
             for (int i = 0; i < seats.Count; i++) seats[i].Id = i;
             if (Humans == 0)

@@ -117,8 +117,8 @@ namespace UnityEngine
         internal static void Unregister(Component c)
         {
             live.Remove(c);
-            routines.RemoveAll(r => r.Owner == c);
-            pending.RemoveAll(p => p.Owner == c);
+            routines.RemoveAll(r => ReferenceEquals(r.Owner, c)); // c is destroyed now: == would also match the ownerless work of Later
+            pending.RemoveAll(p => ReferenceEquals(p.Owner, c));
         }
 
         static void Guard(Action work)
