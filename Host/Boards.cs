@@ -3,6 +3,7 @@
 // context: its installer, the bindings its ZenjectBinding components made (the board, and the actuator under its interfaces).
 using System;
 using System.Linq;
+using System.Reflection;
 using EE;
 using TMPro;
 using UnityEngine;
@@ -160,7 +161,10 @@ namespace Host
                 borders[p - 1] = Child(root, "AvatarBorder " + p);
                 for (int k = 1; k <= 4; k++)
                 {
-                    GameObject token = Child(cells, "Token" + p + "-" + k, typeof(ExperienceEnginePlayerElement), typeof(Animator), typeof(TToken));
+                    GameObject token = Child(cells, "Token" + p + "-" + k, typeof(ExperienceEnginePlayerElement), typeof(Animator), typeof(SpriteRenderer), typeof(TToken));
+                    // as the token prefab held it: its player element colours the token's sprite
+                    typeof(ExperienceEnginePlayerElement).GetField("colorSpriteRenderers", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(token.GetComponent<ExperienceEnginePlayerElement>(), new[] { token.GetComponent<SpriteRenderer>() });
                     token.GetComponent<ExperienceEnginePlayerElement>().SetPlayer(p);
                     token.GetComponent<TToken>().SetTokenID(k);
                     token.GetComponent<TToken>().SetCornerPosition(corners[p - 1]);

@@ -14,31 +14,6 @@ namespace EE
         [SerializeField]
         private float tieBreakerAnimDuration = 1f;
 
-        protected override void Awake()
-        {
-            // the token prefab held its player element, animator and sprite; a token made in code makes its own
-            if (GetComponent<Animator>() == null)
-            {
-                gameObject.AddComponent<Animator>();
-            }
-            if (GetComponentInChildren<SpriteRenderer>(true) == null)
-            {
-                gameObject.AddComponent<SpriteRenderer>();
-            }
-            ExperienceEnginePlayerElement playerElement = GetComponent<ExperienceEnginePlayerElement>();
-            if (playerElement == null)
-            {
-                playerElement = gameObject.AddComponent<ExperienceEnginePlayerElement>();
-            }
-            if (playerElement.GetSpriteGameObjects().Length == 0)
-            {
-                // as the editor does when the element is added: it takes the sprites to colour
-                gameObject.SendMessage("Reset");
-            }
-
-            base.Awake();
-        }
-
         public float GetOpenToCornerAnimDuration()
         {
             return openToCornerAnimDuration;
