@@ -202,56 +202,44 @@ namespace Ludo.Tests
             }
         }
 
-        /// <summary>Stands where EE.SimpleLudoGameController stands.</summary>
-        class ClassicTable : Table, ISimpleLudoGameServiceDelegate
+        /// <summary>What the Classic and Short Ludo tables share: their services' delegates hear the same calls, and the table
+        /// answers them the same way through the service's dice, moves and state.</summary>
+        abstract class PegTable : Table
         {
-            readonly ISimpleLudoGameService service;
-            readonly Func<Dictionary<string, object>> state;
-            public readonly List<(int player, int offsetAfter, bool hasCut)> Moves = new List<(int, int, bool)>();
-            public readonly List<bool> Wraps = new List<bool>();
             public int[] StartOffsets;
 
-            public ClassicTable(ISimpleLudoGameService service, Func<Dictionary<string, object>> state)
+            protected abstract Dictionary<string, object> State();
+            protected abstract void RequestDiceRoll(int playerID);
+            protected abstract void GetCurrentMoves(int playerID);
+            protected abstract void ApplyMove(int player, int peg, int move);
+
+            /// <summary>After the service moved a peg; before its cuts are heard.</summary>
+            protected virtual void Moved(int playerID, int pegNumber, int steps)
             {
-                this.service = service;
-                this.state = state;
-                service.SetDelegate(this);
             }
 
-            public void Play(PlayerSetupType pst)
+            protected int Offset(int player, int peg)
             {
-                service.CreateGame(pst, (ok, error) => Heard("created " + ok), string.Empty, false);
-                service.BeginGame(() => Heard("begun"));
+                return Offsets(State(), player)[peg];
             }
 
-            int Offset(int player, int peg)
-            {
-                return Offsets(state(), player)[peg];
-            }
-
-            void Apply(int player, int peg, int move)
+            protected virtual void Apply(int player, int peg, int move)
             {
                 LastMove = move;
-                service.ApplyMove(player, peg, move);
-            }
-
-            public void StartGame(PlayerSetupType pst, PlayerProfile[] playerProfiles, int[] activeCorners = null, List<string> ImageUrl = null, List<int> ImageURlSequence = null, List<string> PlayersName = null, int myServerPlayerId = 0)
-            {
-                Heard("StartGame");
-                Profiles = playerProfiles;
+                ApplyMove(player, peg, move);
             }
 
             public void StartFirstPlayerTurn(int playerID, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
             {
                 Heard("StartFirstPlayerTurn");
-                StartOffsets = Offsets(state(), 0);
-                Later(() => service.RequestDiceRoll(playerID));
+                StartOffsets = Offsets(State(), 0);
+                Later(() => RequestDiceRoll(playerID));
             }
 
             public void SwitchPlayerTurn(int nextPlayerID, int prevPlayerID, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
             {
                 Heard("SwitchPlayerTurn " + nextPlayerID);
-                Later(() => service.RequestDiceRoll(nextPlayerID));
+                Later(() => RequestDiceRoll(nextPlayerID));
             }
 
             public void RollDiceForResult(int playerID, List<int> history, int result, bool rollAgain, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
@@ -260,8 +248,8 @@ namespace Ludo.Tests
                 Rolls.Add(new Tuple<int, int>(playerID, result));
                 Later(() =>
                 {
-                    if (rollAgain) service.RequestDiceRoll(playerID);
-                    else service.GetCurrentMoves(playerID);
+                    if (rollAgain) RequestDiceRoll(playerID);
+                    else GetCurrentMoves(playerID);
                 });
             }
 
@@ -284,29 +272,23 @@ namespace Ludo.Tests
                 Unlocks.Add((playerID, pegNumber, LastMove, unlockWithSix, Offset(playerID, pegNumber)));
                 Later(() =>
                 {
-                    if (unlockWithSix) service.RequestDiceRoll(playerID);
-                    else service.GetCurrentMoves(playerID);
+                    if (unlockWithSix) RequestDiceRoll(playerID);
+                    else GetCurrentMoves(playerID);
                 });
             }
 
             public void MovePeg(int playerID, int pegNumber, int steps, List<int> diceHistory, List<Tuple<int, int>> cutPegs, bool rollDiceAgain, bool enteredHomeOffset, bool enteredsafeCell, bool leftSafeCell, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
             {
                 Heard("MovePeg " + playerID + " " + pegNumber + " " + steps);
-                int after = Offset(playerID, pegNumber);
-                bool hasCut = Convert.ToInt32(state()["Player_" + playerID + "_hasCutPeg"]) == 1;
-                Moves.Add((playerID, after, hasCut));
-                if (after < steps)
-                {
-                    Wraps.Add(hasCut);
-                }
+                Moved(playerID, pegNumber, steps);
                 foreach (var cut in cutPegs)
                 {
                     Cuts.Add((playerID, cut.Item1, Offset(cut.Item1, cut.Item2), rollDiceAgain));
                 }
                 Later(() =>
                 {
-                    if (rollDiceAgain) service.RequestDiceRoll(playerID);
-                    else service.GetCurrentMoves(playerID);
+                    if (rollDiceAgain) RequestDiceRoll(playerID);
+                    else GetCurrentMoves(playerID);
                 });
             }
 
@@ -327,8 +309,52 @@ namespace Ludo.Tests
             public void SetPlayerProfiles(List<string> ImageUrl, List<int> ImageURlSequence, List<string> PlayersName) { Heard("SetPlayerProfiles"); }
         }
 
+        /// <summary>Stands where EE.SimpleLudoGameController stands.</summary>
+        class ClassicTable : PegTable, ISimpleLudoGameServiceDelegate
+        {
+            readonly ISimpleLudoGameService service;
+            readonly Func<Dictionary<string, object>> state;
+            public readonly List<(int player, int offsetAfter, bool hasCut)> Moves = new List<(int, int, bool)>();
+            public readonly List<bool> Wraps = new List<bool>();
+
+            public ClassicTable(ISimpleLudoGameService service, Func<Dictionary<string, object>> state)
+            {
+                this.service = service;
+                this.state = state;
+                service.SetDelegate(this);
+            }
+
+            public void Play(PlayerSetupType pst)
+            {
+                service.CreateGame(pst, (ok, error) => Heard("created " + ok), string.Empty, false);
+                service.BeginGame(() => Heard("begun"));
+            }
+
+            protected override Dictionary<string, object> State() { return state(); }
+            protected override void RequestDiceRoll(int playerID) { service.RequestDiceRoll(playerID); }
+            protected override void GetCurrentMoves(int playerID) { service.GetCurrentMoves(playerID); }
+            protected override void ApplyMove(int player, int peg, int move) { service.ApplyMove(player, peg, move); }
+
+            public void StartGame(PlayerSetupType pst, PlayerProfile[] playerProfiles, int[] activeCorners = null, List<string> ImageUrl = null, List<int> ImageURlSequence = null, List<string> PlayersName = null, int myServerPlayerId = 0)
+            {
+                Heard("StartGame");
+                Profiles = playerProfiles;
+            }
+
+            protected override void Moved(int playerID, int pegNumber, int steps)
+            {
+                int after = Offset(playerID, pegNumber);
+                bool hasCut = Convert.ToInt32(state()["Player_" + playerID + "_hasCutPeg"]) == 1;
+                Moves.Add((playerID, after, hasCut));
+                if (after < steps)
+                {
+                    Wraps.Add(hasCut);
+                }
+            }
+        }
+
         /// <summary>Stands where ShortLudoGameController stands.</summary>
-        class ShortTable : Table, IShortLudoGameServiceDelegate
+        class ShortTable : PegTable, IShortLudoGameServiceDelegate
         {
             readonly IShortLudoGameService service;
             public readonly List<int> Offered = new List<int>();
@@ -345,17 +371,16 @@ namespace Ludo.Tests
                 service.BeginGame(() => Heard("begun"));
             }
 
-            int Offset(int player, int peg)
-            {
-                return Offsets(ShortLudoGameState.GetStateData(), player)[peg];
-            }
+            protected override Dictionary<string, object> State() { return ShortLudoGameState.GetStateData(); }
+            protected override void RequestDiceRoll(int playerID) { service.RequestDiceRoll(playerID); }
+            protected override void GetCurrentMoves(int playerID) { service.GetCurrentMoves(playerID); }
+            protected override void ApplyMove(int player, int peg, int move) { service.ApplyMove(player, peg, move); }
 
-            void Apply(int player, int peg, int move)
+            protected override void Apply(int player, int peg, int move)
             {
-                LastMove = move;
                 int from = Offset(player, peg);
                 Offered.Add(from == 0 ? 1 : from + move);
-                service.ApplyMove(player, peg, move);
+                base.Apply(player, peg, move);
             }
 
             public void StartGame(PlayerSetupType pst, PlayerProfile[] playerProfiles, int[] activeCorners = null, List<string> ImageUrl = null, List<int> ImageURlSequence = null, List<string> PlayersName = null)
@@ -363,83 +388,6 @@ namespace Ludo.Tests
                 Heard("StartGame");
                 Profiles = playerProfiles;
             }
-
-            public void StartFirstPlayerTurn(int playerID, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
-            {
-                Heard("StartFirstPlayerTurn");
-                Later(() => service.RequestDiceRoll(playerID));
-            }
-
-            public void SwitchPlayerTurn(int nextPlayerID, int prevPlayerID, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
-            {
-                Heard("SwitchPlayerTurn " + nextPlayerID);
-                Later(() => service.RequestDiceRoll(nextPlayerID));
-            }
-
-            public void RollDiceForResult(int playerID, List<int> history, int result, bool rollAgain, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
-            {
-                Heard("RollDiceForResult " + playerID + " " + result);
-                Rolls.Add(new Tuple<int, int>(playerID, result));
-                Later(() =>
-                {
-                    if (rollAgain) service.RequestDiceRoll(playerID);
-                    else service.GetCurrentMoves(playerID);
-                });
-            }
-
-            public void SetCurrentMoves(int playerID, List<Tuple<int, List<int>>> pegMoves, bool sameOffsetForPegs, bool allPegsLocked, float timeLeft, bool enableAutoTimeoutMove, bool cantEnterHomeStretch)
-            {
-                Heard("SetCurrentMoves " + playerID);
-                var choice = FirstOffered(pegMoves);
-                Later(() => Apply(playerID, choice.Item1, choice.Item2[0]));
-            }
-
-            public void ApplyBotMove(int playerId, Tuple<int, List<int>> pegMoves)
-            {
-                Heard("ApplyBotMove " + playerId);
-                Later(() => Apply(playerId, pegMoves.Item1, pegMoves.Item2[0]));
-            }
-
-            public void UnlockPeg(int playerID, int pegNumber, List<int> diceHistory, bool unlockWithSix, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
-            {
-                Heard("UnlockPeg " + playerID + " " + pegNumber);
-                Unlocks.Add((playerID, pegNumber, LastMove, unlockWithSix, Offset(playerID, pegNumber)));
-                Later(() =>
-                {
-                    if (unlockWithSix) service.RequestDiceRoll(playerID);
-                    else service.GetCurrentMoves(playerID);
-                });
-            }
-
-            public void MovePeg(int playerID, int pegNumber, int steps, List<int> diceHistory, List<Tuple<int, int>> cutPegs, bool rollDiceAgain, bool enteredHomeOffset, bool enteredsafeCell, bool leftSafeCell, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove, bool showTimer, float totalTimeConst)
-            {
-                Heard("MovePeg " + playerID + " " + pegNumber + " " + steps);
-                foreach (var cut in cutPegs)
-                {
-                    Cuts.Add((playerID, cut.Item1, Offset(cut.Item1, cut.Item2), rollDiceAgain));
-                }
-                Later(() =>
-                {
-                    if (rollDiceAgain) service.RequestDiceRoll(playerID);
-                    else service.GetCurrentMoves(playerID);
-                });
-            }
-
-            public void GameWon(int playerID)
-            {
-                Heard("GameWon " + playerID);
-                Winner = playerID;
-            }
-
-            public void RestoreGame(PlayerSetupType pst, Dictionary<string, object> gameState, PlayerProfile[] playerProfiles) { Heard("RestoreGame"); }
-            public void RollOtherDiceForresult(int playerID, List<int> history, int result, bool rollAgain, bool isBot, bool enableInteraction, float totalTime, float manualDelay, float botDelay, bool enableAutoTimeoutMove) { Heard("RollOtherDiceForresult"); }
-            public void ShowEmoji(int playerID, EmojiState emoji) { Heard("ShowEmoji"); }
-            public void UpdateAudioStatus(int playerID, CallStatus status) { Heard("UpdateAudioStatus"); }
-            public void RestoreControl(string restoreFilePath) { Heard("RestoreControl"); }
-            public void RestoreGameState(Dictionary<string, object> gameState, PlayerIDMapping _PlayerIDMapping) { Heard("RestoreGameState"); }
-            public void StartAudioChat(List<string> AllMMID, PlayerIDMapping playerIDMapping, Dictionary<int, int> PlayerStatus, bool isAnyRealPlayerExceptMe) { Heard("StartAudioChat"); }
-            public void StartAudioChatForRematch(List<string> AllMMID, PlayerIDMapping playerIDMapping, Dictionary<int, int> PlayerStatusMap, bool isAnyRealPlayerExceptMe) { Heard("StartAudioChatForRematch"); }
-            public void SetPlayerProfiles(List<string> ImageUrl, List<int> ImageURlSequence, List<string> PlayersName) { Heard("SetPlayerProfiles"); }
         }
 
         /// <summary>Stands where CricketLudoGameController stands.</summary>
