@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -86,7 +87,7 @@ namespace Host
             field.text = text;
         }
 
-        /// <summary>Prints the router's current end point, then the texts and buttons of the active screens.</summary>
+        /// <summary>Prints the router's current end point, then the texts and buttons of the active screens and the objects that take a tap.</summary>
         static void Screen()
         {
             Type router = Scenes.Find("SceneNavigationManager");
@@ -102,6 +103,16 @@ namespace Host
                 if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  text " + text.name + ": " + text.text);
             foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>())
                 Console.WriteLine("  button " + button.name + (button.interactable ? "" : " (not interactable)"));
+            foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => Tappable(b.GetType())).Select(b => b.gameObject).Distinct())
+                Console.WriteLine("  tap " + go.name);
+        }
+
+        /// <summary>Whether the component has OnMouseDown, which click sends to an object without a button.</summary>
+        static bool Tappable(System.Type type)
+        {
+            for (; type != null; type = type.BaseType)
+                if (type.GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null) return true;
+            return false;
         }
     }
 }
