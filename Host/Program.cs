@@ -60,11 +60,11 @@ namespace Host
             if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
         }
 
-        /// <summary>The stand-in servers on a free loopback port; every request goes there (LUDO_SERVER).</summary>
+        /// <summary>The stand-in servers on a free loopback port, keeping their identities in the data folder; every request goes there (LUDO_SERVER).</summary>
         public static void StartServers()
         {
             if (Environment.GetEnvironmentVariable("LUDO_SERVER") != null) return;
-            var app = StandInServer.Start("http://127.0.0.1:0");
+            var app = StandInServer.Start("http://127.0.0.1:0", false, System.IO.Path.Combine(System.IO.Directory.CreateDirectory(Application.DataFolder).FullName, "server-identities.json"));
             Environment.SetEnvironmentVariable("LUDO_SERVER", StandInServer.Address(app));
             Debug.Log("Host: stand-in servers at " + StandInServer.Address(app));
         }

@@ -1,8 +1,11 @@
 // Stands in for the game backend's storage (identity, wallets, uploads, saved profiles, push tokens) and its settings:
-// everything is kept in memory for the life of the server. Tests may change the settings at run time.
+// the identities (with their wallets) are kept in a JSON file when one is named, the rest in memory for the life of the server.
+// Tests may change the settings at run time.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Text.Json;
 
 public class ApiState
 {
@@ -38,13 +41,20 @@ public class ApiState
     /// <summary>The maintenance window in epoch seconds (setting LUDO_DOWNTIME = "warn,start,end", each absolute or "+seconds" from now); -1: none.</summary>
     public long DowntimeWarn = -1, DowntimeStart = -1, DowntimeEnd = -1;
 
+    /// <summary>The JSON file that keeps the identities across restarts (setting LUDO_IDENTITY_FILE; the Host's server has one in its data folder); null: memory only.</summary>
+    public readonly string IdentityFile;
     public readonly Dictionary<string, Identity> Identities = new Dictionary<string, Identity>();
     /// <summary>The last upload of each kind (DEBUGLOGS, LEDGER, PERSISTENTDB...) per mmid: base64 of the gzip file.</summary>
     public readonly Dictionary<string, string> Uploads = new Dictionary<string, string>();
     public readonly Dictionary<string, SavedProfile> Profiles = new Dictionary<string, SavedProfile>();
 
-    public ApiState()
+    static readonly JsonSerializerOptions Fields = new JsonSerializerOptions { IncludeFields = true };
+
+    public ApiState(string identityFile = null)
     {
+        IdentityFile = identityFile ?? Environment.GetEnvironmentVariable("LUDO_IDENTITY_FILE");
+        if (File.Exists(IdentityFile))
+            foreach (Identity id in JsonSerializer.Deserialize<List<Identity>>(File.ReadAllText(IdentityFile), Fields)) Identities[id.MMId] = id;
         string downtime = Environment.GetEnvironmentVariable("LUDO_DOWNTIME");
         if (!string.IsNullOrWhiteSpace(downtime))
         {
@@ -65,6 +75,7 @@ public class ApiState
             var id = new Identity { MMId = Hex(12), Secret = Hex(16) };
             id.Balances[0] = StartingBalance;
             Identities[id.MMId] = id;
+            Save();
             return id;
         }
     }
@@ -79,8 +90,16 @@ public class ApiState
             id = new Identity { MMId = mmid, Secret = secret };
             id.Balances[0] = StartingBalance;
             Identities[mmid] = id;
+            Save();
             return id;
         }
+    }
+
+    /// <summary>Writes the identities to the file, after each change of one.</summary>
+    public void Save()
+    {
+        if (IdentityFile == null) return;
+        lock (this) File.WriteAllText(IdentityFile, JsonSerializer.Serialize(Identities.Values, Fields));
     }
 
     public static string Hex(int bytes)

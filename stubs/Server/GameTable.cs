@@ -577,6 +577,7 @@ public class GameTable
         {
             if (!server.Api.Identities.TryGetValue(seat.MMId, out ApiState.Identity id)) return prize;
             id.Balances[0] += prize;
+            server.Api.Save();
             return id.Balances[0];
         }
     }

@@ -15,15 +15,15 @@ using Microsoft.Extensions.Logging;
 public static class StandInServer
 {
     /// <summary>Builds, maps and starts the server on a loopback URL (port 0 picks a free port); stop it with StopAsync/DisposeAsync.</summary>
-    public static WebApplication Start(string url, bool logRequests = false)
+    public static WebApplication Start(string url, bool logRequests = false, string identityFile = null)
     {
-        WebApplication app = Create(url, logRequests);
+        WebApplication app = Create(url, logRequests, identityFile);
         app.Start();
         return app;
     }
 
     /// <summary>The server built and mapped but not started, for adding endpoints first (app.MapGet...).</summary>
-    public static WebApplication Create(string url, bool logRequests = false)
+    public static WebApplication Create(string url, bool logRequests = false, string identityFile = null)
     {
         WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
         builder.WebHost.UseUrls(Loopback(url));
@@ -31,7 +31,7 @@ public static class StandInServer
         builder.Logging.AddSimpleConsole(o => o.SingleLine = true);
         builder.Logging.SetMinimumLevel(logRequests ? LogLevel.Information : LogLevel.Warning);
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
-        builder.Services.AddSingleton(new ApiState());
+        builder.Services.AddSingleton(new ApiState(identityFile));
         builder.Services.AddSingleton(new GameServer());
         WebApplication app = builder.Build();
         Map(app);

@@ -34,6 +34,7 @@ public static class WalletEndpoints
             if (id == null) return SdkEndpoints.Fail("auth");
             string token = ApiState.Hex(16);
             lock (state) id.RewardToken = token;
+            state.Save();
             return Results.Json(new { success = true, token });
         });
 
@@ -46,6 +47,7 @@ public static class WalletEndpoints
             {
                 string token = id.RewardToken;
                 id.RewardToken = null;
+                state.Save();
                 if (token == null) return SdkEndpoints.Fail("no token");
                 JsonBody reward = Decrypt(body.Str("data"), token);
                 if (reward == null) return SdkEndpoints.Fail("bad payload");
@@ -60,6 +62,7 @@ public static class WalletEndpoints
                     id.AdRewardsToday++;
                 }
                 id.Balances[currency] += amount;
+                state.Save();
                 return Results.Json(new { success = true, wallets = Wallets(id) });
             }
         });

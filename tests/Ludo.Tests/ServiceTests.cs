@@ -118,6 +118,37 @@ namespace Ludo.Tests
         }
 
         [Fact]
+        public void TheWalletOutlivesARestartOfTheServer()
+        {
+            WithIdentity();
+            string file = Path.Combine(Application.persistentDataPath, "server-identities.json"), fixture = Environment.GetEnvironmentVariable("LUDO_SERVER");
+            Microsoft.AspNetCore.Builder.WebApplication Restart()
+            {
+                var app = StandInServer.Start("http://127.0.0.1:0", false, file);
+                Environment.SetEnvironmentVariable("LUDO_SERVER", StandInServer.Address(app));
+                return app;
+            }
+            bool shared = false, synced = false;
+            try
+            {
+                var first = Restart();
+                WalletTaskTrigger.UpdateWalletForShare(Currency.COIN, 50, () => shared = true, () => { });
+                Assert.True(RunUntilReal(() => shared, 20f));
+                long balance = PersistentWalletManager.getInstance().GetCurrency(Currency.COIN);
+                first.StopAsync().Wait();
+                var second = Restart();
+                WalletTaskTrigger.GetWallet(() => synced = true);
+                Assert.True(RunUntilReal(() => synced, 20f));
+                second.StopAsync().Wait();
+                Assert.Equal(balance, PersistentWalletManager.getInstance().GetCurrency(Currency.COIN));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LUDO_SERVER", fixture);
+            }
+        }
+
+        [Fact]
         public void AdRewardsStopAtTheServersDailyLimit()
         {
             WithIdentity();
