@@ -33,7 +33,7 @@ namespace Ludo.Tests
         }
 
         /// <summary>CoMa's in-memory copy is made once a launch: each test is a new launch.</summary>
-        static void ForgetComa()
+        protected static void ForgetComa()
         {
             MMWrapperBS.IsComaReady = false;
             MMWrapperBS.IsInMemSyncInProgress = false;

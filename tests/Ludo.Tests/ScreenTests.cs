@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using TeldaLio;
 using UnityEngine;
@@ -56,6 +57,32 @@ namespace Ludo.Tests
             }
             Assert.Equal("new-choice-selection", WaitForRoute(10, "new-choice-selection"));
             if (Shows("LSTCAcceptButton")) Do("click LSTCAcceptButton");
+        }
+
+        [Fact]
+        public void TheComaModeExperimentMakesTheClassicButtonStartShortLudo()
+        {
+            BootToLobby(); // a user who has seen the intro
+            Engine.Reset(); // the app again, with CoMa's mode experiment at SHORT
+            ForgetComa();
+            string config = Path.Combine(Application.persistentDataPath, "coma-short.json");
+            File.WriteAllText(config, File.ReadAllText(ComaEndpoints.DefaultFile).Replace("\"configs\": [", "\"configs\": [ { \"key\": \"lp_modes\", \"type\": \"long\", \"default_value\": \"3\" },"));
+            Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", config);
+            try
+            {
+                Boot();
+                Assert.Equal("new-choice-selection", WaitForRoute(20, "new-choice-selection"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LUDO_COMA_CONFIG", null);
+            }
+            Do("click VsComputerChoice");
+            Do("click ClassicMode");
+            Do("click VsComputer2P");
+            Do("click VsComputerStartButton");
+            Assert.Equal("short-ludo-game", WaitForRoute(10, "short-ludo-game", "game"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<EE.ExperienceEngineShortLudo>());
         }
 
         [Fact]
