@@ -184,11 +184,13 @@ public class GameServer
         return table;
     }
 
-    /// <summary>After a game both humans asked for a rematch: the table their MATCHMAKING with room_secret = the old session id joins.</summary>
+    /// <summary>After a game both humans asked for a rematch: the table their MATCHMAKING with room_secret = the old session id joins,
+    /// where they (and the bots) sit again under their names.</summary>
     public void OpenRematch(GameTable old)
     {
         var table = NewTable(old.Mode, old.Size, false);
         table.Expected = old.HumanIds();
+        table.Previous = old;
         rematches[old.Session] = table;
         After(MatchWait * 4, () => table.FillAndStart(true));
     }

@@ -44,6 +44,8 @@ public class GameTable
     public int Size;
     public string Code;
     public HashSet<string> Expected;
+    /// <summary>A rematch's table: the last game's, whose players (and bots) sit again under their names.</summary>
+    public GameTable Previous;
     public bool Started, Over;
 
     public GameTable(GameServer server, string mode, int size, bool isPrivate, string session)
@@ -76,6 +78,12 @@ public class GameTable
     public void Sit(GameServer.Client client, string name, string fbId, int bet)
     {
         Seat seat = seats.FirstOrDefault(s => !s.Bot && s.MMId == client.MMId);
+        Seat last = Previous?.seats.FirstOrDefault(s => s.MMId == client.MMId);
+        if (string.IsNullOrEmpty(name) && last != null)
+        {
+            name = last.Name;
+            fbId = last.FbId;
+        }
         if (seat == null)
         {
             seat = new Seat { Id = seats.Count, MMId = client.MMId, Name = string.IsNullOrEmpty(name) ? "Player" : name, FbId = fbId ?? "", Bet = bet };
@@ -102,7 +110,10 @@ public class GameTable
             return;
         }
         while (seats.Count < Size)
-            seats.Add(new Seat { Id = seats.Count, Bot = true, Ready = true, BotProfile = server.Random.Next(8), MMId = "bot-" + ApiState.Hex(4), Name = "Bot" });
+        {
+            Seat bot = Previous?.seats.FirstOrDefault(s => s.Bot && seats.All(t => t.MMId != s.MMId));
+            seats.Add(new Seat { Id = seats.Count, Bot = true, Ready = true, BotProfile = bot?.BotProfile ?? server.Random.Next(8), MMId = bot?.MMId ?? "bot-" + ApiState.Hex(4), Name = "Bot" });
+        }
         Expected = null;
         TryStart();
     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Microsoft.AspNetCore.Builder;
 using TeldaLio;
 using UnityEngine;
 using Xunit;
@@ -29,20 +30,20 @@ namespace Ludo.Tests
             Host.Commands.Run(command, 10f);
         }
 
-        /// <summary>Starts the Host from the launch, with a server of its own (the settings of the test).</summary>
-        void Boot()
+        /// <summary>Starts the Host from the launch, with a server of its own (the settings of the test) unless one is given.</summary>
+        void Boot(string server = null)
         {
             Launch();
             PersistenceManagement.ClearLastSessionData(); // no game left to resume by an earlier test's user (it skips the login and the intro)
-            Environment.SetEnvironmentVariable("LUDO_SERVER", null);
+            Environment.SetEnvironmentVariable("LUDO_SERVER", server);
             Host.Program.StartServers();
             Host.Program.Start();
         }
 
         /// <summary>Boots the Host to the lobby (through the FB login and the first game for a new user).</summary>
-        void BootToLobby()
+        void BootToLobby(string server = null)
         {
-            Boot();
+            Boot(server);
             string route = WaitForRoute(20, "fblogin", "new-choice-selection");
             for (int tries = 0; tries < 3 && route == "fblogin"; tries++)
             {
@@ -83,6 +84,40 @@ namespace Ludo.Tests
             Do("click VsComputerStartButton");
             Assert.Equal("short-ludo-game", WaitForRoute(10, "short-ludo-game", "game"));
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<EE.ExperienceEngineShortLudo>());
+        }
+
+        [Fact]
+        public void RematchAsksForTheOldSessionAndItsSceneComesBackAfterTheSecondGame()
+        {
+            WebApplication app = StandInServer.Start("http://127.0.0.1:0");
+            GameServer games = StandInServer.Games(app);
+            games.BallsForMatch = 1; // short Cricket games
+            games.MatchWait = 0.2;
+            games.BotDelay = 0;
+            try
+            {
+                BootToLobby(StandInServer.Address(app));
+                Do("click OnlineMultiplayerChoice");
+                Do("click CricketMode");
+                Do("click OnlineMultiplayer2P");
+                Do("click StartMatchButton");
+                for (int game = 1; game <= 2; game++)
+                {
+                    while (Route() != "rematch-scene" && Time.time < 1000f)
+                        Do(Shows("FreeHitWheel") ? "click FreeHitWheel" : Shows("Dice") ? "click Dice" : "wait 1");
+                    Assert.True(WaitUntil(() => Shows("RematchButton") && Shows("RematchHomeButton"), 10), "no rematch buttons after game " + game);
+                    if (game == 2) break;
+                    Do("click RematchButton");
+                    Assert.Equal("cricket-game", WaitForRoute(30, "cricket-game"));
+                }
+                Assert.Contains(games.Sessions.Values, t => t.Started && t.Previous != null); // the second game is the old session's rematch
+                Do("click RematchHomeButton");
+                Assert.Equal("new-choice-selection", WaitForRoute(10, "new-choice-selection"));
+            }
+            finally
+            {
+                app.StopAsync().Wait();
+            }
         }
 
         [Fact]

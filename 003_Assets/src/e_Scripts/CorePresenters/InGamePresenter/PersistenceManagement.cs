@@ -1,8 +1,9 @@
 using TeldaLio;
 
 /// <summary>
-/// Forgets the last online session (mode, choice, player setup, time, session and player ids) once it is over,
-/// so the next start does not offer to resume it.
+/// Forgets the last online session (mode, choice, player setup, time, private or not) once it is over,
+/// so the next start does not offer to resume it. The session and server player ids stay: a rematch asks for the
+/// old session by its id, and each new game writes both again.
 /// </summary>
 public static class PersistenceManagement
 {
@@ -12,9 +13,7 @@ public static class PersistenceManagement
         C.Persistence.KEY_MY_LAST_PLAYER_CHOICE,
         C.Persistence.KEY_MY_LAST_MODE,
         C.Persistence.KEY_LAST_SESSION_TS,
-        C.Persistence.KEY_LAST_IS_PRIVATE,
-        C.Persistence.KEY_SESSION_ID,
-        C.Persistence.KEY_MY_SERVER_PLAYER_ID
+        C.Persistence.KEY_LAST_IS_PRIVATE
     };
 
     public static void ClearLastSessionData()

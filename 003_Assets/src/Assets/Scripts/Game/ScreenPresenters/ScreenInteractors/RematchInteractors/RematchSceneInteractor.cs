@@ -75,6 +75,7 @@ public class RematchSceneInteractor : MonoBehaviour, INavigable
         onlineUserInfo.Name = playerProfile[1].name;
         Texture2D tempselfProfileImg = playerProfile[0].profileImage;
         Texture2D tempOnlineProfileImg = playerProfile[1].profileImage;
+        FacebookLoginHandler.GetInstance().SetGlobalOnlineOpponentProfilePicHolder(tempOnlineProfileImg);
         selfUserInfo.ProfilePic = Utilities.GetSpriteFromTexture(tempselfProfileImg, tempselfProfileImg.width, tempselfProfileImg.height);
         onlineUserInfo.ProfilePic = Utilities.GetSpriteFromTexture(tempOnlineProfileImg, tempOnlineProfileImg.width, tempOnlineProfileImg.height);
 
