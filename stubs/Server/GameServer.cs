@@ -21,6 +21,9 @@ public class GameServer
 {
     /// <summary>Real seconds between a bot's steps (LUDO_BOT_DELAY, default 0.5).</summary>
     public double BotDelay = Read("LUDO_BOT_DELAY", 0.5);
+    /// <summary>Real seconds a bot waits instead after a cut or a token reaching home, while the clients show it before asking the board for
+    /// the extra roll (the cut's 2 s and the walk back to the corner, home's 3.3 s) (LUDO_SHOW_DELAY, default 4).</summary>
+    public double ShowDelay = Read("LUDO_SHOW_DELAY", 4);
     /// <summary>Real seconds a match waits for more humans before bots take the free seats (LUDO_MATCH_WAIT, default 5).</summary>
     public double MatchWait = Read("LUDO_MATCH_WAIT", 5);
     /// <summary>Real seconds before a bot makes the first move of a game, while the clients load the board (LUDO_START_DELAY, default 4).</summary>

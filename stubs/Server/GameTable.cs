@@ -293,17 +293,13 @@ public class GameTable
         else if (seat.Chest) PickChest(seat, -1);
         else if (seat.NeedRoll) Roll(seat, -1);
         else if (Best(seat, out int peg, out int move)) Apply(seat, peg, move);
-        else
-        {
-            Switch();
-            return;
-        }
-        if (!Over && seats[turn] == seat) Later(server.BotDelay);
+        else Switch();
     }
 
-    void After(Seat seat)
+    /// <summary>The seat's next step: the server's after a pause (a longer one while the clients show a cut or a token reaching home), or the player's.</summary>
+    void After(Seat seat, bool shown = false)
     {
-        if (Played(seat)) Later(server.BotDelay);
+        if (Played(seat)) Later(shown ? server.ShowDelay : server.BotDelay);
         else Watch(seat);
     }
 
@@ -317,7 +313,7 @@ public class GameTable
         {
             { "server_player_id", seat.Id }, { "dice_result", die }, { "dice_history", seat.Dice.ToList() }, { "roll_again", false }, { "is_bot", seat.Bot }
         });
-        if (!Played(seat)) Watch(seat);
+        After(seat);
     }
 
     void OfferMoves(Seat seat)
@@ -505,7 +501,7 @@ public class GameTable
         AddScores(seat, data);
         ToAll("move_peg", data);
         if (won) Win(seat);
-        else After(seat);
+        else After(seat, cuts.Count > 0 || reachedHome);
     }
 
     void FreeHit(Seat seat, int result)

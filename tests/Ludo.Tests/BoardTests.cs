@@ -12,11 +12,14 @@ using Zenject;
 
 namespace Ludo.Tests
 {
-    /// <summary>The offline games: the board scenes the Host builds, their installers, controllers, services and actuators.</summary>
+    /// <summary>The offline games, and an online turn against the stand-in server: the board scenes the Host builds, their installers, controllers, services and actuators.</summary>
     public class BoardTests : Player, IClassFixture<ServerFixture>
     {
-        public BoardTests()
+        readonly GameServer games;
+
+        public BoardTests(ServerFixture fixture)
         {
+            games = StandInServer.Games(fixture.App);
             Boot();
         }
 
@@ -99,6 +102,52 @@ namespace Ludo.Tests
             Engine.RunFrames(30);
             Completes(done => actuator.RollFreeHitResult(0, 4, done));
             Completes(done => actuator.RollDiceResult(0, 3, done)); // the board's next step still plays
+        }
+
+        /// <summary>The server's dice, in the order it rolls them (then its own).</summary>
+        class Dice : System.Random
+        {
+            readonly Queue<int> rolls;
+
+            public Dice(params int[] rolls) { this.rolls = new Queue<int>(rolls); }
+
+            public override int Next(int min, int max) { return min == 1 && max == 7 && rolls.Count > 0 ? rolls.Dequeue() : base.Next(min, max); }
+        }
+
+        [Fact]
+        public void OnlineTurnTimerRollsThePlayersDiceAfterABotsCutAndItsExtraTurn()
+        {
+            // the player's token walks to the 30th cell of its way; the server's bot unlocks with a 6, cuts it with a 3, moves on with its
+            // extra roll and the turn comes back: the turn's timer rolls the player's 6 while the board shows the cut
+            FieldInfo random = typeof(GameServer).GetField("Random");
+            object own = random.GetValue(games);
+            random.SetValue(games, new Dice(6, 5, 2, 5, 2, 5, 2, 5, 2, 5, 2, 4, 6, 3, 2, 6));
+            games.MatchWait = 0.2;
+            var heard = new List<string>();
+            Application.LogCallback listen = (message, stack, type) => heard.Add(message);
+            Application.logMessageReceived += listen;
+            try
+            {
+                Bootstrap.PauseState = new UniRx.Subject<bool>(); // as the Bootstrap scene's Awake makes them
+                Bootstrap.onFoucsLostListener = new UniRx.Subject<bool>();
+                Choose(ModesState.Modes.CLASSIC, ChoiceState.Choices.ONLINE_MULTIPLAYER, PlayerSetTypeState.PlayerSetupType.TWO_PLAYER);
+                NewNavigateFromMode.LoadAndNavigateToNextScreen();
+                Assert.True(RunUntilReal(() => heard.Contains("bot move in :20"), 60f)); // the first turn waits for a tap
+                Engine.Step();
+                PersistentDB.getInstance().Set(ConfigSettings.FIRST_DICE_ROLL_IN_SESSION, true); // no first roll forced to 1 or 6
+                GameObject.Find("Dice").SendMessage("OnMouseDown");
+                NewGameResume.SetIsAutoPlayOn(true); // the turn's timer plays from here
+                Assert.True(RunUntilReal(() => heard.Any(m => m.EndsWith("of player 1 : cutPegs.Count = 1")), 90f), "no cut");
+                ExperienceEngineToken[] mine = UnityEngine.Object.FindObjectsOfType<ExperienceEngineToken>().Where(t => t.GetPlayer() == 1).ToArray();
+                Assert.True(RunUntilReal(() => mine.Sum(t => t.GetRelativePosition()) == 1, 30f), "the player's 6 was not played");
+            }
+            finally
+            {
+                Application.logMessageReceived -= listen;
+                random.SetValue(games, own);
+                games.MatchWait = 5;
+                NewGameResume.SetIsAutoPlayOn(false);
+            }
         }
 
         /// <summary>The call's completion comes after simulated frames, not at once.</summary>

@@ -30,6 +30,7 @@ namespace Ludo.Tests
             this.fixture = fixture;
             games = StandInServer.Games(fixture.App);
             games.BotDelay = 0;
+            games.ShowDelay = 0;
             games.StartDelay = 0.3;
             games.MatchWait = 0.2;
             games.TurnTimeout = 30;
