@@ -110,12 +110,16 @@ public class GameTable
             return;
         }
         while (seats.Count < Size)
-        {
-            Seat bot = Previous?.seats.FirstOrDefault(s => s.Bot && seats.All(t => t.MMId != s.MMId));
-            seats.Add(new Seat { Id = seats.Count, Bot = true, Ready = true, BotProfile = bot?.BotProfile ?? server.Random.Next(8), MMId = bot?.MMId ?? "bot-" + ApiState.Hex(4), Name = "Bot" });
-        }
+            AddBot();
         Expected = null;
         TryStart();
+    }
+
+    /// <summary>A bot takes the next seat: a rematch's bot plays again under its profile, else a new one.</summary>
+    void AddBot()
+    {
+        Seat bot = Previous?.seats.FirstOrDefault(s => s.Bot && seats.All(t => t.MMId != s.MMId));
+        seats.Add(new Seat { Id = seats.Count, Bot = true, Ready = true, BotProfile = bot?.BotProfile ?? server.Random.Next(8), MMId = bot?.MMId ?? "bot-" + ApiState.Hex(4), Name = "Bot" });
     }
 
     void TryStart()
@@ -219,7 +223,7 @@ public class GameTable
                 if (Private && !Started && seat.Id == 0)
                 {
                     while (seats.Count < 2)
-                        seats.Add(new Seat { Id = seats.Count, Bot = true, Ready = true, BotProfile = server.Random.Next(8), MMId = "bot-" + ApiState.Hex(4), Name = "Bot" });
+                        AddBot();
                     server.Closed(this);
                     Start();
                 }
