@@ -20,6 +20,7 @@ namespace Ludo.Tests
             Engine.Reset();
             ForgetComa();
             ForgetAdListeners();
+            ForgetFacebook();
         }
 
         /// <summary>The SDK parts that MMWrapperBS adds first: the clock, coroutines, logging and the thread queues.</summary>
@@ -47,6 +48,13 @@ namespace Ludo.Tests
         {
             foreach (FieldInfo f in typeof(IronSourceEvents).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
                 if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+        }
+
+        /// <summary>The Facebook wrapper is made once a launch: an earlier test's, whose FB.Init was posted when the test ended, would
+        /// wait for that init forever.</summary>
+        static void ForgetFacebook()
+        {
+            typeof(FacebookWrapper).GetField("_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         /// <summary>Boots the SDK as the Bootstrap scene does, with this CoMa config served by the stand-in server.</summary>
