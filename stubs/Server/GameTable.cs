@@ -106,7 +106,7 @@ public class GameTable
         if (Started || (Private && timer)) return;
         if (Humans == 0)
         {
-            server.Sessions.Remove(Session);
+            if (Previous == null) server.Sessions.Remove(Session); // a rematch's table waits for its players, who come from their rematch scenes
             return;
         }
         while (seats.Count < Size)
