@@ -121,6 +121,7 @@ namespace Ludo.Tests
             // extra roll and the turn comes back: the turn's timer rolls the player's 6 while the board shows the cut
             FieldInfo random = typeof(GameServer).GetField("Random");
             object own = random.GetValue(games);
+            double wait = games.MatchWait;
             random.SetValue(games, new Dice(6, 5, 2, 5, 2, 5, 2, 5, 2, 5, 2, 4, 6, 3, 2, 6));
             games.MatchWait = 0.2;
             var heard = new List<string>();
@@ -145,7 +146,7 @@ namespace Ludo.Tests
             {
                 Application.logMessageReceived -= listen;
                 random.SetValue(games, own);
-                games.MatchWait = 5;
+                games.MatchWait = wait;
                 NewGameResume.SetIsAutoPlayOn(false);
             }
         }
