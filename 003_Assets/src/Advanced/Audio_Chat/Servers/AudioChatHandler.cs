@@ -92,7 +92,7 @@ public class AudioChatHandler : IAudioChatHandler
     {
 
         // This delegate is called when a user joins the Audio channel
-        mRtcEngine.OnJoinChannelSuccess += (channelName, uid, elapsed) =>
+        mRtcEngine.OnJoinChannelSuccess = (channelName, uid, elapsed) =>
         {
             MiviVo.Error("OnJoinChannelSuccess called for uid: " + uid);
             int TempPlayerID = playerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(uid - 1));
@@ -121,14 +121,14 @@ public class AudioChatHandler : IAudioChatHandler
         };
 
         // This delegate is called when a user leaves the Audio channel
-        mRtcEngine.OnLeaveChannel += (RtcStats stats) =>
+        mRtcEngine.OnLeaveChannel = (RtcStats stats) =>
         {
             MiviVo.Error("OnLeaveChannel called for uid: " + 0);
             LudoLogger.LogAgoraChannelLeft();
         };
 
         // This delegate is called when a user rejoins the Audio channel
-        mRtcEngine.OnReJoinChannelSuccess += (channelName, uid, elapsed) =>
+        mRtcEngine.OnReJoinChannelSuccess = (channelName, uid, elapsed) =>
         {
             MiviVo.Error("onrejoinChannelSuccess called for uid: " + uid);
             int TempPlayerID = playerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(uid - 1));
@@ -145,7 +145,7 @@ public class AudioChatHandler : IAudioChatHandler
             LudoLogger.LogAgoraChannelJoined();
         };
 
-        mRtcEngine.OnConnectionLost += () =>
+        mRtcEngine.OnConnectionLost = () =>
         {
             LudoLogger.LogAgoraConnectionLost();
 
@@ -153,7 +153,7 @@ public class AudioChatHandler : IAudioChatHandler
             EndCall();
         };
 
-        mRtcEngine.onUserAudioQuality += (uid, quality, delay, lost) => {
+        mRtcEngine.onUserAudioQuality = (uid, quality, delay, lost) => {
             MiviVo.Error("onUserAudioQuality called for uid: " + uid);
             _HandleAgoraServerNotRespondingAnalytics.Invoke(AGORA_RESPONSE_THRESHOLD);
         };
@@ -176,6 +176,7 @@ public class AudioChatHandler : IAudioChatHandler
         StopTimer();
         isAgoraAudioSessionActive = false;
         joinDelayDisposable.Dispose();
+        joinChannel.Dispose();
     }
 
     public void ForceLeaveChannel()
