@@ -84,7 +84,11 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
         }
         for (int i = 0; i < modeCOMAValue.Count; i++)
         {
-            buttonDictionary[modeCOMAValue[i]].transform.SetSiblingIndex(i);
+            Button modeButton;
+            if (buttonDictionary.TryGetValue(modeCOMAValue[i], out modeButton))
+            {
+                modeButton.transform.SetSiblingIndex(i);
+            }
         }
     }
 
