@@ -632,6 +632,7 @@ namespace EE
         {
 
             _BotRollOnTimeout.Dispose();
+            _BotRollOnTimeoutAutoPlayOff.Dispose();
 		    for (int i = 0; i < 4; i++) {
 			    _Actuator.DisposeTimer (i);
 		    }
