@@ -843,7 +843,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
     {
         _experienceEngine.GameTie(TieViaAllOut, () =>
         {
-            _testDidGameVFX += () =>
+            _testDidGameVFX = () =>
             {
                 foreach (var winner in winnerPlayerIDs)
                 {
@@ -857,7 +857,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
                     _experienceEngine.RemovePlayerFromGame(loser);
                 }
             };
-            _testDidGameVFX = () => {  
+            _testDidGameVFX += () => {  
                 _testDidGameVFX = () => {
                     Debug.LogError("Game tie delegate is not assigned");
                 };
