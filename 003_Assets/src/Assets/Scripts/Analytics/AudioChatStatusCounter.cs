@@ -59,6 +59,7 @@ public class AudioChatStatusCounter : EventProperty
 
         _isTalker = _pdb.Get<bool>(KEY_TALK_STATUS, false);
         _player_status_time = _pdb.Get<long>(KEY_TALK_STATUS_TIME, 0L);
+        total_talking_status_time_logged_last_udpate = _player_status_time;
         _player_talk_time = _pdb.Get<long>(KEY_TALK_TIME, 0L);
 
         _eventTimerDisposable = new CompositeDisposable();
@@ -76,9 +77,6 @@ public class AudioChatStatusCounter : EventProperty
                         _session_player_talk_time = 0;
 
                         total_talk_time_logged_last_udpate = 0;
-                        total_time_disconnected_logged_last_udpate = 0;
-                        total_time_not_in_mood_logged_last_udpate = 0;
-                        total_talking_status_time_logged_last_udpate = 0;
 
                         _pauseEventTrigger = !(_player_talking && _other_talking);
 
