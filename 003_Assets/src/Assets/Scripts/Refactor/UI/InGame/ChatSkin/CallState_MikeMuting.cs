@@ -34,6 +34,7 @@ public class CallState_MikeMuting : CallStatusControlFSM<CallStatus>.ICallStatus
     }
     public void Exit(CallStatusControlFSM<CallStatus> fsm)
     {
+        _disposable.Dispose();
 
     }
 
