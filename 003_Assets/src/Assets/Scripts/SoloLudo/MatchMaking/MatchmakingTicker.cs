@@ -143,7 +143,7 @@ public class MatchmakingTicker : MonoBehaviour {
             .Do((dummy) => {
                 t = Mathf.Clamp01(animTime / _FlashDuration);
                 _FlashImage.color = _FlashAnim.Evaluate(t);
-                if(t > 0.45f && t < 0.55f)
+                if(t > 0.45f)
                 {
                     _StripHolder.gameObject.SetActive(false);
                     _MatchedHolder.gameObject.SetActive(true);
