@@ -708,6 +708,7 @@ public class DisconnectionScreenPresenter : MonoBehaviour
                             FbLoginScreenBarDisplayActions.DispatchHideFbloginBarScreenAction();
                             FbLoginProgressPercentageActions.SetFbLoginProgressPercentageActions(0f);
                             PersistentDB.getInstance().Set<bool>(FacebookLoginHandler.FACEBOOK_LOGIN_COMPLETE, false, true, "DEFAULT");
+                            DisconnectionUiStatus.EnableAutoReconnectStatus();
                         }
                         else
                         {
