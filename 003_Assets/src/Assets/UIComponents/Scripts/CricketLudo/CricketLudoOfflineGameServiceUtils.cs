@@ -316,7 +316,7 @@ public static class CricketLudoOfflineGameServiceUtils
             idx %= 4;
             fromPlayerPosition = playerPositions[idx];
             fromOffset += (int) CricketLudoGameConfig.PlayerOffsetOnBoard;
-            fromOffset %= BOARD_CELLS;
+            fromOffset = (fromOffset - 1) % BOARD_CELLS + 1;
         }
 
         return fromOffset;
