@@ -146,17 +146,17 @@ public class CricketGameInteractor : MonoBehaviour, INavigable
 		InGameHeaderDisplayActions.DispatchHideInGameAreYouSureAction ();
 		InGameHeaderDisplayActions.DispatchHideInGameHeaderOptionsAction();
 
-		GameController.DisposeAutoMoveObservable();
+		GameController?.DisposeAutoMoveObservable();
 
 
-		GameController.DestroyActivePlayerVFX();
+		GameController?.DestroyActivePlayerVFX();
 	}
 
 	public void OnPause(bool safeToHide, Dictionary<string, object> context)
 	{
 		Debug.Log ("===Cricket scene on Pause called===");
 		CricketGameDisplayActions.DispatchHideCricketGameSceneAction();
-		GameController.DisposeAutoMoveObservable();
+		GameController?.DisposeAutoMoveObservable();
 	}
 
 	bool INavigable.OnBackPressed(Dictionary<string, object> context)
