@@ -49,7 +49,11 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
         {
             for (var i = 0; i < comaValues.Count; i++)
             {
-                choiceButtons[comaValues[i]].transform.SetSiblingIndex(i);
+                Button choiceButton;
+                if (choiceButtons.TryGetValue(comaValues[i], out choiceButton))
+                {
+                    choiceButton.transform.SetSiblingIndex(i);
+                }
             }
         }
 
