@@ -145,8 +145,8 @@ public class GameInteractor : MonoBehaviour, INavigable
         InGameHeaderDisplayActions.DispatchHideInGameHeaderOptionsAction();
         InGameHeaderDisplayActions.DispatchHideInGameAreYouSureAction();
         InGameHeaderDisplayActions.DispatchHideInGameHeaderSceneAction();
-        GameController.DisposeAutoMoveObservable();
-        GameController.DestroyActivePlayerVFX();
+        GameController?.DisposeAutoMoveObservable();
+        GameController?.DestroyActivePlayerVFX();
         AudioHandler.GetInstance().StopMusic();
 
         
@@ -157,7 +157,7 @@ public class GameInteractor : MonoBehaviour, INavigable
         Debug.Log("===Classic scene on Pause called===");
 
         GameDisplayActions.DispatchHideClassicGameSceneAction();
-        GameController.DisposeAutoMoveObservable();
+        GameController?.DisposeAutoMoveObservable();
         AudioHandler.GetInstance().StopMusic();
 
     }
@@ -290,7 +290,7 @@ public class GameInteractor : MonoBehaviour, INavigable
             if(LPStore.State.rematchState.wsCleanup)
             GameController.CloseConnection();
 
-        });
+        }).AddTo(this);
     }
 
     private void OnDestroy() {
