@@ -123,7 +123,10 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
     void SetDidSelectEmojiTrigger(Action<int, EmojiState> onEmojiSelect)
     {
         Debug.Log("setting callback");
-        _testDidSelectEmoji = onEmojiSelect;
+        _testDidSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) =>
+        {
+            Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState);
+        });
         _experienceEngine.DidSelectEmoji = DidSelectionOfEmoji;
     }
 
