@@ -149,15 +149,19 @@ public partial class ShortLudoGameInteractor : MonoBehaviour, INavigable
         InGameHeaderDisplayActions.DispatchHideInGameHeaderSceneAction();
         InGameHeaderDisplayActions.DispatchHideInGameAreYouSureAction();
         InGameHeaderDisplayActions.DispatchHideInGameHeaderOptionsAction();
-        GameController.DisposeAutoMoveObservable();
-        GameController.DestroyActivePlayerVFX();
+        if (GameController != null)
+        {
+            GameController.DisposeAutoMoveObservable();
+            GameController.DestroyActivePlayerVFX();
+        }
     }
 
     public void OnPause(bool safeToHide, Dictionary<string, object> context)
     {
         Debug.Log("===ShortLudo scene on Pause called===");
         ShortLudoGameDisplayActions.DispatchHideShortLudoGameSceneAction();
-        GameController.DisposeAutoMoveObservable();
+        if (GameController != null)
+            GameController.DisposeAutoMoveObservable();
     }
 
     bool INavigable.OnBackPressed(Dictionary<string, object> context)
@@ -253,7 +257,7 @@ public partial class ShortLudoGameInteractor : MonoBehaviour, INavigable
             {
                 GameController.CloseConnection();
             }
-        });
+        }).AddTo(this);
     }
 
     private void OnDestroy()
