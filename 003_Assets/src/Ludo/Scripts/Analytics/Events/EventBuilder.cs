@@ -472,7 +472,7 @@ public static class EventBuilder
         var properties = getCompletionProperties(state);
         properties.Add(AnalyticsConstant.Keys.FEMALE_OPPONENT_PERCENT, state._femaleOppenentPercent);
         properties.Add(AnalyticsConstant.Keys.AUTOPLAY_PERCENT, AnalyticsManager.getInstance().GetAutoPlayVsHumanMovePercent());
-        properties.Add(AnalyticsConstant.Keys.CHOICE_DETAIL, state._CurrentChoiceDetail.ToString());
+        properties[AnalyticsConstant.Keys.CHOICE_DETAIL] = state._CurrentChoiceDetail.ToString();
         return new EventContainer(AnalyticsConstant.Events.GAME_COMPLETE, properties);
     }
 
@@ -504,7 +504,7 @@ public static class EventBuilder
         properties.Add(AnalyticsConstant.Keys.SelfBotMoves, state._SelfBotMoves);
         properties.Add(AnalyticsConstant.Keys.SelfHumanMoves, state._SelfHumanMoves);
         properties.Add(AnalyticsConstant.Keys.AUTOPLAY_PERCENT, AnalyticsManager.getInstance().GetAutoPlayVsHumanMovePercent());
-        properties.Add(AnalyticsConstant.Keys.CHOICE_DETAIL, state._CurrentChoiceDetail.ToString());
+        properties[AnalyticsConstant.Keys.CHOICE_DETAIL] = state._CurrentChoiceDetail.ToString();
         return new EventContainer(AnalyticsConstant.Events.GAME_QUIT, properties);
     }
 
