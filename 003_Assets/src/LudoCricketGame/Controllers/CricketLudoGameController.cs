@@ -726,6 +726,8 @@ public class CricketLudoGameController : IGameController, ICricketLudoGameServic
     public void DisposeAutoMoveObservable()
     {
         _BotRollOnTimeout.Dispose();
+        _BotRollOnTimeoutAutoPlayOff.Dispose();
+        _BotFreeHitRollOnTimeout.Dispose();
         for (int i = 0; i < 3; i++)
              {
                 _Actuator.DisposeTimer(i);
