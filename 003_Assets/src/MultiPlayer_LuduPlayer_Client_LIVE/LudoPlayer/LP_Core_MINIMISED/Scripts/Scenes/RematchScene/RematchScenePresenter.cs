@@ -151,6 +151,7 @@ public class RematchScenePresenter : MonoBehaviour,
 		}
 
 		_ButtonTimerDisposable.Dispose();
+		NoRematchTimerDisposable.Dispose();
 		Localize(_LocalizationManager.GetActiveLanguage());
 		if (ShouldEnable2PRematch)
 		{
@@ -400,6 +401,7 @@ public class RematchScenePresenter : MonoBehaviour,
 				clickeBlockerHome.Dispose();
 				clickeBlockerHome = HandleClickBlocker(2L, Pause, () => { allowClick = false; }, () => { allowClick = true; }).Subscribe();
 				Debug.Log("_RematchHomeButton is clicked");
+				NoRematchTimerDisposable.Dispose();
 				RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_failed);
 				RematchActionDispatcher.SetState(false);
 				RematchActionDispatcher.HidePanel();
@@ -453,6 +455,7 @@ public class RematchScenePresenter : MonoBehaviour,
 				clickeBlockerNewMatch = HandleClickBlocker(2L, Pause,() => { allowClick = false; }, () => { allowClick = true; }).Subscribe();
 
 				Debug.Log("_NewMatchButton is clicked");
+				NoRematchTimerDisposable.Dispose();
 
 				AnalyticsState.getInstance()._gameStartOrigin = AnalyticsConstant.Values.ORIGIN_NEW_GAME_RESULT;
 				AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.GAME_INITIATED);
