@@ -161,6 +161,7 @@ public class FacebookLoginHandler : IInitializable
         }, (() =>
         {
             Debug.Log("failed to login");
+            fbtimer.Dispose();
             onFailure();
         }), UniversalStaticConfiguration.getInstance(),true);
 
