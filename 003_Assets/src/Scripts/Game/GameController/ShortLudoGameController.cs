@@ -533,6 +533,7 @@ public class ShortLudoGameController : IGameController, IShortLudoGameServiceDel
     public void DisposeAutoMoveObservable()
     {
         _BotRollOnTimeout.Dispose();
+        _BotRollOnTimeoutAutoPlayOff.Dispose();
         for(int i=0;i<3;i++)
         {
             _Actuator.DisposeTimer(i);
