@@ -94,6 +94,10 @@ public static class WalletTaskTrigger
                         limitNotRechedAction();
                     }
                 }
+                else
+                {
+                    onError();
+                }
             }, (x =>
             {
                 Debug.Log("Limit Reached API Error response");
