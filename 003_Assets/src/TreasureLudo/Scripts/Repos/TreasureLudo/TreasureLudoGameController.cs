@@ -612,6 +612,8 @@ public class TreasureLudoGameController : IGameController, ITreasureLudoGameServ
   public void DisposeAutoMoveObservable()
   {
     _BotRollOnTimeout.Dispose();
+    _BotRollOnTimeoutAutoPlayOff.Dispose();
+    _BotPickChestOnTimeout.Dispose();
     for (int playerNumber = 0; playerNumber < 3; playerNumber++)
       _Actuator.DisposeTimer(playerNumber);
   }
