@@ -52,7 +52,7 @@ public class AudioChatController : MonoBehaviour
 			string languageKey = _LocalizationManager.GetActiveLanguage ();
 			LocalizeAudioText (languageKey);
 			LocalizeToast (languageKey);	
-		});
+		}).AddTo (this);
 		_audioChatToastDisplayer.gameObject.SetActive (false);
 		compoistesAudioDisposables = new CompositeDisposable ();
 	}
@@ -100,7 +100,7 @@ public class AudioChatController : MonoBehaviour
 					GameSummaryPulseEffectStatus.HidePulseEffect ();
 				}
 			}	
-		});
+		}).AddTo (this);
 	}
 
 	private bool ShouldNotEndCall()
