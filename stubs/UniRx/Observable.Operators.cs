@@ -78,6 +78,11 @@ namespace UniRx
             return Rx.Select(Rx.LastOrDefaultAsync(source), _ => Unit.Default);
         }
 
+        public static IObservable<Unit> AsUnitObservable<T>(this IObservable<T> source)
+        {
+            return Rx.Select(source, _ => Unit.Default);
+        }
+
         /// <summary>After the source completes with a value, continues with the other observable; a source that completes empty completes.</summary>
         public static IObservable<TR> ContinueWith<T, TR>(this IObservable<T> source, IObservable<TR> other)
         {

@@ -473,7 +473,7 @@ private void OnComaDone()
                 this.SetDebugModeForIronSource(false);
                 
                 
-                RestartIfNoInternet().ContinueWith(GetMMIdTaskAsObservable()).ContinueWith(Observable.WhenAll(new List<IObservable<AsyncOperation>>{
+                Observable.WhenAll(RestartIfNoInternet(), GetMMIdTaskAsObservable(), Observable.WhenAll(new List<IObservable<AsyncOperation>>{
                         loadNext("FbLoginScene", 10)(new AsyncOperation()),
                         loadNext("IntroScene", 5)(new AsyncOperation()),
                         loadNext("NewChoiceScene", 10)(new AsyncOperation()),
@@ -487,7 +487,7 @@ private void OnComaDone()
                         loadNext("Loadingscene", 5)(new AsyncOperation()),
                         loadNext("SoftLoaderScene", 5)(new AsyncOperation()),
                         loadNext("RematchScene", 5)(new AsyncOperation())
-                })).DoOnCompleted(() =>
+                }).AsUnitObservable()).DoOnCompleted(() =>
                 {
                         Observable.Timer(TimeSpan.FromSeconds(0)).DoOnCompleted(() =>
                         {
