@@ -17,6 +17,8 @@ namespace EE
 
         private int targetGems = 0;
 
+        private Coroutine gemsAnimation;
+
         [SerializeField]
         private float textAnimDelay = 0.05f;
 
@@ -81,7 +83,11 @@ namespace EE
         public void UpdateGems(int gems)
         {
             targetGems = gems;
-            StartCoroutine(AnimateNumber(gemsText, targetGems));
+            if (gemsAnimation != null)
+            {
+                StopCoroutine(gemsAnimation);
+            }
+            gemsAnimation = StartCoroutine(AnimateNumber(gemsText, targetGems));
         }
     }
 }
