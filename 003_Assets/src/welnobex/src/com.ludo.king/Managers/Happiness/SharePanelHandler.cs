@@ -153,7 +153,7 @@ public class SharePanelHandler : IInitializable
         Action<Texture2D> OnTextureDownloadSuccess = tex => {
             PersistentDB.getInstance().Set<long>(SHARE_DOWNLOADED_REFRESH_INDEX_KEY, shareRefreshIndex);
 
-            if (!PersistentDB.getInstance().Has(SHARE_DOWNLOADED_IMAGE)) {
+            if (current_refresh_index != shareRefreshIndex || !PersistentDB.getInstance().Has(SHARE_DOWNLOADED_IMAGE)) {
                 try {
                     var bytes = ImageConversion.EncodeToPNG(tex);
                     PersistentDB.getInstance().Set<byte[]>(SHARE_DOWNLOADED_IMAGE, bytes);
