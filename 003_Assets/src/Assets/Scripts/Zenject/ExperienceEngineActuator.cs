@@ -73,7 +73,7 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 	private void SetDidSelectEmojiTrigger(Action<int, EmojiState> onEmojiSelect)
 	{
 		Debug.Log("setting callback");
-		_testDidSelectEmoji = onEmojiSelect;
+		_testDidSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) => { Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState); });
 		_experienceEngine.DidSelectEmoji = DidSelectionOfEmoji;
 	}
 	private void SetDidAudioStateChanged(Action<int, CallStatus> onAudioStatusChanged)
