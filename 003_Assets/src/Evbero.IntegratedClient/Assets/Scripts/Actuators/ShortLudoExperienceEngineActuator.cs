@@ -71,7 +71,7 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
     void SetDidSelectEmojiTrigger(Action<int, EmojiState> onEmojiSelect)
     {
         Debug.Log("setting callback");
-        _testDidSelectEmoji = onEmojiSelect;
+        _testDidSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) => Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState.ToString()));
         _shortLudoExperienceEngine.DidSelectEmoji = DidSelectionOfEmoji;
     }
 
