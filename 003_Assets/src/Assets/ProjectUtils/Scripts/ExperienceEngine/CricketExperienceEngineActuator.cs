@@ -158,7 +158,10 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
 
     void SetDidSelectEmojiTrigger(Action<int, EmojiState> onEmojiSelect)
     {
-        _testDidSelectEmoji = onEmojiSelect;
+        _testDidSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) =>
+        {
+            Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState.ToString());
+        });
         _experienceEngine.DidSelectEmoji = DidSelectionOfEmoji;
     }
 
