@@ -99,7 +99,11 @@ public class NewModeScreenPresenter : MonoBehaviour, IDisposable
 
         for (int i = 0; i < actualModeOrder.Count; ++i)
         {
-            modes[actualModeOrder[i]].transform.SetSiblingIndex(i);
+            Button modeButton;
+            if (modes.TryGetValue(actualModeOrder[i], out modeButton))
+            {
+                modeButton.transform.SetSiblingIndex(i);
+            }
         }
     }
 
