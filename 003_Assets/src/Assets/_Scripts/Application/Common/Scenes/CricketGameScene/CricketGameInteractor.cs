@@ -249,7 +249,7 @@ public class CricketGameInteractor : MonoBehaviour, INavigable
 			if (LPStore.State.rematchState.wsCleanup) {
 				GameController.CloseConnection ();
 			}
-		});
+		}).AddTo (this);
 	}
 
     private void OnDestroy()
