@@ -93,15 +93,15 @@ public class TreasureGameInteractor : MonoBehaviour, INavigable
         InGameHeaderDisplayActions.DispatchHideInGameHeaderOptionsAction();
         InGameHeaderDisplayActions.DispatchHideInGameAreYouSureAction();
         InGameHeaderDisplayActions.DispatchHideInGameHeaderSceneAction();
-        GameController.DisposeAutoMoveObservable();
-        GameController.DestroyActivePlayerVFX();
+        GameController?.DisposeAutoMoveObservable();
+        GameController?.DestroyActivePlayerVFX();
     }
 
     public void OnPause(bool safeToHide, Dictionary<string, object> context)
     {
         Debug.Log("===Treasure scene on Pause called===");
         TreasureGameDisplayActions.DispatchHideTreasureGameSceneAction();
-        GameController.DisposeAutoMoveObservable();
+        GameController?.DisposeAutoMoveObservable();
 
     }
 
