@@ -182,7 +182,23 @@ namespace Ludo.Tests
         {
             Choose(mode, ChoiceState.Choices.VS_COMPUTER, PlayerSetTypeState.PlayerSetupType.TWO_PLAYER);
             NewNavigateFromMode.LoadAndNavigateToNextScreen();
+            Assert.True(PlayUntil(() => UnityEngine.Object.FindObjectsOfType<ExperienceEngineToken>().Any(t => t.GetRelativePosition() > 0), 300f));
+            foreach (ExperienceEngineEmojiUI emojis in UnityEngine.Object.FindObjectsOfType<ExperienceEngineEmojiUI>())
+                emojis.PlayEmoji(0); // an emoji to the computer
             PlaysToTheSummary();
+        }
+
+        [Theory]
+        [InlineData(ModesState.Modes.CLASSIC)]
+        [InlineData(ModesState.Modes.SHORT)]
+        [InlineData(ModesState.Modes.CRICKET)]
+        public void AGameLeftBeforeItStartsLeavesItsScreen(ModesState.Modes mode)
+        {
+            Choose(mode, ChoiceState.Choices.VS_COMPUTER, PlayerSetTypeState.PlayerSetupType.TWO_PLAYER);
+            NewNavigateFromMode.LoadAndNavigateToNextScreen();
+            Engine.RunSeconds(1f); // the first game waits for its clip (5 s) before it starts
+            LPUnidux.Router.NavigateTo("/home", new Dictionary<string, object>());
+            Assert.Equal("home", Route());
         }
 
         [Theory]

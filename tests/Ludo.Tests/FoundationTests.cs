@@ -213,6 +213,7 @@ namespace Ludo.Tests
                 analytics._gameID = AnalyticsState.GenerateGameID();
                 analytics.NextAnalyticEvent(eAnalyticsEvent.GAME_START);
                 analytics.NextAnalyticEvent(eAnalyticsEvent.GAME_WON);
+                analytics.NextAnalyticEvent(eAnalyticsEvent.GAME_COMPLETED);
 
                 Assert.Equal(played + 1, analytics._TodayGamesPlayed.GetValue());
                 Assert.Equal(won + 1, analytics._LifetimeGamesWon.GetValue());
@@ -221,6 +222,7 @@ namespace Ludo.Tests
                 Assert.Contains(heard, m => m.StartsWith("Amplitude.logEvent " + AnalyticsConstant.Events.GAME_START + " {")
                     && m.Contains(AnalyticsConstant.Keys.GAME_ID + "=" + analytics._gameID));
                 Assert.Contains(heard, m => m.StartsWith("AppsFlyer.trackRichEvent " + LPAppsFlyerAnalytics.AF_OFFLINE_GAME_START_EVENT));
+                Assert.Contains(heard, m => m.StartsWith("Amplitude.logEvent " + AnalyticsConstant.Events.GAME_COMPLETE + " {"));
                 Assert.Contains("Amplitude.setUserProperty " + AnalyticsConstant.Keys.TODAY_GAMES_PLAYED + "=" + (played + 1), heard);
                 Assert.DoesNotContain(heard, m => m.StartsWith("Analytics Manager exception"));
             }

@@ -143,6 +143,12 @@ namespace Ludo.Tests
             int tie = table.Calls.IndexOf("GameTie 1,2");
             Assert.All(table.Calls.Skip(tie).Where(c => c.StartsWith("SwitchPlayerTurn")), c => Assert.Contains(c, new[] { "SwitchPlayerTurn 1", "SwitchPlayerTurn 2" }));
             Assert.Contains(table.Winner, new[] { 1, 2 });
+
+            // the 36th cell is on the board for a cut: two corners on, the player's 18th cell is the other's 36th
+            var positions = new CricketLudoGameState();
+            positions.SetupPlayerID(0, CricketLudoPlayerPosition.BOTTOM_LEFT);
+            positions.SetupPlayerID(1, CricketLudoPlayerPosition.TOP_RIGHT);
+            Assert.Equal(36, CricketLudoOfflineGameServiceUtils.TransformOffsetForPlayerID(0, 18, 1, positions));
         }
 
         [Fact]
