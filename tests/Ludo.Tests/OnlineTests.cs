@@ -13,7 +13,7 @@ using Zenject;
 
 namespace Ludo.Tests
 {
-    /// <summary>Online and private play (issue 16): each mode's online service, made by the game's own service factory, plays a
+    /// <summary>Online and private play: each mode's online service, made by the game's own service factory, plays a
     /// game against the stand-in game server to its end, with a delegate that plays as the controller does and records what it is told.</summary>
     public class OnlineTests : Player, IClassFixture<ServerFixture>
     {

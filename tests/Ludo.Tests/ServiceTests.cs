@@ -11,7 +11,7 @@ using Zenject;
 
 namespace Ludo.Tests
 {
-    /// <summary>The SDK's service jobs (issue 18) through the first commit's classes, on the stand-in server and Android side.</summary>
+    /// <summary>The SDK's service jobs through the first commit's classes, on the stand-in server and Android side.</summary>
     public class ServiceTests : Player, IClassFixture<ServerFixture>
     {
         readonly ApiState server;
