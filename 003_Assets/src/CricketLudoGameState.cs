@@ -105,10 +105,10 @@ public class CricketLudoGameState : ScriptableObject
             List<int> tempo = _ScoreHistory.ToList();
             if (tempo.Count > 0)
             {
-                int ballsLE = tempo.Count % 6;
+                int ballsLE = tempo.Count % BallsPerOver;
                 if (ballsLE == 0)
                 {
-                    ballsLE = 6;
+                    ballsLE = BallsPerOver;
                 }
                 tempo = tempo.GetRange(tempo.Count - ballsLE, ballsLE);
             }

@@ -572,7 +572,7 @@ public static class SimpleLudoOfflineGameServiceUtils
                 {
                     wasSafePegBeingMoved = true;
                 }
-                if (newOffset == 57)
+                if (newOffset == SimpleLudoGameState.PlayerState.HOMEOFFSET)
                 {
                     hasPegGotHome = true;
                 }

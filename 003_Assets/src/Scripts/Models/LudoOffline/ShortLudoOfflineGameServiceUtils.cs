@@ -130,7 +130,7 @@ public static class ShortLudoOfflineGameServiceUtils{
                         continue;
                     }
 
-                    for (int otherPlayerPegNumber = 0; otherPlayerPegNumber < 2; otherPlayerPegNumber++) {
+                    for (int otherPlayerPegNumber = 0; otherPlayerPegNumber < ShortLudoGameState.PegCounts; otherPlayerPegNumber++) {
                         var otherPlayerPegOffSet = _GameState.PegOffsetForPlayer(otherPlayerId, otherPlayerPegNumber);
 
                         if (otherPlayerPegOffSet == tranformedOffSetForOtherPlayerID) {
@@ -333,7 +333,7 @@ public static class ShortLudoOfflineGameServiceUtils{
 
     public static bool IsGameWon(int PlayerId, ShortLudoGameState _GameState)
     {
-        return _GameState.PlayerHomePegNumbers(PlayerId) == 2;
+        return _GameState.PlayerHomePegNumbers(PlayerId) == ShortLudoGameState.PegCounts;
     }
 
     public static bool RollAgain(int playerID, int diceResult)
@@ -463,7 +463,7 @@ public static class ShortLudoOfflineGameServiceUtils{
                 }
 
                 // Has the peg reached home
-                if (destinationOffset == 39)
+                if (destinationOffset == ShortLudoGameState.PlayerState.HOMEOFFSET)
                 {
                     HOME = true;
                 }
@@ -483,7 +483,7 @@ public static class ShortLudoOfflineGameServiceUtils{
                                 continue;
                             }
 
-                            for (int otherPlayerPegNumber = 0; otherPlayerPegNumber < 2; otherPlayerPegNumber++) 
+                            for (int otherPlayerPegNumber = 0; otherPlayerPegNumber < ShortLudoGameState.PegCounts; otherPlayerPegNumber++) 
                             {
                                 var otherPlayerPegOffSet = _GameState.PegOffsetForPlayer(otherPlayerId, otherPlayerPegNumber);
                                 if (otherPlayerPegOffSet == tranformedOffSetForOtherPlayerID) 
@@ -550,14 +550,14 @@ public static class ShortLudoOfflineGameServiceUtils{
                 var allMoves = new List<List<int>>(2);
                 var moveFlag = false;
 
-                for (int pegNumber = 0; pegNumber < 2; pegNumber++) {
+                for (int pegNumber = 0; pegNumber < ShortLudoGameState.PegCounts; pegNumber++) {
                     playerIDs.Add(pegNumber);
                     allMoves.Add(new List<int>());
                 }
 
                 var diceHistoryForPlayer = _GameState.DiceHistoryForPlayer(playerID);
 
-                for (int pegNumber = 0; pegNumber < 2; pegNumber++) {
+                for (int pegNumber = 0; pegNumber < ShortLudoGameState.PegCounts; pegNumber++) {
                     if (_GameState.IsPegLocked(playerID, pegNumber))
                     {
                         var nextMoves = new List<int>();
@@ -578,14 +578,14 @@ public static class ShortLudoOfflineGameServiceUtils{
 
                 var oneMoveIsNotLocked = false;
 
-                for (int pegNumber = 0; pegNumber < 2; pegNumber++)
+                for (int pegNumber = 0; pegNumber < ShortLudoGameState.PegCounts; pegNumber++)
                 {
                     if (!_GameState.IsPegLocked(playerID, pegNumber))
                     {
                         var moves = new List<int>();
                         diceHistoryForPlayer.ForEach(dm => {
                             // Condition : Discard a Move which is greater than Home Position
-                            if (_GameState.PegOffsetForPlayer(playerID, pegNumber) + dm > 39) {
+                            if (_GameState.PegOffsetForPlayer(playerID, pegNumber) + dm > ShortLudoGameState.PlayerState.HOMEOFFSET) {
                                 return;
                             }
                             moves.Add(dm);

@@ -120,12 +120,12 @@ public class ShortLudoGameState : ScriptableObject
 
         public List<int> GetUnlockedPegNumbers()
         {
-            return _PegNumbers.ToList().Where((pn, idx) => _PegOffsets[idx] > 0 && _PegOffsets[idx] < 39).ToList();
+            return _PegNumbers.ToList().Where((pn, idx) => _PegOffsets[idx] > 0 && _PegOffsets[idx] < HOMEOFFSET).ToList();
         }
 
         public List<int> GetHomePegNumbers()
         {
-            return _PegNumbers.ToList().Where((pn, idx) => _PegOffsets[idx] == 39).ToList();
+            return _PegNumbers.ToList().Where((pn, idx) => _PegOffsets[idx] == HOMEOFFSET).ToList();
         }
 
         public int GetPegOffset(int pegNumber)

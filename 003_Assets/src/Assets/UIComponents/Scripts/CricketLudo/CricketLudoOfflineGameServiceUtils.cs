@@ -135,7 +135,7 @@ public static class CricketLudoOfflineGameServiceUtils
         
         if (_GameState.IsPegLocked(playerID, pegNumber))
         {
-            if (move == 6 || move == 1)
+            if (move == CricketLudoDiceResult.DICE_6 || move == CricketLudoDiceResult.DICE_1)
             {
                 isPegLocked = true;
             }
@@ -313,7 +313,7 @@ public static class CricketLudoOfflineGameServiceUtils
         while (fromPlayerPosition != toPlayerPosition) {
             var idx = playerPositions.ToList().FindIndex(p => p == fromPlayerPosition);
             idx += 3;
-            idx %= 4;
+            idx %= CricketLudoGameConfig.NUM_PLAYERS;
             fromPlayerPosition = playerPositions[idx];
             fromOffset += (int) CricketLudoGameConfig.PlayerOffsetOnBoard;
             fromOffset = (fromOffset - 1) % BOARD_CELLS + 1;

@@ -150,7 +150,7 @@ public static class TreasureLudoOfflineGameServiceUtils
         }
 
 
-        if (newOffset == 57)
+        if (newOffset == TreasureLudoGameState.PlayerState.HOMEOFFSET)
         {
             winanote = true;
         }
@@ -291,7 +291,7 @@ public static class TreasureLudoOfflineGameServiceUtils
         {
             int index = clockwiseOrder.ToList().FindIndex(p => p == fromPlayerPosition);
             index += 3;
-            index = index % 4;
+            index = index % TreasureLudoOfflineGameService.MAX_PLAYERS;
             fromPlayerPosition = clockwiseOrder[index];
             fromOffset += 13;
             fromOffset = fromOffset % 52;
@@ -589,7 +589,7 @@ public static class TreasureLudoOfflineGameServiceUtils
                 gemHere = true;
             }
 
-            if (newPegOffset == 57)
+            if (newPegOffset == TreasureLudoGameState.PlayerState.HOMEOFFSET)
             {
                 winnerResult = true;
                 _GameState.ConsumeGemsForPlayer(playerID, 5);
