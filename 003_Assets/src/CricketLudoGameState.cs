@@ -554,7 +554,7 @@ public class CricketLudoGameState : ScriptableObject
                     !(kvp.Key == "BallsLeft") &&
                     !(kvp.Key == "GameID"))
                 {
-                    int playerID = (int)(Int32.Parse(kvp.Key.Split('_')[1]));
+                    int playerID = Int32.Parse(kvp.Key.Split('_')[1]);
                     string loadKey = kvp.Key.Split('_')[2];
                     object loadVal = kvp.Value;
                     

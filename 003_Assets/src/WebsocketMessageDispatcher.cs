@@ -652,7 +652,7 @@ public class WebsocketMessageDispatcher
     {
         Debug.Log("<color=blue>WEBSOCKET LOG:</color> HANDLE DISCONNECTION CALLED");
         _wsWrapper.Cleanup();
-        if (!(bool)LPStore.State.DisconnectionState.show)
+        if (!LPStore.State.DisconnectionState.show)
         {
             if (LPState.Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER ||
                  LPState.Choice.CurrentChoice == ChoiceState.Choices.PRIVATE_TABLE)
@@ -666,7 +666,7 @@ public class WebsocketMessageDispatcher
                     AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.GAME_DISCONNECTED_INGAME);
                     WebSocketStatus.SetWebSocketstatusDisabled();
 
-                    if ((bool) LPStore.State.Network.IsGameSceneLoading &&
+                    if (LPStore.State.Network.IsGameSceneLoading &&
                         LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.ONLINE_MULTIPLAYER &&
                         LPStore.State.onlineModeLoaderState.matchMakerState ==
                         OnlineModeLoaderState.MatchMakerStates.Running)

@@ -422,7 +422,7 @@ public static class SimpleLudoOfflineGameServiceUtils
         AnalyticsState.getInstance().ResetGameplayData();
         AnalyticsState.getInstance()._isSmartBot = PersistentDB.getInstance().Get<int>(HardCodedExperiments.SMART_BOT, 0) == 1;
 
-        switch ((PlayerSetupType)pst)
+        switch (pst)
         {
             case PlayerSetupType.NONE:
             case PlayerSetupType.VS_COMPUTER_2P:

@@ -879,7 +879,7 @@ namespace EE
 
 		protected void VibrateIfLocal(int playerNumber)
 		{
-			if ((int)LPUnidux.LPStore.State.Choice.CurrentChoice != (int)ChoiceState.Choices.LOCAL_MULTIPLAYER)
+			if (LPUnidux.LPStore.State.Choice.CurrentChoice != ChoiceState.Choices.LOCAL_MULTIPLAYER)
 			{
 				if ((IsLocalPlayer(playerNumber)) && playerNumber == 0)
 				{
@@ -1524,7 +1524,7 @@ namespace EE
             }
 
 			Quaternion quat;
-			if ((winnerPlayerNumber == 1 || winnerPlayerNumber == 2) && (int)LPUnidux.LPState.Choice.CurrentChoice == (int)ChoiceState.Choices.LOCAL_MULTIPLAYER)
+			if ((winnerPlayerNumber == 1 || winnerPlayerNumber == 2) && LPUnidux.LPState.Choice.CurrentChoice == ChoiceState.Choices.LOCAL_MULTIPLAYER)
 			{
 				quat = Quaternion.Euler(0, 0, 180);
 			}
@@ -1535,7 +1535,7 @@ namespace EE
 
 			if (IsLocalPlayer(winnerPlayerNumber))
 			{
-				if ((int)LPUnidux.LPState.Choice.CurrentChoice == (int)ChoiceState.Choices.LOCAL_MULTIPLAYER)
+				if (LPUnidux.LPState.Choice.CurrentChoice == ChoiceState.Choices.LOCAL_MULTIPLAYER)
 				{
 					activeWinnerOrLoserVFX = Instantiate(yahtzeeText, Vector3.zero, quat);
 					VFXYahtzeeText vfx = activeWinnerOrLoserVFX.GetComponent<VFXYahtzeeText>();
@@ -1835,7 +1835,7 @@ namespace EE
 			for (int i = 0; i < playerAvatarBorders.Length; i++) {
 				playerAvatarBorders[i].SetActive(true);
 			}
-			if( (int)LPUnidux.LPStore.State.Choice.CurrentChoice == (int)ChoiceState.Choices.LOCAL_MULTIPLAYER)
+			if( LPUnidux.LPStore.State.Choice.CurrentChoice == ChoiceState.Choices.LOCAL_MULTIPLAYER)
 			{
 				logoHeader.SetActive(false);
 	        }

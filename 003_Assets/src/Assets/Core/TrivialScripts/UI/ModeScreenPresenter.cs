@@ -61,7 +61,7 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
 			PersistentDB.getInstance().Set<string>(HardCodedExperiments.DICE_BIAS_AMPLITUDE, "B_off", true, "DEFAULT");
 		}
 		List<string> ModeCOMAValue = new List<string>();
-		ModeCOMAValue = CoMaClient.getInstance((IStaticConfiguration)UniversalStaticConfiguration.getInstance()).Get<List<string>>("active_modes", "modes", defaultModeOrder);
+		ModeCOMAValue = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get<List<string>>("active_modes", "modes", defaultModeOrder);
 		return ModeCOMAValue;
 	}
     #endregion
@@ -221,12 +221,12 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
 
     void OpenMailClient()
     {
-        var FeedbackTo = CoMaClient.getInstance((IStaticConfiguration)UniversalStaticConfiguration.getInstance()).Get<string>("feedback_mail", string.Empty);
+        var FeedbackTo = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get<string>("feedback_mail", string.Empty);
         var _Url = "mailto:" + FeedbackTo + "?subject=";
 
 
 
-        var FeedbackSubject = CoMaClient.getInstance((IStaticConfiguration)UniversalStaticConfiguration.getInstance()).Get<string>("feedback_subject", string.Empty);
+        var FeedbackSubject = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get<string>("feedback_subject", string.Empty);
         var _MmId = PersistentDB.getInstance().GetMMId();
         if (_MmId == null)
         {
@@ -237,10 +237,10 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
         FeedbackSubject = System.Text.RegularExpressions.Regex.Replace(FeedbackSubject, "{mmid}", _MmId);
         _Url += WWW.EscapeURL(FeedbackSubject).Replace("+", "%20");
 
-        string FeedbackBody = CoMaClient.getInstance((IStaticConfiguration)UniversalStaticConfiguration.getInstance()).Get<string>("feedback_body", string.Empty);
+        string FeedbackBody = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get<string>("feedback_body", string.Empty);
 
         string _AppVersion = PersistentDB.getInstance().GetBuildVersion();
-        string _ComaVersion = CoMaClient.getInstance((IStaticConfiguration)UniversalStaticConfiguration.getInstance()).GetMaxComaVersion().ToString();
+        string _ComaVersion = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).GetMaxComaVersion().ToString();
         if (_AppVersion == null)
         {
             _AppVersion = string.Empty;

@@ -315,7 +315,7 @@ public static class CricketLudoOfflineGameServiceUtils
             idx += 3;
             idx %= CricketLudoGameConfig.NUM_PLAYERS;
             fromPlayerPosition = playerPositions[idx];
-            fromOffset += (int) CricketLudoGameConfig.PlayerOffsetOnBoard;
+            fromOffset += CricketLudoGameConfig.PlayerOffsetOnBoard;
             fromOffset = (fromOffset - 1) % BOARD_CELLS + 1;
         }
 

@@ -29,7 +29,7 @@ public class ShortLudoVsComputerGameService : IShortLudoGameService
 	private void ResetRollStartTime()
 	{
 		_DiceRollStartTime = DateTime.Now;
-		Debug.Log((object)"TIMER RESET");
+		Debug.Log("TIMER RESET");
 	}
 
 	private bool EnableInteraction(int playerId)
@@ -97,7 +97,7 @@ public class ShortLudoVsComputerGameService : IShortLudoGameService
 			if (enableInteraction)
 			{
 				float timeLeftForMoves = ShortLudoOfflineGameServiceUtils.GetTimeLeftForMoves(_TotalTime, _DiceRollStartTime);
-				Debug.Log((object)("time left    " + timeLeftForMoves.ToString()));
+				Debug.Log("time left    " + timeLeftForMoves.ToString());
 				_Delegate.SetCurrentMoves(playerID, moves, ShortLudoOfflineGameServiceUtils.IsSameOffsetForUnlockedPegs(playerID, _GameState), ShortLudoOfflineGameServiceUtils.AllPegsLocked(playerID, _GameState), timeLeftForMoves, _EnableAutoTimeoutMove, cantEnterHomeStretch);
 			}
 			else
@@ -129,7 +129,7 @@ public class ShortLudoVsComputerGameService : IShortLudoGameService
 			_GameState.SetCurrentTurnPlayerID(currentTurnPlayer);
 			_GameState.SetCurrentTurnPhase((ShortLudoTurnPhase)currentTurnPhase);
 			_Delegate.SwitchPlayerTurn(currentTurnPlayer, 0, EnableInteraction(currentTurnPlayer), _TotalTime, _ManualDelay, _BotDelay, _EnableAutoTimeoutMove, _ShowTimer, _TotalTime);
-			Debug.Log((object)_GameState.GetPlayerState());
+			Debug.Log(_GameState.GetPlayerState());
 		}));
 	}
 

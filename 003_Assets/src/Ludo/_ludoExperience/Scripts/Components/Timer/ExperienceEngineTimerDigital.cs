@@ -54,7 +54,7 @@ namespace EE
 
             if (remainingTime <= 0 && warningVFX != null)
             {
-                GameObject vfx = Instantiate(warningVFX, transform.position, transform.rotation) as GameObject;
+                GameObject vfx = Instantiate(warningVFX, transform.position, transform.rotation);
                 vfx.transform.SetParent(transform);
             }
         }
