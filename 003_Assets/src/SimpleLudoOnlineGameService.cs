@@ -286,16 +286,14 @@ public class SimpleLudoOnlineGameService : ISimpleLudoGameService
 
     List<string> GetListfromString(string ComaSeperatedString)
     {
-        List<string> ImageUrlSequenceStrList = new List<string>();
-        ImageUrlSequenceStrList = ComaSeperatedString.Split(',').ToList();
+        List<string> ImageUrlSequenceStrList = ComaSeperatedString.Split(',').ToList();
         ImageUrlSequenceStrList.RemoveAt(ImageUrlSequenceStrList.Count-1);
         return ImageUrlSequenceStrList;
     }
 
     void PlayerBotStatusReceived(Dictionary<string, object> payload)
     {
-        Dictionary<string, object> PlayerBotStatus = new Dictionary<string, object>();
-        PlayerBotStatus = payload;
+        Dictionary<string, object> PlayerBotStatus = payload;
 
         int serverPlayerId = Convert.ToInt32(PlayerBotStatus[C.KEY_PLAYER_ID]);
         int playerIndex = _PlayerIDMapping.GetClientFromServerPlayerID(serverPlayerId);
@@ -318,8 +316,7 @@ public class SimpleLudoOnlineGameService : ISimpleLudoGameService
 
     void PlayerMoveStatusReceived(Dictionary<string, object> payload)
     {
-        Dictionary<string, object> PlayerMoveStatus = new Dictionary<string, object>();
-        PlayerMoveStatus = payload[C.KEY_PLAYER_GAME_MOVE_STATE] as Dictionary<string, object>;
+        Dictionary<string, object> PlayerMoveStatus = payload[C.KEY_PLAYER_GAME_MOVE_STATE] as Dictionary<string, object>;
 
         foreach (KeyValuePair<string, object> kvp in PlayerMoveStatus)
         {
@@ -330,8 +327,7 @@ public class SimpleLudoOnlineGameService : ISimpleLudoGameService
             if (playerIndex != _myPlayerID)
             {
 
-                Dictionary<string, object> OpponentMoves = new Dictionary<string, object>();
-                OpponentMoves = kvp.Value as Dictionary<string, object>;
+                Dictionary<string, object> OpponentMoves = kvp.Value as Dictionary<string, object>;
 
                 String OpponentMoveState = OpponentMoves[C.KEY_CURRENT_PLAYER_MOVE_STATE] as string;
                 int OpponentBotMoves = Convert.ToInt32(OpponentMoves[C.KEY_BOT_MOVES_COUNT]);
@@ -348,8 +344,7 @@ public class SimpleLudoOnlineGameService : ISimpleLudoGameService
             }
             else
             {
-                Dictionary<string, object> SelfMoves = new Dictionary<string, object>();
-                SelfMoves = kvp.Value as Dictionary<string, object>;
+                Dictionary<string, object> SelfMoves = kvp.Value as Dictionary<string, object>;
 
                 int SelfBotMoves = Convert.ToInt32(SelfMoves[C.KEY_BOT_MOVES_COUNT]);
                 int SelfHumanMoves = Convert.ToInt32(SelfMoves[C.KEY_HUMAN_MOVES_COUNT]);

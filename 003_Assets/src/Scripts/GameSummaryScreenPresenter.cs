@@ -149,8 +149,7 @@ public class GameSummaryScreenPresenter : MonoBehaviour, IDisposable
 
     public void Localize(string languageKey)
     {
-        Dictionary<string, Dictionary<string, string>> langMap = new Dictionary<string, Dictionary<string, string>>();
-        langMap = _LocalizationManager.GetlangMap();
+        Dictionary<string, Dictionary<string, string>> langMap = _LocalizationManager.GetlangMap();
         string defaultKey = "lang_eng";
         _ViewModel._PvtExitButtonText.text = _LocalizationManager.GetActionMap()[languageKey](LocalizationManager.Translate(langMap[defaultKey]["SUMMARY_HOME"]));
         _ViewModel._ExitButtonText.text = _LocalizationManager.GetActionMap()[languageKey](LocalizationManager.Translate(langMap[defaultKey]["SUMMARY_HOME"]));

@@ -149,8 +149,7 @@ public class CricketLudoPrivateGameService : ICricketLudoGameService
 
     private List<string> GetListfromString(string ComaSeperatedString)
     {
-        List<string> list = new List<string>();
-        list = ComaSeperatedString.Split(',').ToList<string>();
+        List<string> list = ComaSeperatedString.Split(',').ToList<string>();
         list.RemoveAt(list.Count - 1);
         return list;
     }

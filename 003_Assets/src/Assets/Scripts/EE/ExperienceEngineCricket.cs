@@ -926,8 +926,7 @@ public class ExperienceEngineCricket : ExperienceEngine {
 // ---------Language handlers
 
 private void Localize(string languageKey) {
-	Dictionary<string,Dictionary<string,string>> langMap = new Dictionary<string, Dictionary<string, string>>();
-	langMap = _LocalizationManager.GetlangMap();
+	Dictionary<string,Dictionary<string,string>> langMap = _LocalizationManager.GetlangMap();
 
 	string lang = "lang_eng";
 	

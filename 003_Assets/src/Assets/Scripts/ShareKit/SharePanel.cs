@@ -96,8 +96,7 @@ public class SharePanel : MonoBehaviour
     public void Localize(string languageKey, PanelRequesterType paneltype)
     {
 
-      Dictionary<string, Dictionary<string, string>> langMap = new Dictionary<string, Dictionary<string, string>>();
-      langMap = _LocalizationManager.GetlangMap();
+      Dictionary<string, Dictionary<string, string>> langMap = _LocalizationManager.GetlangMap();
       string key = "lang_eng";
       string keyText = _sharePanelHandler.GetHintText(paneltype);
       HintTextLEFT.text = _LocalizationManager.GetActionMap()[languageKey].Invoke(LocalizationManager.Translate(langMap[key][keyText]));

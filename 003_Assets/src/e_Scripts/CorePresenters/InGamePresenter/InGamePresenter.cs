@@ -365,8 +365,7 @@ public class InGamePresenter : MonoBehaviour, System.IDisposable
     public void Localize(string languageKey)
     {
         string _betText = System.Math.Abs(LPStore.State.BetState.betAmount) + "  ";
-        Dictionary<string, Dictionary<string, string>> _langMap = new Dictionary<string, Dictionary<string, string>>();
-        _langMap = _LocalizationManager.GetlangMap();
+        Dictionary<string, Dictionary<string, string>> _langMap = _LocalizationManager.GetlangMap();
         string EN = "lang_eng";
 
 

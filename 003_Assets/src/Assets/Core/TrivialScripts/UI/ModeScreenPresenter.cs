@@ -60,8 +60,7 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
 		else {
 			PersistentDB.getInstance().Set<string>(HardCodedExperiments.DICE_BIAS_AMPLITUDE, "B_off", true, "DEFAULT");
 		}
-		List<string> ModeCOMAValue = new List<string>();
-		ModeCOMAValue = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get<List<string>>("active_modes", "modes", defaultModeOrder);
+		List<string> ModeCOMAValue = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get<List<string>>("active_modes", "modes", defaultModeOrder);
 		return ModeCOMAValue;
 	}
     #endregion
@@ -114,8 +113,7 @@ public class ModeScreenPresenter : MonoBehaviour, IDisposable
 
     public void Localize(string languageKey)
     {
-        var translations = new Dictionary<string, Dictionary<string, string>>();
-        translations = _LocalizationManager.GetlangMap();
+        var translations = _LocalizationManager.GetlangMap();
         string key = "lang_eng";
         _GetRewardString = _LocalizationManager.GetActionMap()[languageKey](LocalizationManager.Translate(translations[key]["MODE_GET_REWARD"]));
         _ViewModel._AdHudFreeCoinText.text =  _LocalizationManager.GetActionMap()[languageKey](LocalizationManager.Translate(translations[key]["INGAMEHEADER_FREE_COINS"]));

@@ -137,8 +137,7 @@ public class NewChoiceScreenPresenter : MonoBehaviour
     public void Localize(string languageKey)
     {
         ConfigureSharePanel();
-        var _dic = new Dictionary<string, Dictionary<string, string>>();
-        _dic = _LocalizationManager.GetlangMap();
+        var _dic = _LocalizationManager.GetlangMap();
         string lang = "lang_eng";
         _GetRewardString = _LocalizationManager.GetActionMap()[languageKey](LocalizationManager.Translate(_dic[lang]["MODE_GET_REWARD"]));
         _NewChoiceViewModel._AdHudFreeCoinText.text = _LocalizationManager.GetActionMap()[languageKey](LocalizationManager.Translate(_dic[lang]["INGAMEHEADER_FREE_COINS"]));

@@ -258,8 +258,7 @@ public class ShortLudoOnlineGameService : IShortLudoGameService
     
     private List<string> GetListfromString(string ComaSeperatedString)
     {
-        List<string> imageurls = new List<string>();
-        imageurls = ComaSeperatedString.Split(',').ToList();
+        List<string> imageurls = ComaSeperatedString.Split(',').ToList();
 
         imageurls.RemoveAt(imageurls.Count - 1);
         return imageurls;
@@ -268,8 +267,7 @@ public class ShortLudoOnlineGameService : IShortLudoGameService
     private void PlayerBotStatusReceived(Dictionary<string,object> payload)
     {
 
-        Dictionary<string,object> gameState = new Dictionary<string, object>();
-        gameState = payload;
+        Dictionary<string,object> gameState = payload;
 
         var serverplayerid = Convert.ToInt32(gameState[C.KEY_PLAYER_ID]);
         var playerid = _PlayerIDMapping.GetClientFromServerPlayerID (serverplayerid);
@@ -293,16 +291,14 @@ public class ShortLudoOnlineGameService : IShortLudoGameService
     private void PlayerMoveStatusReceived(Dictionary<string,object> payload)
     {
 
-        Dictionary<string,object> gameState = new Dictionary<string, object>();
-        gameState = payload [C.KEY_PLAYER_GAME_MOVE_STATE] as Dictionary<string, object>;
+        Dictionary<string,object> gameState = payload [C.KEY_PLAYER_GAME_MOVE_STATE] as Dictionary<string, object>;
 
         foreach(var key in gameState)
         {
             var serverplayerid = Convert.ToInt32(key.Key);
             var playerid = _PlayerIDMapping.GetClientFromServerPlayerID (serverplayerid);
             if (playerid != _myPlayerID) {
-                Dictionary<string, object> playerStateData = new Dictionary<string, object>();
-                playerStateData = key.Value as Dictionary<string, object>;
+                Dictionary<string, object> playerStateData = key.Value as Dictionary<string, object>;
                 string currentMoveState = playerStateData[C.KEY_CURRENT_PLAYER_MOVE_STATE] as string;
                 int botMoveCount = Convert.ToInt32(playerStateData[C.KEY_BOT_MOVES_COUNT]);
                 int humanMoveCount = Convert.ToInt32(playerStateData[C.KEY_HUMAN_MOVES_COUNT]);
@@ -315,8 +311,7 @@ public class ShortLudoOnlineGameService : IShortLudoGameService
                 AnalyticsState.getInstance()._OpponentBotMoves = botMoveCount;
                 AnalyticsState.getInstance()._OpponentHumanMoves = humanMoveCount; 
             } else {
-                Dictionary<string, object> playerStateData = new Dictionary<string, object>();
-                playerStateData = key.Value as Dictionary<string, object>;
+                Dictionary<string, object> playerStateData = key.Value as Dictionary<string, object>;
                 int botMoveCount = Convert.ToInt32(playerStateData[C.KEY_BOT_MOVES_COUNT]);
                 int humanMoveCount = Convert.ToInt32(playerStateData[C.KEY_HUMAN_MOVES_COUNT]);
 

@@ -728,8 +728,7 @@ public class DisconnectionScreenPresenter : MonoBehaviour
     }
     public void Localize(string languageKey)
     {
-        Dictionary<string, Dictionary<string, string>> langMap = new Dictionary<string, Dictionary<string, string>>();
-        langMap = _LocalizationManager.GetlangMap();
+        Dictionary<string, Dictionary<string, string>> langMap = _LocalizationManager.GetlangMap();
         string _languageCode = "lang_eng";
         _ViewModel._ButtonText.text = _LocalizationManager.GetActionMap()[languageKey].Invoke(LocalizationManager.Translate(langMap[_languageCode]["DISCONNECTION_RETURN_HOME"]));
         _ViewModel._DisconnectionHeader.text = _LocalizationManager.GetActionMap()[languageKey].Invoke(LocalizationManager.Translate(langMap[_languageCode]["DISCONNECTION_DISCONNECTED"]));

@@ -329,8 +329,7 @@ public class ChoiceScreenPresenter : MonoBehaviour, IDisposable
 
     public void Localize(string languageKey)
     {
-        Dictionary<string, Dictionary<string, string>> LangMap = new Dictionary<string, Dictionary<string, string>>();
-        LangMap = _LocalizationManager.GetlangMap();
+        Dictionary<string, Dictionary<string, string>> LangMap = _LocalizationManager.GetlangMap();
         string lang = "lang_eng";
         _ChoiceScreen._OnlineText.text = _LocalizationManager.GetActionMap()[languageKey].Invoke(LocalizationManager.Translate(LangMap[lang]["CHOICE_ONLINE"]));
         _ChoiceScreen._LocalText.text = _LocalizationManager.GetActionMap()[languageKey].Invoke(LocalizationManager.Translate(LangMap[lang]["CHOICE_LOCAL"]));

@@ -93,8 +93,7 @@ public class CallStatusControl : MonoBehaviour
 
     public void LocalizePlayerChatStatus(string languageKey)
     {
-        Dictionary<string, Dictionary<string, string>> dict = new Dictionary<string, Dictionary<string, string>>();
-        dict = _LocalizationManager.GetlangMap();
+        Dictionary<string, Dictionary<string, string>> dict = _LocalizationManager.GetlangMap();
         string preferredLanguage = "lang_eng";
         ConnectingStatus = _LocalizationManager.GetActionMap()[languageKey].Invoke(LocalizationManager.Translate(dict[preferredLanguage]["CHAT_CONNECTING"]));
         InfoText.SetText(ConnectingStatus);

@@ -244,16 +244,14 @@ public class CricketLudoOnlineGameService : ICricketLudoGameService
 
     List<string> GetListfromString(string ComaSeperatedString)
     {
-        List<string> returnList = new List<string>();
-        returnList = ComaSeperatedString.Split(',').ToList();
+        List<string> returnList = ComaSeperatedString.Split(',').ToList();
         returnList.RemoveAt(returnList.Count - 1);
         return returnList;
     }
 
     private void PlayerBotStatusReceived(Dictionary<string, object> payload)
     {
-        Dictionary<string, object> dict = new Dictionary<string, object>();
-        dict = payload;
+        Dictionary<string, object> dict = payload;
         int player_id = System.Convert.ToInt32(dict[C.KEY_PLAYER_ID]);
 
         int clientID = _PlayerIDMapping.GetClientFromServerPlayerID(player_id);
@@ -280,8 +278,7 @@ public class CricketLudoOnlineGameService : ICricketLudoGameService
 
     private void PlayerMoveStatusReceived(Dictionary<string, object> payload)
     {
-        Dictionary<string, object> dict = new Dictionary<string, object>();
-        dict = payload[C.KEY_PLAYER_GAME_MOVE_STATE] as Dictionary<string, object>;
+        Dictionary<string, object> dict = payload[C.KEY_PLAYER_GAME_MOVE_STATE] as Dictionary<string, object>;
 
         foreach (var kvp in dict)
         {
@@ -289,8 +286,7 @@ public class CricketLudoOnlineGameService : ICricketLudoGameService
             int clientID = _PlayerIDMapping.GetClientFromServerPlayerID(player_id);
             if (clientID != _myPlayerID)
             {
-                Dictionary<string, object> batoSpecifici = new Dictionary<string, object>();
-                batoSpecifici = kvp.Value as Dictionary<string, object>;
+                Dictionary<string, object> batoSpecifici = kvp.Value as Dictionary<string, object>;
                 string currentPlayerState = batoSpecifici[C.KEY_CURRENT_PLAYER_MOVE_STATE] as string;
                 int total_bot_moves = System.Convert.ToInt32(batoSpecifici[C.KEY_BOT_MOVES_COUNT]);
                 int total_human_moves = System.Convert.ToInt32(batoSpecifici[C.KEY_HUMAN_MOVES_COUNT]);
@@ -303,8 +299,7 @@ public class CricketLudoOnlineGameService : ICricketLudoGameService
             }
             else
             {
-                Dictionary<string, object> batoSpecifici = new Dictionary<string, object>();
-                batoSpecifici = kvp.Value as Dictionary<string, object>;
+                Dictionary<string, object> batoSpecifici = kvp.Value as Dictionary<string, object>;
                 int total_bot_moves = System.Convert.ToInt32(batoSpecifici[C.KEY_BOT_MOVES_COUNT]);
                 int total_human_moves = System.Convert.ToInt32(batoSpecifici[C.KEY_HUMAN_MOVES_COUNT]);
                 MiviVo.Info("SELF BOT MOVES " + total_bot_moves.ToString());

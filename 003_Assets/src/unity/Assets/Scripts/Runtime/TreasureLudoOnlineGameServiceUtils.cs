@@ -313,8 +313,7 @@ public static class TreasureLudoOnlineGameServiceUtils
         }
 
         Dictionary<int, int> playerGemMap = new Dictionary<int, int>();
-        Dictionary<string, object> gemMapJSON = new Dictionary<string, object>();
-        gemMapJSON = payload[C.KEY_TREASURE_ONLINE_PLAYER_GEM_MAP] as Dictionary<string, object>;
+        Dictionary<string, object> gemMapJSON = payload[C.KEY_TREASURE_ONLINE_PLAYER_GEM_MAP] as Dictionary<string, object>;
         foreach (var item in gemMapJSON)
         {
             var _playerID = _PlayerIDMapping.GetClientFromServerPlayerID(Convert.ToInt32(item.Key));

@@ -38,8 +38,7 @@ public class RuleScreenPresenter : MonoBehaviour, IDisposable
     public void Localize(string languageKey)
     {
         var langKey = "lang_eng";
-        var langMap = new Dictionary<string, Dictionary<string, string>>();
-        langMap = _LocalizationManager.GetlangMap();
+        var langMap = _LocalizationManager.GetlangMap();
 
         _RuleScreen._ClassicHeader.text = _LocalizationManager.GetActionMap()[languageKey](LocalizationManager.Translate(langMap[langKey]["RULES_CLASSIC_NEW"]));
         _RuleScreen._ClassicWinHeader.text = _LocalizationManager.GetActionMap()[languageKey](LocalizationManager.Translate(langMap[langKey]["RULES_HOW_TO_WIN"]));

@@ -72,8 +72,7 @@ public class NewModeScreenPresenter : MonoBehaviour, IDisposable
             PersistentDB.getInstance().Set(HardCodedExperiments.DICE_BIAS_AMPLITUDE, "B_off");
         }
 
-        List<string> _modeOrder = new List<string>();
-        _modeOrder = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get(
+        List<string> _modeOrder = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance()).Get(
             "active_modes",
             "modes",
             defaultModeOrder);
@@ -758,9 +757,7 @@ public class NewModeScreenPresenter : MonoBehaviour, IDisposable
 
     public void Localize(string languageKey)
     {
-        Dictionary<string, Dictionary<string, string>> langMap =
-            new Dictionary<string, Dictionary<string, string>>();
-        langMap = _LocalizationManager.GetlangMap();
+        Dictionary<string, Dictionary<string, string>> langMap = _LocalizationManager.GetlangMap();
 
         string langString = "lang_eng";
 

@@ -135,8 +135,7 @@ public class SimpleLudoPrivateGameService : ISimpleLudoGameService
     }
     private List<string> GetListfromString(string ComaSeperatedString)
     {
-        List<string> returnList = new List<string>();
-        returnList = ComaSeperatedString.Split(',').ToList();
+        List<string> returnList = ComaSeperatedString.Split(',').ToList();
         returnList.RemoveAt(returnList.Count-1);
         return returnList;
     }

@@ -51,15 +51,13 @@ public class RematchSceneInteractor : MonoBehaviour, INavigable
 
         object obj = context[GameSummaryUtils.SummaryStrings.KEY_PROFILE_DATA];
 
-        EE.PlayerProfile[] playerProfile = new EE.PlayerProfile[4];
-        playerProfile = obj as EE.PlayerProfile[];
+        EE.PlayerProfile[] playerProfile = obj as EE.PlayerProfile[];
 
         if(LPStore.State.Mode.CurrentMode == ModesState.Modes.CRICKET)
         {
             object WinnerScore = context[GameSummaryUtils.SummaryStrings.KEY_PLAYER_SCORES];
 
-            Dictionary<int, Tuple<int,int>> score = new Dictionary<int, Tuple<int, int>>();
-            score = WinnerScore as Dictionary<int, Tuple<int,int>>;
+            Dictionary<int, Tuple<int,int>> score = WinnerScore as Dictionary<int, Tuple<int,int>>;
 
             selfUserInfo.score = score[0].Item1.ToString()+"/"+score[0].Item2.ToString();
             onlineUserInfo.score = score[1].Item1.ToString()+"/"+score[1].Item2.ToString();

@@ -197,8 +197,7 @@ public class RematchScenePresenter : MonoBehaviour,
 
 	public void Localize(string languageKey)
 	{
-		Dictionary<string, Dictionary<string, string>> tmpRawVocab = new Dictionary<string, Dictionary<string, string>>();
-		tmpRawVocab = _LocalizationManager.GetlangMap();
+		Dictionary<string, Dictionary<string, string>> tmpRawVocab = _LocalizationManager.GetlangMap();
 		string lang = "lang_eng";
 		_ViewModel._Rematch_Active_Text.text = _LocalizationManager.GetActionMap()[languageKey](
 			LocalizationManager.Translate(tmpRawVocab[lang]["REMATCH_MAIN_BUTTON"]));

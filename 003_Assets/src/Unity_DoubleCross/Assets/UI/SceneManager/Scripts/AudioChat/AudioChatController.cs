@@ -527,8 +527,7 @@ public class AudioChatController : MonoBehaviour
 
 	private void LocalizeToast (string languageKey) {
 
-		Dictionary<string, Dictionary<string, string>> t_LocalizeDict = new Dictionary<string, Dictionary<string, string>> ();
-		t_LocalizeDict = this._LocalizationManager.GetlangMap ();
+		Dictionary<string, Dictionary<string, string>> t_LocalizeDict = this._LocalizationManager.GetlangMap ();
 		string defaultLang = "lang_eng";
 
 		this.audio_TurnOn_Status = this._LocalizationManager.GetActionMap () [ languageKey ].Invoke (LocalizationManager.Translate (t_LocalizeDict [ defaultLang ] [ "AUDIO_TURNED_ON" ]) );
