@@ -34,37 +34,37 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
 
     // Testable
     private static Action<int> _defaultSingleArgAction = (_) => { Debug.Log("Delegate not assigned"); };
-    private Action<int> _testDiceRollCompleted = _defaultSingleArgAction;
+    private Action<int> _diceRollCompleted = _defaultSingleArgAction;
 
-    private Action<int> _testDiceRollForResultCompleted = (playerNumber) => { Debug.Log("Dice roll for result delegate not assigned"); };
+    private Action<int> _diceRollForResultCompleted = (playerNumber) => { Debug.Log("Dice roll for result delegate not assigned"); };
     
-    private Action<int, int, int> _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
+    private Action<int, int, int> _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
     {
         Debug.Log("Request Token Delegate not assigned");
     };
-    private Action<int> _testDidRequestToPickChest = (playerNumber) =>
+    private Action<int> _didRequestToPickChest = (playerNumber) =>
     {
         Debug.Log("Request pick chest Delegate not assigned");
     };
 
-    private Action<int, int, int, int> _testCutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
+    private Action<int, int, int, int> _cutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
     {
         Debug.Log("Cut Token Delegate not assigned");
     };
     
-    private Action<int, int, int> _testMoveTokenComplete = (playerNumber, tokenNumber, stepsWalked) =>
+    private Action<int, int, int> _moveTokenComplete = (playerNumber, tokenNumber, stepsWalked) =>
     {
         Debug.Log("Move Token Delegate not assigned");
     };
 
-    private Action<int, int> _testUnlockTokenComplete = (playerNumber, tokenNumber) =>
+    private Action<int, int> _unlockTokenComplete = (playerNumber, tokenNumber) =>
     {
         Debug.Log("Unlock Token Delegate Not Assigned");
     };
 
-    private Action<int> _testDidPickChestForResult = (playerNumber) => { Debug.Log("Pick Chest result Delegate not assigned"); };
+    private Action<int> _didPickChestForResult = (playerNumber) => { Debug.Log("Pick Chest result Delegate not assigned"); };
     
-    private Action<int, EmojiState> _testDidSelectEmoji = (playerNumber, emojiState) =>
+    private Action<int, EmojiState> _didSelectEmoji = (playerNumber, emojiState) =>
     {
         Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState);
     };
@@ -123,7 +123,7 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
     void SetDidSelectEmojiTrigger(Action<int, EmojiState> onEmojiSelect)
     {
         Debug.Log("setting callback");
-        _testDidSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) =>
+        _didSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) =>
         {
             Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState);
         });
@@ -132,7 +132,7 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
 
     public void ResetTokenSelectionCallback(int playerID, List<int> pegNumbers, List<List<int>> moves)
     {
-        _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
+        _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
         {
             Debug.Log("Request Token Selection Callback Delegate not assigned");
         };
@@ -261,59 +261,59 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
 
     private void DidMoveTokenComplete(int playerNumber, int tokenNumber, int steps)
     {
-        _testMoveTokenComplete(playerNumber, tokenNumber, steps);
+        _moveTokenComplete(playerNumber, tokenNumber, steps);
     }
     
     private void DidCutTokenComplete(int playerNumber, int tokenNumber, int otherPlayerNumber, int otherTokenNumber)
     {
-        _testCutTokenComplete(playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber);
+        _cutTokenComplete(playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber);
     }
 
     private void DidSelectionOfEmoji(int playerID, EmojiState emojiState)
     {
-        _testDidSelectEmoji(playerID, emojiState);
+        _didSelectEmoji(playerID, emojiState);
     }
     
     private void DidUnlockTokenComplete(int playerNumber, int tokenNumber)
     {
-        _testUnlockTokenComplete(playerNumber, tokenNumber);
+        _unlockTokenComplete(playerNumber, tokenNumber);
     }
 
     private void DiceRollCompleteOnAsked(int playerNumber)
     {
-        _testDiceRollCompleted(playerNumber);
+        _diceRollCompleted(playerNumber);
     }
     
     private void DiceRollCompletedOnResultGiven(int playerNumber)
     {
-        _testDiceRollForResultCompleted(playerNumber);
+        _diceRollForResultCompleted(playerNumber);
     }
 
     private void DidRequestPickChest(int playerNumber)
     {
-        _testDidRequestToPickChest(playerNumber);
+        _didRequestToPickChest(playerNumber);
     }
 
     private void DidPickChestForResult(int playerNumber)
     {
-        _testDidPickChestForResult(playerNumber);
+        _didPickChestForResult(playerNumber);
     }
 
     private void DidRequestTokenSelection(int playerNumber, int tokenNumber, int selectedMove)
     {
         Debug.Log("player id : " + playerNumber + " token number : " + tokenNumber + " selected Move : " + selectedMove);
-        _testRequestTokenSelection(playerNumber, tokenNumber, selectedMove);
+        _requestTokenSelection(playerNumber, tokenNumber, selectedMove);
     }
     
 
     public void RequestDiceRoll(int playerID, Action onComplete)
     {
         _experienceEngine.RequestDiceRoll(playerID);
-        _testDiceRollCompleted = (value) =>
+        _diceRollCompleted = (value) =>
         {
             if(value == playerID)
             {
-                _testDiceRollCompleted = _defaultSingleArgAction;
+                _diceRollCompleted = _defaultSingleArgAction;
                 onComplete();
             }
         };
@@ -322,11 +322,11 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
     public void RequestPickChest(int playerID, Action onComplete)
     {
         _experienceEngine.RequestToPickChest(playerID);
-        _testDidRequestToPickChest = (playerNumber) =>
+        _didRequestToPickChest = (playerNumber) =>
         {
             if (playerNumber == playerID)
             {
-                _testDidRequestToPickChest = (_playerNumber) =>
+                _didRequestToPickChest = (_playerNumber) =>
                 {
                     Debug.Log("Request pick chest Delegate not assigned");
                 };
@@ -345,11 +345,11 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
         {
             _experienceEngine.RollDiceForResult(playerID, result, 0);
         }
-        _testDiceRollForResultCompleted = (value) =>
+        _diceRollForResultCompleted = (value) =>
         {
             if (value == playerID)
             {
-                _testDiceRollForResultCompleted = _defaultSingleArgAction;
+                _diceRollForResultCompleted = _defaultSingleArgAction;
                 Observable.Timer(TimeSpan.FromSeconds(1d))
                     .DoOnCompleted(onComplete)
                     .Subscribe();
@@ -360,11 +360,11 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
     public void RollPickChestResult(int playerID, int result, Action onComplete)
     {
         _experienceEngine.ShowChestResult(playerID, result);
-        _testDidPickChestForResult = (playerNumber) =>
+        _didPickChestForResult = (playerNumber) =>
         {
             if (playerNumber == playerID)
             {
-                _testDidPickChestForResult = _defaultSingleArgAction;
+                _didPickChestForResult = _defaultSingleArgAction;
                 Observable.Timer(TimeSpan.FromSeconds(1d))
                     .DoOnCompleted(()=>
                     {
@@ -410,11 +410,11 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
     {
         _experienceEngine.UnlockTokenToDoorstep(playerID, pegNumber,false);
         _experienceEngine.TokenEnteredSafeZone(playerID, pegNumber);
-        _testUnlockTokenComplete = (playerNumber, tokenNumber) =>
+        _unlockTokenComplete = (playerNumber, tokenNumber) =>
         {
             if (playerNumber == playerID && tokenNumber == pegNumber)
             {
-                _testUnlockTokenComplete = (player, token) =>
+                _unlockTokenComplete = (player, token) =>
                 {
                     Debug.LogError("Unlock Token Delegate Not Assigned");
                 };
@@ -431,11 +431,11 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
             if (enteredHomeOffset)
             {
                 _experienceEngine.MoveTokenToHome(playerID, pegNumber, forwardSteps);
-                _testMoveTokenComplete = (playerNumber, tokenNumber, steps) =>
+                _moveTokenComplete = (playerNumber, tokenNumber, steps) =>
                 {
                     if (playerNumber == playerID && tokenNumber == pegNumber && steps == forwardSteps)
                     {
-                        _testMoveTokenComplete = (player, token, move) =>
+                        _moveTokenComplete = (player, token, move) =>
 
                         {
                             Debug.LogError("Move Token Delegate not assigned");
@@ -462,11 +462,11 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
                 }
 
                 _experienceEngine.MoveTokenForward(playerID, pegNumber, forwardSteps);
-                _testMoveTokenComplete = (playerNumber, tokenNumber, steps) =>
+                _moveTokenComplete = (playerNumber, tokenNumber, steps) =>
                 {
                     if (playerNumber == playerID && tokenNumber == pegNumber && steps == forwardSteps)
                     {
-                        _testMoveTokenComplete = (player, token, move) =>
+                        _moveTokenComplete = (player, token, move) =>
 
                         {
                             Debug.LogError("Move Token Delegate not assigned");
@@ -491,9 +491,9 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
     public void CutPeg(int playerID, int pegNumber, int otherPlayerID, int otherPlayerPeg, Action onComplete)
     {
         _experienceEngine.SendCutTokenToCorner(playerID, pegNumber, otherPlayerID, otherPlayerPeg);
-        _testCutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
+        _cutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
         {
-            _testCutTokenComplete = (player, token, otherPlayer, otherToken) =>
+            _cutTokenComplete = (player, token, otherPlayer, otherToken) =>
             {
                 Debug.LogError("Cut Token Delegate not assigned");
             };
@@ -533,11 +533,11 @@ public class TreasureExperienceEngineActuator : MonoBehaviour, ITreasureLudoActu
             return l.ToArray();
         }).ToArray());
 
-        _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
+        _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
         {
             if (playerNumber == playerID)
             {
-                _testRequestTokenSelection = (player, token, move) =>
+                _requestTokenSelection = (player, token, move) =>
                 {
                     Debug.LogError("Request Token Selection Delegate not assigned");
                 };

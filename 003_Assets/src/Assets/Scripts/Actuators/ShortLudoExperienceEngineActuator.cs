@@ -28,15 +28,15 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
     private List<int> usedMaleAvatarIDs = new List<int>();
     private List<int> usedFemaleAvatarIDs = new List<int>();
 
-    private Action<int> _testDiceRollCompleted = _defaultSingleArgAction;
+    private Action<int> _diceRollCompleted = _defaultSingleArgAction;
     private static Action<int> _defaultSingleArgAction = (_) => Debug.Log("Delegate not assigned");
-    private Action<int> _testDiceRollForResultCompleted = (playerNumber) => {Debug.Log("Dice roll for result delegate not assigned"); };
-    private Action<int, int, int> _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) => Debug.Log("Request Token Delegate not assigned");
-    private Action<int, int, int, int> _testCutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) => Debug.Log("Cut Token Delegate not assigned");
-    private Action<int, int, int> _testMoveTokenComplete = (playerNumber, tokenNumber, steps) => Debug.Log("Move Token Delegate not assigned");
-    private Action<int, int> _testUnlockTokenComplete = (playerNumber, tokenNumber) => {Debug.Log("Unlock Token Delegate Not Assigned");};
-    private Action<int, EmojiState> _testDidSelectEmoji = (playerNumber, emojiState) => Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState.ToString());
-    private Action<int, CallStatus> _testDidAudioStateChanged = (playerNumber, status) => Debug.Log("Audio Status Delegate not assigned. Called with playerID:" + playerNumber + " Audio State:" + status.ToString());
+    private Action<int> _diceRollForResultCompleted = (playerNumber) => {Debug.Log("Dice roll for result delegate not assigned"); };
+    private Action<int, int, int> _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) => Debug.Log("Request Token Delegate not assigned");
+    private Action<int, int, int, int> _cutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) => Debug.Log("Cut Token Delegate not assigned");
+    private Action<int, int, int> _moveTokenComplete = (playerNumber, tokenNumber, steps) => Debug.Log("Move Token Delegate not assigned");
+    private Action<int, int> _unlockTokenComplete = (playerNumber, tokenNumber) => {Debug.Log("Unlock Token Delegate Not Assigned");};
+    private Action<int, EmojiState> _didSelectEmoji = (playerNumber, emojiState) => Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState.ToString());
+    private Action<int, CallStatus> _didAudioStateChanged = (playerNumber, status) => Debug.Log("Audio Status Delegate not assigned. Called with playerID:" + playerNumber + " Audio State:" + status.ToString());
 
     void ResetActiveTokens(int playerID, int pegNumber)
     {
@@ -71,14 +71,14 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
     void SetDidSelectEmojiTrigger(Action<int, EmojiState> onEmojiSelect)
     {
         Debug.Log("setting callback");
-        _testDidSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) => Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState.ToString()));
+        _didSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) => Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState.ToString()));
         _shortLudoExperienceEngine.DidSelectEmoji = DidSelectionOfEmoji;
     }
 
     void SetDidAudioStateChanged(Action<int, CallStatus> onAudioStatusChanged)
     {
         Debug.Log("setting callback");
-        _testDidAudioStateChanged = onAudioStatusChanged;
+        _didAudioStateChanged = onAudioStatusChanged;
         _shortLudoExperienceEngine.DidAudioStateChanged = DidAudioStatusChanged;
     }
 
@@ -95,7 +95,7 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
 
     public void ResetTokenSelectionCallback(int playerID, List<int> pegNumbers, List<List<int>> moves)
     {
-        _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) => Debug.Log("Request Token Selection Callback Delegate not assigned");
+        _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) => Debug.Log("Request Token Selection Callback Delegate not assigned");
         for (int i = 0; i < pegNumbers.Count; i++)
         {
             if (moves[pegNumbers[i]].Count > 0)
@@ -351,54 +351,54 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
 
     void DidMoveTokenComplete(int playerNumber, int tokenNumber, int steps)
     {
-        _testMoveTokenComplete(playerNumber, tokenNumber, steps);
+        _moveTokenComplete(playerNumber, tokenNumber, steps);
     }
 
     void DidCutTokenComplete(int playerNumber, int tokenNumber, int otherPlayerNumber, int otherTokenNumber)
     {
-        _testCutTokenComplete(playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber);
+        _cutTokenComplete(playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber);
     }
     void DidSelectionOfEmoji(int playerID, EmojiState emojiState)
     {
-        _testDidSelectEmoji(playerID, emojiState);
+        _didSelectEmoji(playerID, emojiState);
     }
 
     void DidAudioStatusChanged(int playerID, CallStatus status)
     {
-        _testDidAudioStateChanged(playerID, status);
+        _didAudioStateChanged(playerID, status);
     }
 
     void DidUnlockTokenComplete(int playerNumber, int tokenNumber)
     {
-        _testUnlockTokenComplete(playerNumber, tokenNumber);
+        _unlockTokenComplete(playerNumber, tokenNumber);
     }
 
     void DiceRollCompleteOnAsked(int playerNumber)
     {
-        _testDiceRollCompleted(playerNumber);
+        _diceRollCompleted(playerNumber);
     }
 
     void DiceRollCompletedOnResultGiven(int playerNumber)
     {
 
-        _testDiceRollForResultCompleted(playerNumber);
+        _diceRollForResultCompleted(playerNumber);
     }
 
     void DidRequestTokenSelection(int playerNumber, int tokenNumber, int selectedMove)
     {
         Debug.Log("player id : " + playerNumber + " token number : " + tokenNumber + " selected Move : " + selectedMove);
-        _testRequestTokenSelection(playerNumber, tokenNumber, selectedMove);
+        _requestTokenSelection(playerNumber, tokenNumber, selectedMove);
     }
 
     public void RequestDiceRoll(int playerID, Action onComplete)
     {
         _shortLudoExperienceEngine.RequestDiceRoll(playerID);
 
-        _testDiceRollCompleted = (value =>
+        _diceRollCompleted = (value =>
         {
             if (value == playerID)
             {
-                _testDiceRollCompleted = _defaultSingleArgAction;
+                _diceRollCompleted = _defaultSingleArgAction;
                 onComplete();
             }
         });
@@ -416,11 +416,11 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
         }
 
 
-        _testDiceRollForResultCompleted = value =>
+        _diceRollForResultCompleted = value =>
         {
             if (value == playerID)
             {
-                _testDiceRollForResultCompleted = _defaultSingleArgAction;
+                _diceRollForResultCompleted = _defaultSingleArgAction;
 
                 Observable.Timer(TimeSpan.FromSeconds(1)).DoOnCompleted(() =>
                 {
@@ -496,13 +496,13 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
     {
         _shortLudoExperienceEngine.UnlockTokenToDoorstep(playerID, pegNumber, false);
         _shortLudoExperienceEngine.TokenEnteredSafeZone(playerID, pegNumber);
-        _testUnlockTokenComplete = ((playerNumber, tokenNumber) =>
+        _unlockTokenComplete = ((playerNumber, tokenNumber) =>
         {
             if (playerNumber == playerID)
             {
                 if (tokenNumber == pegNumber)
                 {
-                    _testUnlockTokenComplete = (player, token) => Debug.LogError("Unlock Token Delegate Not Assigned");
+                    _unlockTokenComplete = (player, token) => Debug.LogError("Unlock Token Delegate Not Assigned");
                     onComplete();
                 }
             }
@@ -514,13 +514,13 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
         if (enteredHomeOffset)
         {
             _shortLudoExperienceEngine.MoveTokenToHome(playerID, pegNumber, forwardSteps);
-            _testMoveTokenComplete = ((playerNumber, tokenNumber, steps) =>
+            _moveTokenComplete = ((playerNumber, tokenNumber, steps) =>
             {
                 if (playerNumber == playerID)
                 {
                     if ((tokenNumber == pegNumber) && (steps == forwardSteps))
                     {
-                        _testMoveTokenComplete = ((player, token, move) => Debug.LogError("Move Token Delegate not assigned"));
+                        _moveTokenComplete = ((player, token, move) => Debug.LogError("Move Token Delegate not assigned"));
                         onComplete();
                     }
                 }
@@ -542,13 +542,13 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
 
             _shortLudoExperienceEngine.MoveTokenForward(playerID, pegNumber, forwardSteps);
 
-            _testMoveTokenComplete = ((playerNumber, tokenNumber, steps) =>
+            _moveTokenComplete = ((playerNumber, tokenNumber, steps) =>
             {
                 if (playerNumber == playerID)
                 {
                     if ((tokenNumber == pegNumber) && (steps == forwardSteps))
                     {
-                        _testMoveTokenComplete = ((player, token, move) => Debug.LogError("Move Token Delegate not assigned"));
+                        _moveTokenComplete = ((player, token, move) => Debug.LogError("Move Token Delegate not assigned"));
                         onComplete();
                     }
                 }
@@ -559,9 +559,9 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
     public void CutPeg(int playerID, int pegNumber, int otherPlayerID, int otherPlayerPeg, Action onComplete)
     {
         _shortLudoExperienceEngine.SendCutTokenToCorner(playerID, pegNumber, otherPlayerID, otherPlayerPeg);
-        _testCutTokenComplete = ((playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
+        _cutTokenComplete = ((playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
         {
-            _testCutTokenComplete = ((player, token, otherPlayer, otherToken) => Debug.LogError("Cut Token Delegate not assigned"));
+            _cutTokenComplete = ((player, token, otherPlayer, otherToken) => Debug.LogError("Cut Token Delegate not assigned"));
             onComplete();
         });
     }
@@ -594,11 +594,11 @@ public class ShortLudoExperienceEngineActuator : MonoBehaviour, IShortLudoActuat
         }
 
         _shortLudoExperienceEngine.RequestTokenSelection(playerID, moves.Select((List<int> l) => l.ToArray()).ToArray());
-        _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove1) =>
+        _requestTokenSelection = (playerNumber, tokenNumber, selectedMove1) =>
         {
             if(playerNumber==playerID)
             {
-                _testRequestTokenSelection = (player, token, move) => Debug.LogError("Request Token Selection Delegate not assigned");
+                _requestTokenSelection = (player, token, move) => Debug.LogError("Request Token Selection Delegate not assigned");
                 for (int i = 0; i < pegNumbers.Count; i++)
                 {
                     if (moves[i].Count > 0)

@@ -30,15 +30,15 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 	List<int> usedMaleAvatarIDs = new List<int>();
 	List<int> usedFemaleAvatarIDs = new List<int>();
 
-	private Action<int> _testDiceRollCompleted = _defaultSingleArgAction;
-	private Action<int> _testDiceRollForResultCompleted = playerNumber => { Debug.Log("Dice roll for result delegate not assigned"); };
-	private Action<int, int, int> _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) => { Debug.Log("Request Token Delegate not assigned"); };
-	private Action<int, int, int, int> _testCutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) => { Debug.Log("Cut Token Delegate not assigned"); };
-	private Action<int, int, int> _testMoveTokenComplete = (playerNumber, tokenNumber, steps) => { Debug.Log("Move Token Delegate not assigned"); };
-	private Action<int, int> _testUnlockTokenComplete = (playerNumber, tokenNumber) => { Debug.Log("Unlock Token Delegate Not Assigned"); };
-	private Action<int, EmojiState> _testDidSelectEmoji = (playerNumber, emojiState) => { Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState); };
+	private Action<int> _diceRollCompleted = _defaultSingleArgAction;
+	private Action<int> _diceRollForResultCompleted = playerNumber => { Debug.Log("Dice roll for result delegate not assigned"); };
+	private Action<int, int, int> _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) => { Debug.Log("Request Token Delegate not assigned"); };
+	private Action<int, int, int, int> _cutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) => { Debug.Log("Cut Token Delegate not assigned"); };
+	private Action<int, int, int> _moveTokenComplete = (playerNumber, tokenNumber, steps) => { Debug.Log("Move Token Delegate not assigned"); };
+	private Action<int, int> _unlockTokenComplete = (playerNumber, tokenNumber) => { Debug.Log("Unlock Token Delegate Not Assigned"); };
+	private Action<int, EmojiState> _didSelectEmoji = (playerNumber, emojiState) => { Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState); };
 
-	private Action<int, CallStatus>_testDidAudioStateChanged = (playerNumber, status) => { Debug.Log("Audio Status Delegate not assigned. Called with playerID:" + playerNumber + " Audio State:" + status); };
+	private Action<int, CallStatus>_didAudioStateChanged = (playerNumber, status) => { Debug.Log("Audio Status Delegate not assigned. Called with playerID:" + playerNumber + " Audio State:" + status); };
 
 	IDisposable TimerSubscription = Disposable.Empty;
 
@@ -73,13 +73,13 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 	private void SetDidSelectEmojiTrigger(Action<int, EmojiState> onEmojiSelect)
 	{
 		Debug.Log("setting callback");
-		_testDidSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) => { Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState); });
+		_didSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) => { Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState); });
 		_experienceEngine.DidSelectEmoji = DidSelectionOfEmoji;
 	}
 	private void SetDidAudioStateChanged(Action<int, CallStatus> onAudioStatusChanged)
 	{
 		Debug.Log("setting callback");
-		_testDidAudioStateChanged = onAudioStatusChanged;
+		_didAudioStateChanged = onAudioStatusChanged;
 		_experienceEngine.DidAudioStateChanged = DidAudioStatusChanged;
 	}
 
@@ -97,7 +97,7 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 
 	public void ResetTokenSelectionCallback(int playerID, List<int> pegNumbers, List<List<int>> moves)
 	{
-		_testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
+		_requestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
 		{
 			Debug.Log("Request Token Selection Callback Delegate not assigned");
 		};
@@ -338,53 +338,53 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 
 	private void DidMoveTokenComplete(int playerNumber, int tokenNumber, int steps)
 	{
-		_testMoveTokenComplete(playerNumber, tokenNumber, steps);
+		_moveTokenComplete(playerNumber, tokenNumber, steps);
 	}
 
 	private void DidCutTokenComplete(int playerNumber, int tokenNumber, int otherPlayerNumber, int otherTokenNumber)
 	{
-		_testCutTokenComplete(playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber);
+		_cutTokenComplete(playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber);
 	}
 
 	private void DidSelectionOfEmoji(int playerID, EmojiState emojiState)
 	{
-		_testDidSelectEmoji(playerID, emojiState);
+		_didSelectEmoji(playerID, emojiState);
 	}
 
 	private void DidAudioStatusChanged(int playerID, CallStatus status)
 	{
-		_testDidAudioStateChanged(playerID, status);
+		_didAudioStateChanged(playerID, status);
 	}
 
 	private void DidUnlockTokenComplete(int playerNumber, int tokenNumber)
 	{
-		_testUnlockTokenComplete(playerNumber, tokenNumber);
+		_unlockTokenComplete(playerNumber, tokenNumber);
 	}
 
 	private void DiceRollCompleteOnAsked(int playerNumber)
 	{
-		_testDiceRollCompleted(playerNumber);
+		_diceRollCompleted(playerNumber);
 	}
 
 	private void DiceRollCompletedOnResultGiven(int playerNumber)
 	{
-		_testDiceRollForResultCompleted(playerNumber);
+		_diceRollForResultCompleted(playerNumber);
 	}
 
 	private void DidRequestTokenSelection(int playerNumber, int tokenNumber, int selectedMove)
 	{
 		Debug.Log("player id : " + playerNumber + " token number : " + tokenNumber + " selected Move : " + selectedMove);
-		_testRequestTokenSelection(playerNumber, tokenNumber, selectedMove);
+		_requestTokenSelection(playerNumber, tokenNumber, selectedMove);
 	}
 
 	public void RequestDiceRoll(int playerID, Action onComplete)
 	{
 		_experienceEngine.RequestDiceRoll(playerID);
-		_testDiceRollCompleted = value =>
+		_diceRollCompleted = value =>
 		{
 			if (value == playerID)
 			{
-				_testDiceRollCompleted = _defaultSingleArgAction;
+				_diceRollCompleted = _defaultSingleArgAction;
 				onComplete();
 			}
 		};
@@ -401,11 +401,11 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 			_experienceEngine.RollDiceForResult(playerID, result, 0);
 		}
 
-		_testDiceRollForResultCompleted = value =>
+		_diceRollForResultCompleted = value =>
 		{
 			if (value == playerID)
 			{
-				_testDiceRollForResultCompleted = _defaultSingleArgAction;
+				_diceRollForResultCompleted = _defaultSingleArgAction;
 				Observable.Timer(TimeSpan.FromSeconds(1)).DoOnCompleted(onComplete).Subscribe();
 			}
 		};
@@ -478,11 +478,11 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 	{
 		_experienceEngine.UnlockTokenToDoorstep(playerID, pegNumber, false);
 		_experienceEngine.TokenEnteredSafeZone(playerID, pegNumber);
-		_testUnlockTokenComplete = (playerNumber, tokenNumber) =>
+		_unlockTokenComplete = (playerNumber, tokenNumber) =>
 		{
 			if (playerNumber == playerID && tokenNumber == pegNumber)
 			{
-				_testUnlockTokenComplete = (player, token) =>
+				_unlockTokenComplete = (player, token) =>
 				{
 					Debug.LogError("Unlock Token Delegate Not Assigned");
 				};
@@ -496,11 +496,11 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 		if (enteredHomeOffset)
 		{
 			_experienceEngine.MoveTokenToHome(playerID, pegNumber, forwardSteps);
-			_testMoveTokenComplete = (playerNumber, tokenNumber, steps) =>
+			_moveTokenComplete = (playerNumber, tokenNumber, steps) =>
 			{
 				if (playerNumber == playerID && tokenNumber == pegNumber && steps == forwardSteps)
 				{
-					_testMoveTokenComplete = (player, token, move) =>
+					_moveTokenComplete = (player, token, move) =>
 					{
 						Debug.LogError("Move Token Delegate not assigned");
 					};
@@ -522,11 +522,11 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 
 			_experienceEngine.MoveTokenForward(playerID, pegNumber, forwardSteps);
 
-			_testMoveTokenComplete = (playerNumber, tokenNumber, steps) =>
+			_moveTokenComplete = (playerNumber, tokenNumber, steps) =>
 			{
 				if (playerNumber == playerID && tokenNumber == pegNumber && steps == forwardSteps)
 				{
-					_testMoveTokenComplete = (player, token, move) =>
+					_moveTokenComplete = (player, token, move) =>
 					{
 						Debug.LogError("Move Token Delegate not assigned");
 					};
@@ -541,9 +541,9 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 	{
 		_experienceEngine.SendCutTokenToCorner(playerID, pegNumber, otherPlayerID, otherPlayerPeg);
 
-		_testCutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
+		_cutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
 		{
-				_testCutTokenComplete = (player, token, otherPlayer, otherToken) =>
+				_cutTokenComplete = (player, token, otherPlayer, otherToken) =>
 				{
 					Debug.LogError("Cut Token Delegate not assigned");
 				};
@@ -584,11 +584,11 @@ public class ExperienceEngineActuator : MonoBehaviour, ISimpleLudoActuator
 
 		_experienceEngine.RequestTokenSelection(playerID, moves.Select(l => l.ToArray()).ToArray());
 
-		_testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
+		_requestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
 		{
 			if (playerNumber == playerID)
 			{
-				_testRequestTokenSelection = (player, token, move) =>
+				_requestTokenSelection = (player, token, move) =>
 				{
 					Debug.LogError("Request Token Selection Delegate not assigned");
 				};

@@ -34,58 +34,58 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
     private List<int> usedMaleAvatarIds = new List<int>();
     private List<int> usedFemaleAvatarIds = new List<int>();
 
-    Action<int> _testDiceRollCompleted = _defaultSingleArgAction;
-    Action<int> _testDiceRollForResultCompleted = (playerNumber) =>
+    Action<int> _diceRollCompleted = _defaultSingleArgAction;
+    Action<int> _diceRollForResultCompleted = (playerNumber) =>
     {
         Debug.Log("Dice roll for result delegate not assigned");
     };
 
-    Action<int, int, int> _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
+    Action<int, int, int> _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
     {
         Debug.Log("Request Token Delegate not assigned");
     };
 
-    Action<int, int, int, int> _testCutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
+    Action<int, int, int, int> _cutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
     {
         Debug.Log("Cut Token Delegate not assigned");
     };
 
-    Action<int, int, int> _testMoveTokenComplete = (playerNumber, tokenNumber, steps) =>
+    Action<int, int, int> _moveTokenComplete = (playerNumber, tokenNumber, steps) =>
     {
         Debug.Log("Move Token Delegate not assigned");
     };
 
-    Action<int, int> _testUnlockTokenComplete = (playerNumber, tokenNumber) =>
+    Action<int, int> _unlockTokenComplete = (playerNumber, tokenNumber) =>
     {
         Debug.Log("Unlock Token Delegate Not Assigned");
     };
 
-    Action<int, int> _testDidRequestToFreeHitSpin = (playerNumber, result) =>
+    Action<int, int> _didRequestToFreeHitSpin = (playerNumber, result) =>
     {
         Debug.Log("Request free hit Delegate not assigned");
     };
 
-    Action<int> _testDidSpinWheelForResult = (playerNumber) =>
+    Action<int> _didSpinWheelForResult = (playerNumber) =>
     {
         Debug.Log("Roll free hit result Delegate not assigned");
     };
 
-    Action<int, EmojiState> _testDidSelectEmoji = (playerNumber, emojiState) =>
+    Action<int, EmojiState> _didSelectEmoji = (playerNumber, emojiState) =>
     {
         Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState.ToString());
     };
 
-    Action<int, CallStatus> _testDidAudioStateChanged = (playerNumber, status) =>
+    Action<int, CallStatus> _didAudioStateChanged = (playerNumber, status) =>
     {
         Debug.Log("Audio Status Delegate not assigned. Called with playerID:" + playerNumber + " Audio State:" + status.ToString());
     };
 
-    Action _testDidOpenBatsmen = () =>
+    Action _didOpenBatsmen = () =>
     {
         Debug.Log("Open Batsman delegate is not assigned");
     };
     
-    Action _testDidGameVFX = () =>
+    Action _didGameVFX = () =>
     {
         Debug.Log("Game tie delegate is not assigned");
     };
@@ -158,7 +158,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
 
     void SetDidSelectEmojiTrigger(Action<int, EmojiState> onEmojiSelect)
     {
-        _testDidSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) =>
+        _didSelectEmoji = onEmojiSelect ?? ((playerNumber, emojiState) =>
         {
             Debug.Log("Emoji Delegate not assigned. Called with playerID:" + playerNumber + " emojiState:" + emojiState.ToString());
         });
@@ -168,7 +168,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
     void SetDidAudioStateChanged(Action<int, CallStatus> onAudioStatusChanged)
     {
         Debug.Log("setting callback");
-        _testDidAudioStateChanged = onAudioStatusChanged;
+        _didAudioStateChanged = onAudioStatusChanged;
         _experienceEngine.DidAudioStateChanged = DidAudioStatusChanged;
     }
 
@@ -184,7 +184,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
 
     public void ResetTokenSelectionCallback(int playerID, List<int> pegNumbers, List<List<int>> moves)
     {
-        _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
+        _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
         {
             Debug.Log("Request Token Selection Callback Delegate not assigned");
         };
@@ -454,7 +454,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
 
     void DidDisplayGameTieVFX()
     {
-        _testDidGameVFX();
+        _didGameVFX();
     }
 
     void InitGameTiePegs(int playerID)
@@ -464,69 +464,69 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
 
     void DidSpinWheelForResult(int playerNumber)
     {
-        _testDidSpinWheelForResult(playerNumber);
+        _didSpinWheelForResult(playerNumber);
     }
 
     void DidRequestFreeHitSpin(int playerNumber, int result)
     {
-        _testDidRequestToFreeHitSpin(playerNumber, result);
+        _didRequestToFreeHitSpin(playerNumber, result);
     }
 
     void DidSelectionOfEmoji(int playerID, EmojiState emojiState)
     {
-        _testDidSelectEmoji(playerID, emojiState);
+        _didSelectEmoji(playerID, emojiState);
     }
 
     void DidAudioStatusChanged(int playerID, CallStatus status)
     {
-        _testDidAudioStateChanged(playerID, status);
+        _didAudioStateChanged(playerID, status);
     }
 
     void DidMoveTokenComplete(int playerNumber, int tokenNumber, int steps)
     {
-        _testMoveTokenComplete(playerNumber, tokenNumber, steps);
+        _moveTokenComplete(playerNumber, tokenNumber, steps);
     }
 
     void DidCutTokenComplete(int playerNumber, int tokenNumber, int otherPlayerNumber, int otherTokenNumber)
     {
-        _testCutTokenComplete(playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber);
+        _cutTokenComplete(playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber);
     }
 
     void DidUnlockTokenComplete(int playerNumber, int tokenNumber)
     {
-        _testUnlockTokenComplete(playerNumber, tokenNumber);
+        _unlockTokenComplete(playerNumber, tokenNumber);
     }
 
     void DidOpenBatsmanComplete()
     {
-        _testDidOpenBatsmen();
+        _didOpenBatsmen();
     }
 
     void DiceRollCompleteOnAsked(int playerNumber)
     {
-        _testDiceRollCompleted(playerNumber);
+        _diceRollCompleted(playerNumber);
     }
 
     void DiceRollCompletedOnResultGiven(int playerNumber)
     {
-        _testDiceRollForResultCompleted(playerNumber);
+        _diceRollForResultCompleted(playerNumber);
     }
 
     void DidRequestTokenSelection(int playerNumber, int tokenNumber, int selectedMove)
     {
         Debug.Log("player id : " + playerNumber + " token number : " + tokenNumber + " selected Move : " + selectedMove);
-        _testRequestTokenSelection(playerNumber, tokenNumber, selectedMove);
+        _requestTokenSelection(playerNumber, tokenNumber, selectedMove);
     }
 
     public void RequestDiceRoll(int playerID, Action onComplete)
     {
         _experienceEngine.RequestDiceRoll(playerID);
 
-        _testDiceRollCompleted = (value) =>
+        _diceRollCompleted = (value) =>
         {
             if (value == playerID)
             {
-                _testDiceRollCompleted = _defaultSingleArgAction;
+                _diceRollCompleted = _defaultSingleArgAction;
 
                 onComplete();
             }
@@ -537,11 +537,11 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
     {
         _experienceEngine.RequestToFreeHitSpin(playerID);
 
-        _testDidRequestToFreeHitSpin = (playerNumber, result) =>
+        _didRequestToFreeHitSpin = (playerNumber, result) =>
         {
             if (playerNumber == playerID)
             {
-                _testDidRequestToFreeHitSpin = (_playerNumber, _result) =>
+                _didRequestToFreeHitSpin = (_playerNumber, _result) =>
                 {
                     Debug.Log("Request free hit Delegate not assigned");
                 };
@@ -561,11 +561,11 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
             _experienceEngine.RollDiceForResult(playerID, result, 0);
         }
 
-        _testDiceRollForResultCompleted = (value) =>
+        _diceRollForResultCompleted = (value) =>
         {
             if (value == playerID)
             {
-                _testDiceRollForResultCompleted = _defaultSingleArgAction;
+                _diceRollForResultCompleted = _defaultSingleArgAction;
 
                 Observable.Timer(TimeSpan.FromSeconds(1d)).DoOnCompleted(onComplete).Subscribe();
             }
@@ -576,11 +576,11 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
     {
         _experienceEngine.ShowSpinResult(playerID, result, 1);
 
-        _testDidSpinWheelForResult = (playerNumber) =>
+        _didSpinWheelForResult = (playerNumber) =>
         {
             if (playerNumber == playerID)
             {
-                _testDidSpinWheelForResult = _defaultSingleArgAction;
+                _didSpinWheelForResult = _defaultSingleArgAction;
 
                 Observable.Timer(TimeSpan.FromSeconds(2d)).DoOnCompleted(() => { _experienceEngine.ResetToNormalDice(); onComplete(); }).Subscribe();
             }
@@ -668,7 +668,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
 
     public void StartPlayerTurn(int playerID, Action onOpeningBatsmanCompleted)
     {
-        _testDidOpenBatsmen = onOpeningBatsmanCompleted;
+        _didOpenBatsmen = onOpeningBatsmanCompleted;
         _experienceEngine.DidOpenBatsmen = DidOpenBatsmanComplete;
 
         if (LPUnidux.LPStore.State.Network.IsGameSceneLoading)
@@ -728,11 +728,11 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
         _experienceEngine.UnlockTokenToDoorstep(playerID, pegNumber, false);
         _experienceEngine.TokenEnteredSafeZone(playerID, pegNumber);
 
-        _testUnlockTokenComplete = (playerNumber, tokenNumber) =>
+        _unlockTokenComplete = (playerNumber, tokenNumber) =>
         {
             if (playerNumber == playerID && tokenNumber == pegNumber)
             {
-                _testUnlockTokenComplete = (player, token) =>
+                _unlockTokenComplete = (player, token) =>
                 {
                     Debug.Log("Unlock Token Delegate Not Assigned");
                 };
@@ -756,11 +756,11 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
 
         _experienceEngine.MoveTokenForward(playerID, pegNumber, forwardSteps);
 
-        _testMoveTokenComplete = (playerNumber, tokenNumber, steps) =>
+        _moveTokenComplete = (playerNumber, tokenNumber, steps) =>
         {
             if (playerNumber == playerID && tokenNumber == pegNumber && steps == forwardSteps)
             {
-                _testMoveTokenComplete = (player, token, move) =>
+                _moveTokenComplete = (player, token, move) =>
                 {
                     Debug.Log("Move Token Delegate not assigned");
                 };
@@ -786,9 +786,9 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
         _experienceEngine.RemoveCutTokenFromBoard(playerID, pegNumber, otherPlayerID, otherPlayerPeg);
         _experienceEngine.TriggerAllOutVfx(playerID, 4);
 
-        _testCutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
+        _cutTokenComplete = (playerNumber, tokenNumber, otherPlayerNumber, otherTokenNumber) =>
         {
-            _testCutTokenComplete = (player, token, otherPlayer, otherToken) =>
+            _cutTokenComplete = (player, token, otherPlayer, otherToken) =>
             {
                 Debug.LogError("Cut Token Delegate not assigned");
             };
@@ -820,11 +820,11 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
         }
         _experienceEngine.RequestTokenSelection(playerID, moves.Select(l => l.ToArray()).ToArray());
 
-        _testRequestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
+        _requestTokenSelection = (playerNumber, tokenNumber, selectedMove) =>
         {
             if (playerNumber == playerID)
             {
-                _testRequestTokenSelection = (player, token, move) =>
+                _requestTokenSelection = (player, token, move) =>
                 {
                     Debug.LogError("Request Token Selection Delegate not assigned");
                 };
@@ -846,7 +846,7 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
     {
         _experienceEngine.GameTie(TieViaAllOut, () =>
         {
-            _testDidGameVFX = () =>
+            _didGameVFX = () =>
             {
                 foreach (var winner in winnerPlayerIDs)
                 {
@@ -860,8 +860,8 @@ public class CricketExperienceEngineActuator : MonoBehaviour, ICricketLudoActuat
                     _experienceEngine.RemovePlayerFromGame(loser);
                 }
             };
-            _testDidGameVFX += () => {  
-                _testDidGameVFX = () => {
+            _didGameVFX += () => {  
+                _didGameVFX = () => {
                     Debug.LogError("Game tie delegate is not assigned");
                 };
 
