@@ -82,7 +82,7 @@ public class TreasureGameInteractor : MonoBehaviour, INavigable
         else
         {
             Debug.Log("Treasure scene on resume called");
-            StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+            StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
         }
     }
 
@@ -191,7 +191,7 @@ public class TreasureGameInteractor : MonoBehaviour, INavigable
                      if (state.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.CREATE_PRIVATE && state.Mode.CurrentMode == ModesState.Modes.TREASURE)
                      {
                          AnalyticsState.getInstance()._isPrivateHost = true;
-                         StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+                         StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
                          Debug.Log("====Create Room Called ====");
                      }
                  }).AddTo(this);
@@ -256,7 +256,7 @@ public class TreasureGameInteractor : MonoBehaviour, INavigable
         return LPStore.State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.JOIN_PRIVATE;
     }
 
-    private GameMode GetGameModde()
+    private GameMode GetGameMode()
     {
         if (LPStore.State.Mode.CurrentMode == ModesState.Modes.CLASSIC)
         {

@@ -223,7 +223,7 @@ public class WebsocketMessageDispatcher
         }
     }
 
-    public void AddGameMessageSubscriberForRemtach(string type, Action<Dictionary<string, object>> subscriber)
+    public void AddGameMessageSubscriberForRematch(string type, Action<Dictionary<string, object>> subscriber)
     {
         if (!_typeSubscribersMapForRematch.ContainsKey(type))
         {

@@ -130,7 +130,7 @@ namespace Ludo.Tests
             try
             {
                 Bootstrap.PauseState = new UniRx.Subject<bool>(); // as the Bootstrap scene's Awake makes them
-                Bootstrap.onFoucsLostListener = new UniRx.Subject<bool>();
+                Bootstrap.onFocusLostListener = new UniRx.Subject<bool>();
                 Choose(ModesState.Modes.CLASSIC, ChoiceState.Choices.ONLINE_MULTIPLAYER, PlayerSetTypeState.PlayerSetupType.TWO_PLAYER);
                 NewNavigateFromMode.LoadAndNavigateToNextScreen();
                 Assert.True(RunUntilReal(() => heard.Contains("bot move in :20"), 60f)); // the first turn waits for a tap

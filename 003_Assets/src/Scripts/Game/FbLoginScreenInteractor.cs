@@ -39,23 +39,23 @@ public class FbLoginScreenInteractor : MonoBehaviour, INavigable
     public void OnCreate(Dictionary<string, object> context)
     {
         Debug.LogError("Fblogin scene loaded");
-        FbLoginScreenDisplayActions.DispatchShowFbloginScreneAction();
+        FbLoginScreenDisplayActions.DispatchShowFbloginScreenAction();
     }
 
     public void OnResume(Dictionary<string, object> context)
     {
-       FbLoginScreenDisplayActions.DispatchShowFbloginScreneAction();
+       FbLoginScreenDisplayActions.DispatchShowFbloginScreenAction();
     }
 
     void TeldaLio.INavigable.OnDestroy(Dictionary<string, object> context)
     {
-        FbLoginScreenDisplayActions.DispatchHideFbloginScreneAction();
+        FbLoginScreenDisplayActions.DispatchHideFbloginScreenAction();
 
     }
 
     public void OnPause(bool safeToHide, Dictionary<string, object> context)
     {
-        FbLoginScreenDisplayActions.DispatchHideFbloginScreneAction();
+        FbLoginScreenDisplayActions.DispatchHideFbloginScreenAction();
     }
 
 
@@ -84,7 +84,7 @@ public class FbLoginScreenInteractor : MonoBehaviour, INavigable
     {
         Router.RegisterEndpoint(this);
 
-        FbLoginScreenDisplayActions.DispatchHideFbloginScreneAction();
+        FbLoginScreenDisplayActions.DispatchHideFbloginScreenAction();
 
         FbLoginScreenPresenter fbLoginScreenPresenter = GetComponentInChildren<FbLoginScreenPresenter>();
 

@@ -80,7 +80,7 @@ public class FbLoginScreenPresenter : MonoBehaviour, IDisposable
 
 			if (!GlobalOverlayHandler.IsAnyOverlayActive())
 			{
-				FbLoginScreenBarDisplayActions.DispatchShowFbloginBarScreneAction();
+				FbLoginScreenBarDisplayActions.DispatchShowFbloginBarScreenAction();
 				FbLoginProgressPercentageActions.SetFbLoginProgressPercentageActions(25);
 				Action retry = (() =>
 				{

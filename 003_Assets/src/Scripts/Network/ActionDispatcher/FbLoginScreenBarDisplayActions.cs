@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class FbLoginScreenBarDisplayActions
 {
-    public static void DispatchShowFbloginBarScreneAction()
+    public static void DispatchShowFbloginBarScreenAction()
     {
         ShowFbLoginSceneBar.Action action = new ShowFbLoginSceneBar.Action();
         action.show = true;

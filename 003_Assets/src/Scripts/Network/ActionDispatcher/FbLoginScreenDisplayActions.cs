@@ -5,14 +5,14 @@ using UnityEngine;
 
 public static class FbLoginScreenDisplayActions
 {
-    public static void DispatchShowFbloginScreneAction()
+    public static void DispatchShowFbloginScreenAction()
     {
         ShowFbLoginScreen.Action action = new ShowFbLoginScreen.Action();
         action.show = true;
         LPUnidux.LPStore.Dispatch(action);
     }
 
-    public static void DispatchHideFbloginScreneAction()
+    public static void DispatchHideFbloginScreenAction()
     {
         ShowFbLoginScreen.Action action = new ShowFbLoginScreen.Action();
         action.show = false;

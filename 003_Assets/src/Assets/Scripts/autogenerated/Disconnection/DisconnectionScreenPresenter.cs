@@ -641,7 +641,7 @@ public class DisconnectionScreenPresenter : MonoBehaviour
     private void TryAttemptToFbLogin()
     {
         long fbLoginStartTime = GetEpochTimeForCurrent();
-        FbLoginScreenBarDisplayActions.DispatchShowFbloginBarScreneAction();
+        FbLoginScreenBarDisplayActions.DispatchShowFbloginBarScreenAction();
         FbLoginProgressPercentageActions.SetFbLoginProgressPercentageActions(25f);
         DisconnectionUiStatus.DisableAutoReconnectStatus();
         Action retry = () =>

@@ -110,7 +110,7 @@ public class GameInteractor : MonoBehaviour, INavigable
         }
         InGameHeaderDisplayActions.DispatchHideInGameHeaderOptionsAction();
 
-        RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_none);
+        RematchActionDispatcher.SetRematchState(RematchState.states.rematch_none);
 
         if(LPStore.State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.CREATE_PRIVATE )
         {
@@ -126,13 +126,13 @@ public class GameInteractor : MonoBehaviour, INavigable
                 () => { GameNetworkActions.DispatchGameLoadingAction(true); },
                 () => {
                     AudioHandler.GetInstance().StopMusic();
-                    StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+                    StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
                 },
                 AudioHandler.WAITING_CLIP_DURATION);
             }
             else
             {
-                StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+                StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
             }
         }
     }
@@ -244,7 +244,7 @@ public class GameInteractor : MonoBehaviour, INavigable
                 if (state.Mode.CurrentMode == ModesState.Modes.CLASSIC)
                 {
                     AnalyticsState.getInstance()._isPrivateHost = true;
-                    StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+                    StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
                     Debug.Log("====Create Room Called ====");
                 }
             }
@@ -370,7 +370,7 @@ public class GameInteractor : MonoBehaviour, INavigable
         return LPStore.State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.JOIN_PRIVATE;
     }
 
-    private GameMode GetGameModde()
+    private GameMode GetGameMode()
     {
         if (LPStore.State.Mode.CurrentMode == ModesState.Modes.CLASSIC)
         {

@@ -116,7 +116,7 @@ public partial class ShortLudoGameInteractor : MonoBehaviour, INavigable
         Debug.Log("===ShortLudo scene on Resume called===");
         InGameHeaderDisplayActions.DispatchShowInGameHeaderSceneAction();
         InGameHeaderDisplayActions.DispatchHideInGameHeaderOptionsAction();
-        RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_none);
+        RematchActionDispatcher.SetRematchState(RematchState.states.rematch_none);
         if (LPUnidux.LPStore.State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.CREATE_PRIVATE)
         {
             Debug.Log("===ShortLudo Pvt Mode On Resume called===");
@@ -132,12 +132,12 @@ public partial class ShortLudoGameInteractor : MonoBehaviour, INavigable
                     GameNetworkActions.DispatchGameLoadingAction(true);
                 },()=>{
                     AudioHandler.GetInstance().StopMusic();
-                    StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+                    StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
                 },AudioHandler.WAITING_CLIP_DURATION);
             }
             else
             {
-                StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+                StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
             }
         }
     }
@@ -226,7 +226,7 @@ public partial class ShortLudoGameInteractor : MonoBehaviour, INavigable
                 state.Mode.CurrentMode == ModesState.Modes.SHORT)
             {
                 AnalyticsState.getInstance()._isPrivateHost = true;
-                StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(),GetRoomCode());
+                StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(),GetRoomCode());
                 Debug.Log("====Create Room Called ====");
             }
         }).AddTo(this);
@@ -345,7 +345,7 @@ public partial class ShortLudoGameInteractor : MonoBehaviour, INavigable
             PlayerSetTypeState.PlayerSetupType.JOIN_PRIVATE;
     }
 
-    private GameMode GetGameModde()
+    private GameMode GetGameMode()
     {
         if(LPUnidux.LPStore.State.Mode.CurrentMode == ModesState.Modes.CLASSIC) {
             return GameMode.SIMPLE_LUDO_v1;

@@ -22,9 +22,9 @@ public class RematchGameService:IRematchGameService
 
     public void Register()
     {
-        _dispatcher.AddGameMessageSubscriberForRemtach(C.TYPE_REMATCH_STATUS, onReceiveRematchStatus);
-        _dispatcher.AddGameMessageSubscriberForRemtach(C.TYPE_GAME_WON, onReceiveGameWon);
-        _dispatcher.AddGameMessageSubscriberForRemtach(C.TYPE_REMATCH_ACCEPTED, onRematchAccepted);
+        _dispatcher.AddGameMessageSubscriberForRematch(C.TYPE_REMATCH_STATUS, onReceiveRematchStatus);
+        _dispatcher.AddGameMessageSubscriberForRematch(C.TYPE_GAME_WON, onReceiveGameWon);
+        _dispatcher.AddGameMessageSubscriberForRematch(C.TYPE_REMATCH_ACCEPTED, onRematchAccepted);
         _playerIDMapping = PlayerIDMapping.GetInstance();
     }
 

@@ -13,7 +13,7 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
     private IDisposable _DisposableNetwork = UniRx.Disposable.Empty;
     private IDisposable _DisposableChoicePrivate = UniRx.Disposable.Empty;
     private IDisposable _DisposableChoice = UniRx.Disposable.Empty;
-    private LoadingScreenPresenter _LoadingScrenPresenter;
+    private LoadingScreenPresenter _LoadingScreenPresenter;
     #region Navigable interface
     public string EndPoint() {
         return "loading";
@@ -44,17 +44,17 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
     }
 
     void INavigable.OnDestroy(Dictionary<string, object> context) {
-        _LoadingScrenPresenter.MatchMakingSeconds.Dispose();
-        _LoadingScrenPresenter.MatchMakingVoiceOverDisosable.Dispose();
+        _LoadingScreenPresenter.MatchMakingSeconds.Dispose();
+        _LoadingScreenPresenter.MatchMakingVoiceOverDisosable.Dispose();
         GameNetworkActions.DispatchGameLoadingAction(false);
     }
 
 
 
     public void OnPause(bool safeToHide, Dictionary<string, object> context) {
-        _LoadingScrenPresenter.MatchMakingSeconds.Dispose();
-        _LoadingScrenPresenter.MatchMakingVoiceOverDisosable.Dispose();
-        _LoadingScrenPresenter.PostMatchMakingMoVeToNextScreenDelay.Dispose();
+        _LoadingScreenPresenter.MatchMakingSeconds.Dispose();
+        _LoadingScreenPresenter.MatchMakingVoiceOverDisosable.Dispose();
+        _LoadingScreenPresenter.PostMatchMakingMoVeToNextScreenDelay.Dispose();
         GameNetworkActions.DispatchGameLoadingAction(false);
     }
 
@@ -69,7 +69,7 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
     #endregion
 
     private void Start() {
-        _LoadingScrenPresenter = GetComponentInChildren<LoadingScreenPresenter>();
+        _LoadingScreenPresenter = GetComponentInChildren<LoadingScreenPresenter>();
         LoadingScreenOnlineModeActions.DispatchHideLoadingSceneTintAction();
         LPUnidux.Router.RegisterEndpoint(this);
         _DisposableNetwork.Dispose();
@@ -84,20 +84,20 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
                 if (LPUnidux.LPStore.State.Choice.CurrentChoice ==  ChoiceState.Choices.ONLINE_MULTIPLAYER && !LPUnidux.LPState.GameResumeAndAutoPlayState.ShouldOnlineResume) {
                    if (LPUnidux.LPStore.State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.Stopped ||
                        LPUnidux.LPStore.State.onlineModeLoaderState.matchMakerState == OnlineModeLoaderState.MatchMakerStates.NotShowing) {
-                        _LoadingScrenPresenter.HandleNewOnlineMode(true);
-                    _LoadingScrenPresenter.UpdateOnNetworkStateChange();
+                        _LoadingScreenPresenter.HandleNewOnlineMode(true);
+                    _LoadingScreenPresenter.UpdateOnNetworkStateChange();
                     if (LPUnidux.LPStore.State.Network.IsGameSceneLoading && LPUnidux.LPStore.State.onlineModeLoaderState.matchMakerState != OnlineModeLoaderState.MatchMakerStates.NotShowing) {
                         LoadingScreenOnlineModeActions.DispatchMatchMakingInProgress();
                     }
                    }
                    else {
-                    _LoadingScrenPresenter.UpdateOnNetworkStateChange();
-                    _LoadingScrenPresenter.HandleNewOnlineMode(false);
+                    _LoadingScreenPresenter.UpdateOnNetworkStateChange();
+                    _LoadingScreenPresenter.HandleNewOnlineMode(false);
                    }
                 }
                 else {
-                    _LoadingScrenPresenter.UpdateOnNetworkStateChange();
-                    _LoadingScrenPresenter.HandleNewOnlineMode(false);
+                    _LoadingScreenPresenter.UpdateOnNetworkStateChange();
+                    _LoadingScreenPresenter.HandleNewOnlineMode(false);
                 }
             });
         //Private Choice loader state
@@ -105,7 +105,7 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
             .Where(state => state.Choice.IsStateChanged)
             .Subscribe(state => { 
                 
-                _LoadingScrenPresenter.PrivateChoiceStateChange();
+                _LoadingScreenPresenter.PrivateChoiceStateChange();
                 
             });
         //Public choice loader state
@@ -113,7 +113,7 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
             .Where(state => state.Choice.IsStateChanged)
             .Subscribe(state => { 
                 
-                _LoadingScrenPresenter.NonPrivateChoiceStateChange();
+                _LoadingScreenPresenter.NonPrivateChoiceStateChange();
                 
                 
             });
@@ -128,7 +128,7 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
             .Where(state => state.onlineModeLoaderState.IsStateChanged)
             .Subscribe(state => { 
                 
-                _LoadingScrenPresenter.HandleOnlineMatchMaking();
+                _LoadingScreenPresenter.HandleOnlineMatchMaking();
                 
                 
             });
@@ -136,19 +136,19 @@ public class LoadingScreenInteractor : MonoBehaviour, INavigable {
             .Where(state => state.HeaderDisplayState.IsStateChanged)
             .Subscribe(state => {
                var displayLanguage = _LocalizationManager.GetActiveLanguage();
-                    _LoadingScrenPresenter.Localize(displayLanguage);
+                    _LoadingScreenPresenter.Localize(displayLanguage);
             });
         LPUnidux.LPStore.Subject
             .Where((state) => state.LoadingSceneTint.IsStateChanged)
             .Subscribe((state) =>
             {
-                _LoadingScrenPresenter.DisplayTintActions();
+                _LoadingScreenPresenter.DisplayTintActions();
             });
         LPUnidux.LPStore.Subject
             .Where((state) => state.OnlineMatchMakingParticipantFoundDisplay.IsStateChanged)
             .Subscribe((state) =>
             {
-                _LoadingScrenPresenter.UpdateParticipantInfo(state.OnlineMatchMakingParticipantFoundDisplay.participantAddedId, state.OnlineMatchMakingParticipantFoundDisplay.name);
+                _LoadingScreenPresenter.UpdateParticipantInfo(state.OnlineMatchMakingParticipantFoundDisplay.participantAddedId, state.OnlineMatchMakingParticipantFoundDisplay.name);
             });
     }
 }

@@ -21,7 +21,7 @@ public class Bootstrap : MonoBehaviour , INavigable
 { 
     public static Subject<bool> PauseState = null;
     public static Subject<bool> localNetworkStatus;
-    public static Subject<bool> onFoucsLostListener;
+    public static Subject<bool> onFocusLostListener;
 
     private ZenjectSceneLoader _sceneLoader;
     [Inject] private RLocalizationManager _RLocalizationManager;
@@ -47,12 +47,12 @@ public class Bootstrap : MonoBehaviour , INavigable
         if (pauseStatus == true)
         {
             Debug.Log("BOOTSTRAP: OnPause Called");
-            onFoucsLostListener.OnNext(true);
+            onFocusLostListener.OnNext(true);
         }
         else
         {
             Debug.Log("BOOTSTRAP: OnResume Called");
-            onFoucsLostListener.OnNext(false);
+            onFocusLostListener.OnNext(false);
         }
     }   
 
@@ -87,7 +87,7 @@ public class Bootstrap : MonoBehaviour , INavigable
 
         }
         PauseState = new Subject<bool>();
-        onFoucsLostListener = new Subject<bool>();
+        onFocusLostListener = new Subject<bool>();
         localNetworkStatus = new Subject<bool>();
         MMWrapperBS.OnComaProgress = delegate(CoMaLoadOperation x)
         {

@@ -104,7 +104,7 @@ public class CricketGameInteractor : MonoBehaviour, INavigable
 
 		InGameHeaderDisplayActions.DispatchHideInGameHeaderOptionsAction ();
 
-		RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_none);
+		RematchActionDispatcher.SetRematchState(RematchState.states.rematch_none);
 
 		if (LPStore.State.PlayerSetupType.CurrentPlayerSetupType ==
 			PlayerSetTypeState.PlayerSetupType.CREATE_PRIVATE)
@@ -125,12 +125,12 @@ public class CricketGameInteractor : MonoBehaviour, INavigable
             }, () =>
             {
                 AudioHandler.GetInstance().StopMusic();
-                StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+                StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
             }, AudioHandler.WAITING_CLIP_DURATION);
         }
         else {
             // Start game
-            StartGameFromInteractor(GetGameModde(), GetPlayerSetupType(), GetRoomCode());
+            StartGameFromInteractor(GetGameMode(), GetPlayerSetupType(), GetRoomCode());
         }
 
         }
@@ -215,7 +215,7 @@ public class CricketGameInteractor : MonoBehaviour, INavigable
 				if (state.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.CREATE_PRIVATE && state.Mode.CurrentMode == ModesState.Modes.CRICKET)
 				{
 					AnalyticsState.getInstance()._isPrivateHost = true;
-				   StartGameFromInteractor(GetGameModde(),GetPlayerSetupType(),GetRoomCode());
+				   StartGameFromInteractor(GetGameMode(),GetPlayerSetupType(),GetRoomCode());
                     Debug.Log("====Create Room Called ====");
 				}
 			})
@@ -323,7 +323,7 @@ public class CricketGameInteractor : MonoBehaviour, INavigable
 		return LPStore.State.PlayerSetupType.CurrentPlayerSetupType == PlayerSetTypeState.PlayerSetupType.JOIN_PRIVATE;
 	}
 
-    private GameMode GetGameModde() {
+    private GameMode GetGameMode() {
         if (LPStore.State.Mode.CurrentMode == ModesState.Modes.CLASSIC) {
             return GameMode.SIMPLE_LUDO_v1;
         }

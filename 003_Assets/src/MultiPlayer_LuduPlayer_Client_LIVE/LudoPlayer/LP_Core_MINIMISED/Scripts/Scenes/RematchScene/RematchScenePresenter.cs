@@ -164,7 +164,7 @@ public class RematchScenePresenter : MonoBehaviour,
 		{
 		NoRematchTimerDisposable = HandleTimeOverForNoRematch(BUTTON_TIMER + 1,()=>
 			{
-				RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_failed);
+				RematchActionDispatcher.SetRematchState(RematchState.states.rematch_failed);
 				RematchActionDispatcher.WsCleanup(true);
 				AudioActionDispatcher.HideAudioChatItems();
 			});
@@ -183,7 +183,7 @@ public class RematchScenePresenter : MonoBehaviour,
 		ShowWinnerVfx(winner);
 
 		SetMicStatus();
-		RematchActionDispatcher.SetRemtachState(RematchState.states.remath_waiting);
+		RematchActionDispatcher.SetRematchState(RematchState.states.remath_waiting);
 		allowClick = true;
 	}
 
@@ -383,8 +383,8 @@ public class RematchScenePresenter : MonoBehaviour,
 				Debug.Log("rematch initiated");
 				if (RematchActionDelegate != null)
 				{
-					int remtachComabatability = 0;
-					RematchActionDelegate(remtachComabatability, PlayerIDMapping.GetInstance());
+					int myPlayerID = 0;
+					RematchActionDelegate(myPlayerID, PlayerIDMapping.GetInstance());
 				}
 			})
 			.AddTo(_OnClickDisposables);
@@ -401,7 +401,7 @@ public class RematchScenePresenter : MonoBehaviour,
 				clickeBlockerHome = HandleClickBlocker(2L, Pause, () => { allowClick = false; }, () => { allowClick = true; }).Subscribe();
 				Debug.Log("_RematchHomeButton is clicked");
 				NoRematchTimerDisposable.Dispose();
-				RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_failed);
+				RematchActionDispatcher.SetRematchState(RematchState.states.rematch_failed);
 				RematchActionDispatcher.SetState(false);
 				RematchActionDispatcher.HidePanel();
 				RematchActionDispatcher.WsCleanup(true);
@@ -459,7 +459,7 @@ public class RematchScenePresenter : MonoBehaviour,
 				AnalyticsState.getInstance()._gameStartOrigin = AnalyticsConstant.Values.ORIGIN_NEW_GAME_RESULT;
 				AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.GAME_INITIATED);
 
-				RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_failed);
+				RematchActionDispatcher.SetRematchState(RematchState.states.rematch_failed);
 				RematchActionDispatcher.SetState(false);
 				RematchActionDispatcher.HidePanel();
 				RematchActionDispatcher.WsCleanup(true);
@@ -630,7 +630,7 @@ public class RematchScenePresenter : MonoBehaviour,
 		RematchActionDispatcher.SetState(true);
 		LoadingScreenOnlineModeActions.DispatchMatchMakingDone();
 		NavigateFromMode.NavigateToReMatch();
-		RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_initiated);
+		RematchActionDispatcher.SetRematchState(RematchState.states.rematch_initiated);
 		_FallBackDisposble.Dispose();
 		_FallBackDisposble = StartFallBack();
 	}
@@ -644,7 +644,7 @@ public class RematchScenePresenter : MonoBehaviour,
 		}
 
 		Debug.LogError("go to completed state");
-		RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_found);
+		RematchActionDispatcher.SetRematchState(RematchState.states.rematch_found);
 		return
 		Observable.Timer(System.TimeSpan.FromSeconds(1))
 			.DoOnSubscribe(() =>
@@ -683,7 +683,7 @@ public class RematchScenePresenter : MonoBehaviour,
 
 	void GoToFailStateTimer()
 	{
-		RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_failed);
+		RematchActionDispatcher.SetRematchState(RematchState.states.rematch_failed);
 		if (Bootstrap.IsBootStrapLoaded())
 		{
 			RematchActionDispatcher.WsCleanup(true);
@@ -710,7 +710,7 @@ public class RematchScenePresenter : MonoBehaviour,
 
 	void GoToConnectionLostState()
 	{
-		RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_failed);
+		RematchActionDispatcher.SetRematchState(RematchState.states.rematch_failed);
 		if (Bootstrap.IsBootStrapLoaded())
 		{
 			AudioActionDispatcher.HideAudioChatItems();
@@ -750,7 +750,7 @@ public class RematchScenePresenter : MonoBehaviour,
 
 	private void ShowNudgeForNewMatch()
 	{
-		RematchActionDispatcher.SetRemtachState(RematchState.states.rematch_failed);
+		RematchActionDispatcher.SetRematchState(RematchState.states.rematch_failed);
 		if (Bootstrap.IsBootStrapLoaded())
 		{
 			RematchActionDispatcher.WsCleanup(true);

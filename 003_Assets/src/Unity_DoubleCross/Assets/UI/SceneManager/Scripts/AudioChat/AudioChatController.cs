@@ -262,7 +262,7 @@ public class AudioChatController : MonoBehaviour
 			});
 		}
 		focusListserDisposabe.Dispose ();
-		focusListserDisposabe = Bootstrap.onFoucsLostListener.Do (pauseState => {
+		focusListserDisposabe = Bootstrap.onFocusLostListener.Do (pauseState => {
 			if (this._audioChatHandler != null) {
 				if (playerStatusFSM [ 0 ].GetCurrentState () == CallStatus.UnMute) {
 					this._audioChatHandler.SetMute (pauseState);

@@ -49,7 +49,7 @@ public static class RematchActionDispatcher
         LPStore.Dispatch(action);
     }
 
-    public static void SetRemtachState(RematchState.states s)
+    public static void SetRematchState(RematchState.states s)
     {
         RematchStateDisplayer.Action action = new RematchStateDisplayer.Action();
         action.state = s;
