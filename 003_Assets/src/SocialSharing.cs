@@ -6,7 +6,7 @@ public static class SocialSharing
     public static void shareOn(EachItemInfo info, ShareTypes type, String applicationPackage)
     {
         using (var intent = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        using (var aTivity = intent.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (var activity = intent.GetStatic<AndroidJavaObject>("currentActivity"))
         using (var direct_intent = new AndroidJavaClass("android.content.Intent"))
         using (var device_intent = new AndroidJavaObject("android.content.Intent"))
         {
@@ -21,7 +21,7 @@ public static class SocialSharing
                             info.text + " " + info.branchUrl);
 
                         using (var androidContent = new AndroidJavaClass("android.support.v4.content.FileProvider"))
-                        using (var applicationContext = aTivity.Call<AndroidJavaObject>("getApplicationContext"))
+                        using (var applicationContext = activity.Call<AndroidJavaObject>("getApplicationContext"))
                         using (var javaObject = new AndroidJavaObject("java.util.ArrayList"))
                         {
                             var Package = applicationContext.Call<string>("getPackageName");
@@ -48,7 +48,7 @@ public static class SocialSharing
                         "text/plain")) { }
                     break;
             }
-            using (var package_manager = aTivity.Call<AndroidJavaObject>("getPackageManager"))
+            using (var package_manager = activity.Call<AndroidJavaObject>("getPackageManager"))
             using (var activityList = package_manager.Call<AndroidJavaObject>
                          ("queryIntentActivities", device_intent, 0x00010000))
             {
@@ -78,7 +78,7 @@ public static class SocialSharing
                 if (isShareableApplicationFound)
                 {
                     TeldaLio.MiviVo.Info(new[] { "Application found" });
-                    aTivity.Call("startActivity", device_intent);
+                    activity.Call("startActivity", device_intent);
                     info.OnSuccess();
 
                 }
@@ -88,7 +88,7 @@ public static class SocialSharing
                     var plainIntent = direct_intent.CallStatic<AndroidJavaObject>("createChooser",
                         device_intent, "Share the Game link");
 
-                    aTivity.Call("startActivity", plainIntent);
+                    activity.Call("startActivity", plainIntent);
                     info.OnSuccess();
                 }
             }

@@ -467,9 +467,9 @@ public class CricketLudoPrivateGameService : ICricketLudoGameService
             imageurl = imageurl + str + ",";
 
         }
-        foreach (int llllist in ImageURlSequence)
+        foreach (int sequenceIndex in ImageURlSequence)
         {
-            imageurlsequence = imageurlsequence + llllist + ",";
+            imageurlsequence = imageurlsequence + sequenceIndex + ",";
         }
         foreach (string listofplayers in PlayersName)
         {

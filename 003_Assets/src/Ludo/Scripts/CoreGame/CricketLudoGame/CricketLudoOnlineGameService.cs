@@ -286,10 +286,10 @@ public class CricketLudoOnlineGameService : ICricketLudoGameService
             int clientID = _PlayerIDMapping.GetClientFromServerPlayerID(player_id);
             if (clientID != _myPlayerID)
             {
-                Dictionary<string, object> batoSpecifici = kvp.Value as Dictionary<string, object>;
-                string currentPlayerState = batoSpecifici[C.KEY_CURRENT_PLAYER_MOVE_STATE] as string;
-                int total_bot_moves = System.Convert.ToInt32(batoSpecifici[C.KEY_BOT_MOVES_COUNT]);
-                int total_human_moves = System.Convert.ToInt32(batoSpecifici[C.KEY_HUMAN_MOVES_COUNT]);
+                Dictionary<string, object> playerMoveState = kvp.Value as Dictionary<string, object>;
+                string currentPlayerState = playerMoveState[C.KEY_CURRENT_PLAYER_MOVE_STATE] as string;
+                int total_bot_moves = System.Convert.ToInt32(playerMoveState[C.KEY_BOT_MOVES_COUNT]);
+                int total_human_moves = System.Convert.ToInt32(playerMoveState[C.KEY_HUMAN_MOVES_COUNT]);
                 MiviVo.Info("OPPONENT MOVE STATE " + currentPlayerState);
                 MiviVo.Info("OPPONENT BOT MOVES " + total_bot_moves.ToString());
                 MiviVo.Info("OPPONENT HUMAN MOVES " + total_human_moves.ToString());
@@ -299,9 +299,9 @@ public class CricketLudoOnlineGameService : ICricketLudoGameService
             }
             else
             {
-                Dictionary<string, object> batoSpecifici = kvp.Value as Dictionary<string, object>;
-                int total_bot_moves = System.Convert.ToInt32(batoSpecifici[C.KEY_BOT_MOVES_COUNT]);
-                int total_human_moves = System.Convert.ToInt32(batoSpecifici[C.KEY_HUMAN_MOVES_COUNT]);
+                Dictionary<string, object> playerMoveState = kvp.Value as Dictionary<string, object>;
+                int total_bot_moves = System.Convert.ToInt32(playerMoveState[C.KEY_BOT_MOVES_COUNT]);
+                int total_human_moves = System.Convert.ToInt32(playerMoveState[C.KEY_HUMAN_MOVES_COUNT]);
                 MiviVo.Info("SELF BOT MOVES " + total_bot_moves.ToString());
                 MiviVo.Info("SELF HUMAN MOVES " + total_human_moves.ToString());
                 AnalyticsState.getInstance()._SelfBotMoves = total_bot_moves;

@@ -113,7 +113,7 @@ public static class TreasureLudoOfflineGameServiceUtils
 
     public static int GetBestMoveForPeg(int playerID, int pegNumber, int move, int[] chestOffsets, int[] gemOffsets,  TreasureLudoGameState _GameState)
     {
-        var winanote = false;
+        var pegReachesHome = false;
         var canKillSomeone = false;
         var canTripicate = false;
         var pegUnlock = false;
@@ -152,7 +152,7 @@ public static class TreasureLudoOfflineGameServiceUtils
 
         if (newOffset == TreasureLudoGameState.PlayerState.HOMEOFFSET)
         {
-            winanote = true;
+            pegReachesHome = true;
         }
 
         var killCandidates = new List<Tuple<int, int>>();
@@ -190,7 +190,7 @@ public static class TreasureLudoOfflineGameServiceUtils
             canKillSomeone = true;
         }
 
-        return BotMovePriority.GetBestMove(winanote, canKillSomeone, canTripicate, pegUnlock, pegSafe, pegWantsToBeSafe, secureChest, secureGem);
+        return BotMovePriority.GetBestMove(pegReachesHome, canKillSomeone, canTripicate, pegUnlock, pegSafe, pegWantsToBeSafe, secureChest, secureGem);
     }
     
     public static int GenerateNextDiceRoll(int playerID,  TreasureLudoGameState _GameState)

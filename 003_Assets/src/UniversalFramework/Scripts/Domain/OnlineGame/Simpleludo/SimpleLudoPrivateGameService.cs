@@ -62,7 +62,7 @@ public class SimpleLudoPrivateGameService : ISimpleLudoGameService
         (PlayerSetupType)Enum.Parse(typeof(PlayerSetupType),
         payload[C.KEY_PLAYER_SETUP_TYPE].ToString());
         Debug.Log("player_setup_type proposed by server is " + _mypst);
-        PlayerIDMapping pidm = SetPlayerIDMapping(payload);
+        PlayerIDMapping playerIDMapping = SetPlayerIDMapping(payload);
         SetupOnlineGame(_mypst);
         _Delegate.SetPlayerProfiles(ImageUrl, ImageURlSequence, PlayersName);
         TeldaLio.PersistentDB.getInstance().Set<string>(C.Persistence.KEY_MY_LAST_CHOICE, PlayerSetupTypeUtils.GetChoice(_mypst).ToString());
@@ -71,7 +71,7 @@ public class SimpleLudoPrivateGameService : ISimpleLudoGameService
         TeldaLio.PersistentDB.getInstance().Set<long>(C.Persistence.KEY_LAST_SESSION_TS, Utilities.LocalCurrentEpochInSeconds());
         TeldaLio.PersistentDB.getInstance().Set<bool>(C.Persistence.KEY_LAST_IS_PRIVATE, true);
         AnalyticsState.getInstance().NextAnalyticEvent(eAnalyticsEvent.GAME_START);
-        _Delegate.StartAudioChat(_ALLMMID, pidm, null, true);
+        _Delegate.StartAudioChat(_ALLMMID, playerIDMapping, null, true);
         if (_firstTurnPlayerID == _myPlayerID)
         {
             _Delegate.StartFirstPlayerTurn(

@@ -58,8 +58,8 @@ NewChoiceScreenInteractor : MonoBehaviour,INavigable
 		AnalyticsState.getInstance ().NextAnalyticEvent (eAnalyticsEvent.ENTER_HOME_CHOICE);
 
 		if (!TeldaLio.PersistentDB.getInstance ().Has ("tnc_accepted", true, "DEFAULT")) {
-			lcstDisposable.Dispose ();
-			lcstDisposable = Observable.Do<long> (Observable.TimerFrame (3), 
+			lstcDisposable.Dispose ();
+			lstcDisposable = Observable.Do<long> (Observable.TimerFrame (3), 
                                 _ => {LSTCBannerDisplayActions.DispatchShowAction (); }).Subscribe ();
 		} else {
 			long checkPoint = _shareHandler.GetLastCheckPOint ();
@@ -88,7 +88,7 @@ NewChoiceScreenInteractor : MonoBehaviour,INavigable
 		InGameHeaderDisplayActions.DispatchHideInGameHeaderSceneAction ();
 		InGameHeaderDisplayActions.DispatchHideInGameAreYouSureAction ();
 		_SetNextRewardTimer.Dispose ();
-		lcstDisposable.Dispose();
+		lstcDisposable.Dispose();
 	}
 
 	public void OnPause (bool safeToHide, Dictionary<string, object> context)
@@ -141,7 +141,7 @@ NewChoiceScreenInteractor : MonoBehaviour,INavigable
 		yield break;
 	}
 
-    IDisposable lcstDisposable = Disposable.Empty;
+    IDisposable lstcDisposable = Disposable.Empty;
 	private void Start ()
   	{
     _SetNextRewardTimer = Disposable.Empty;
