@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TeldaLio;
@@ -97,6 +99,32 @@ namespace Ludo.Tests
             Assert.Equal(3, reward);
             Assert.Equal(8, sum);
             Assert.True(RuleEvaluationManager.EvaluateRule("if timesince(1699999000) > 600 then return bool true else return bool false", false));
+
+            // a rule that does not parse gives the default
+            Assert.Equal(7, RuleEvaluationManager.EvaluateRule("if then return int 5", 7));
+            Assert.Equal("default", RuleEvaluationManager.EvaluateRuleTag("if then return tag \"a\"", "default"));
+            Assert.Null(RuleEvaluationManager.EvaluateRuleTagArray("if then return tag[] \"[a;b]\""));
+
+            // decimals are written with a point, whatever the device's decimal mark
+            InCulture("de-DE", () =>
+            {
+                Assert.Equal(0, RuleEvaluationManager.EvaluateRule("if 1.5 < 1.25 then return int 1 else return int 0", -1));
+                Assert.Equal(new List<float> { 1.5f, 2.25f }, RuleEvaluationManager.EvaluateRule("if 1 == 1 then return float[] \"[1.5;2.25]\" else return float[] \"[]\"", new List<float>()));
+            });
+        }
+
+        static void InCulture(string name, Action work)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(name);
+            try
+            {
+                work();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -180,8 +180,8 @@ relationalExpression returns [bool value]
     | f=floatatom '==' g=floatatom {$value = ($f.value == $g.value);}
     | f=floatatom '!=' g=floatatom {$value = ($f.value != $g.value);}
     | c=boolatom {$value =  $c.value;}
-    | d=stringatom '==' e=stringatom {$value = $d.value.Equals($e.value);}
-    | d=stringatom '!=' e=stringatom {$value = ! $d.value.Equals($e.value);}
+    | d=stringatom '==' e=stringatom {$value = String.Equals($d.value, $e.value);}
+    | d=stringatom '!=' e=stringatom {$value = ! String.Equals($d.value, $e.value);}
     ;
 
 boolatom returns [bool value]
@@ -279,12 +279,12 @@ intatom returns [long value]
     ;
 
 floatatom returns [float value]
-    : FLOAT {$value = Convert.ToSingle($FLOAT.text);}
+    : FLOAT {$value = Convert.ToSingle($FLOAT.text, System.Globalization.CultureInfo.InvariantCulture);}
     | 'get<float>(' a=STRING ',' b=STRING ',' c=FLOAT ',' d=BOOLEAN ')' {
         if(RuleEvaluationManager.IsSettingListener){
             dependencies.Add(new Dictionary<string, string>(){{"key",$a.text.Trim('"',' ')},{"tag",$b.text.Trim('"',' ')}});
         }                  
-        $value =PersistentDB.getInstance().Get<float>($a.text.Trim('"',' '),Convert.ToSingle($c.text),Convert.ToBoolean($d.text),$b.text.Trim('"',' '));
+        $value =PersistentDB.getInstance().Get<float>($a.text.Trim('"',' '),Convert.ToSingle($c.text, System.Globalization.CultureInfo.InvariantCulture),Convert.ToBoolean($d.text),$b.text.Trim('"',' '));
     }
     | 'coma<double>(' a=STRING ',' b=STRING ')' {
         if(RuleEvaluationManager.IsSettingListener){
