@@ -59,7 +59,10 @@ namespace Ludo.Tests
 
         const string Config = "{\"configs\":[{\"key\":\"match_making_timer\",\"type\":\"long\",\"default_value\":\"30\"}," +
             "{\"key\":\"active_languages\",\"type\":\"string[]\",\"default_value\":\"[lang_eng;lang_hind]\"}," +
-            "{\"key\":\"bet_rule\",\"type\":\"rule_long\",\"default_value\":\"if coma<long>(\\\"match_making_timer\\\",\\\"\\\") > 20 and get<int>(\\\"level\\\",\\\"player\\\",0,false) >= 5 then return int 500 else return int 100\"}]}";
+            "{\"key\":\"bet_rule\",\"type\":\"rule_long\",\"default_value\":\"if coma<long>(\\\"match_making_timer\\\",\\\"\\\") > 20 and get<int>(\\\"level\\\",\\\"player\\\",0,false) >= 5 then return int 500 else return int 100\"}," +
+            "{\"key\":\"promo_rule\",\"type\":\"rule_long\",\"default_value\":\"if coma<string>(\\\"promo_banner\\\",\\\"\\\") == \\\"on\\\" then return int 1 else return int 0\"}," +
+            "{\"key\":\"rate_link\",\"type\":\"url\",\"default_value\":\"market://details?id=ludo\"}," +
+            "{\"key\":\"bot_speed\",\"type\":\"double\",\"default_value\":\"1.5\"}]}";
 
         [Fact]
         public void ComaSyncAtBootReadsTheServersConfig()
@@ -72,6 +75,10 @@ namespace Ludo.Tests
             CoMaClient coma = CoMaClient.getInstance(UniversalStaticConfiguration.getInstance());
             Assert.Equal(30L, coma.Get<long>("match_making_timer", "", -1L));
             Assert.Equal(500L, coma.Get<long>("bet_rule", "", -1L));
+            // a rule comparing a key the config lacks, a url, a decimal on a device whose decimal mark is a comma
+            Assert.Equal(0L, coma.Get<long>("promo_rule", "", -1L));
+            Assert.Equal("market://details?id=ludo", coma.Get<string>("rate_link", "", ""));
+            InCulture("de-DE", () => Assert.Equal(1.5, coma.Get<double>("bot_speed", "", -1.0)));
         }
 
         [Fact]
