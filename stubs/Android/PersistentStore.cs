@@ -104,7 +104,7 @@ namespace AndroidStandIn
                 byte[] b = Convert.FromBase64String(base64);
                 switch (type)
                 {
-                    case "string": return Encoding.ASCII.GetString(b);
+                    case "string": return Encoding.UTF8.GetString(b);
                     case "int": return BitConverter.ToInt32(b, 0).ToString();
                     case "long": return BitConverter.ToInt64(b, 0).ToString();
                     case "float": return BitConverter.ToSingle(b, 0).ToString(System.Globalization.CultureInfo.InvariantCulture);

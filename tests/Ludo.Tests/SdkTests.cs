@@ -29,6 +29,7 @@ namespace Ludo.Tests
             pdb.Set("best", 9876543210L, false, "wallet");
             pdb.Set("ratio", 1.5f, false, "wallet");
             pdb.Set("name", "Asha", true, "wallet");
+            pdb.Set("town", "Besançon", false, "wallet");
             pdb.Set("music", false, false, "wallet");
             pdb.Set("ladder", new[] { 100, 200, 500 }, false, "wallet");
 
@@ -37,6 +38,7 @@ namespace Ludo.Tests
             Assert.Equal(9876543210L, pdb.GetSkipCache("best", 0L, false, "wallet"));
             Assert.Equal(1.5f, pdb.GetSkipCache("ratio", 0f, false, "wallet"));
             Assert.Equal("Asha", pdb.GetSkipCache("name", "", true, "wallet"));
+            Assert.Equal("Besançon", pdb.GetSkipCache("town", "", false, "wallet"));
             Assert.False(pdb.GetSkipCache("music", true, false, "wallet"));
             Assert.Equal(new[] { 100, 200, 500 }, pdb.GetSkipCache("ladder", new int[0], false, "wallet"));
             Assert.Equal(1250, pdb.GetFromTag("wallet")["coins"]);
