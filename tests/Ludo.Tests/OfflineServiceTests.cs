@@ -171,6 +171,14 @@ namespace Ludo.Tests
             Assert.InRange(table.GemMap[table.Winner], 20, 40);
             Assert.All(table.GemMap.Where(g => g.Key != table.Winner), g => Assert.True(g.Value < 20));
             Assert.Equal(0, table.RollsAfterTarget);
+
+            // four players: a peg that lands on another player's two pegs (a block) cuts neither, and earns no gems for them
+            Prepare(ModesState.Modes.TREASURE, 4);
+            table = new TreasureTable(Factory<CustomTreasureLudoGameServiceFactory>().Create(PlayerSetupType.VS_COMPUTER_4P));
+            table.Play(PlayerSetupType.VS_COMPUTER_4P);
+
+            Assert.True(Engine.RunUntil(() => table.Winner >= 0, 600f), string.Join(" ", table.Calls.Skip(table.Calls.Count - 20)));
+            Assert.Empty(table.Mismatches);
         }
 
         /// <summary>What every table keeps: the calls heard, the dice, the end.</summary>
@@ -662,8 +670,7 @@ namespace Ludo.Tests
                 Heard("MovePeg " + playerID + " " + pegNumber + " " + steps + (isGemPosition ? " gem" : "") + (isChestPosition ? " chest" : ""));
                 int earned = newGems - gems[playerID];
                 int expected = (isGemPosition ? 1 : 0) + (enteredHomeOffset ? 5 : 0) + 2 * cutPegs.Count;
-                // a cut on a doubled block is not made, but the code has paid its 2 gems before dropping it
-                if (earned < expected || (earned - expected) % 2 != 0)
+                if (earned != expected)
                 {
                     Expect("gems", playerID, gems[playerID] + expected, newGems);
                 }

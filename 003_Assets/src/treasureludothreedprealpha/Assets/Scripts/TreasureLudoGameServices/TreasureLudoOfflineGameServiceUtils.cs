@@ -612,7 +612,6 @@ public static class TreasureLudoOfflineGameServiceUtils
                             if (otherOffset == transformedOffset)
                             {
                                 killCandidates.Add(new Tuple<int, int>(i, j));
-                                _GameState.ConsumeGemsForPlayer(playerID, 2);
                             }
                         }
                     }
@@ -628,6 +627,7 @@ public static class TreasureLudoOfflineGameServiceUtils
             foreach (var candidate in killCandidates)
             {
                 _GameState.SetPegOffsetForPlayer(candidate.Item1, candidate.Item2, 0);
+                _GameState.ConsumeGemsForPlayer(playerID, 2);
             }
 
             bool resetTurnStartTime = (_GameState.IsPegHome(playerID, pegNumber) || killCandidates.Count > 0 || move == 6) && !IsGameWon(playerID, _GameState);
