@@ -23,7 +23,7 @@ namespace Host
                 case "click": Click(Arg(words, 1)); Wait(0.5f, speed); break;
                 case "type": Type(Arg(words, 1), words.Length > 2 ? words[2] : ""); Wait(0.5f, speed); break;
                 case "back": Input.ReleaseKey(KeyCode.Escape); Wait(0.5f, speed); break;
-                case "wait": Wait(float.Parse(Arg(words, 1), CultureInfo.InvariantCulture), speed); break;
+                case "wait": if (float.TryParse(Arg(words, 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds)) { Wait(seconds, speed); break; } goto default;
                 case "screen": Screen(); break;
                 case "quit": Application.Quit(); break;
                 default: Console.WriteLine("commands: click NAME | type NAME TEXT | back | wait SECONDS | screen | quit"); break;

@@ -22,6 +22,7 @@ namespace Ludo.Tests
             Launch();
             Host.Program.StartServers();
             Host.Program.Start();
+            Host.Commands.Run("wait soon", 10f); // a mistyped command is answered with the list of commands
 
             string route = WaitForRoute(20, "fblogin", "new-choice-selection");
             // a new user: the intro, then the first (online) game; a user who saw the intro: the lobby
