@@ -36,7 +36,7 @@ public class GameServer
     public int GemsToWin = (int)Read("LUDO_GEMS_TO_WIN", 20);
 
     public readonly object Gate = new object();
-    public readonly Random Random = new Random();
+    public Random Random = new Random();
     public readonly Dictionary<string, GameTable> Sessions = new Dictionary<string, GameTable>();
     readonly Dictionary<string, GameTable> rooms = new Dictionary<string, GameTable>();
     readonly Dictionary<string, GameTable> rematches = new Dictionary<string, GameTable>();

@@ -172,6 +172,7 @@ namespace Ludo.Tests
         public void CricketOnlineCountsBallsAndEndsWithTheTopScorer()
         {
             games.BallsForMatch = 6;
+            games.Random = new System.Random(1); // the same dice each run: with random ones, 1 game in about 100 has no move in its 6 balls
             try
             {
                 Recorder game = Start<CustomCricketLudoGameServiceFactory>(ModesState.Modes.CRICKET, PlayerSetupType.ONLINE_2P);
